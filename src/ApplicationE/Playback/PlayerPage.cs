@@ -1,0 +1,369 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Markup;
+using System.Windows.Media.Animation;
+using System.Windows.Threading;
+using libmpv;
+using libmpv.Extensions;
+using libmpv.Foundation;
+using belreren;
+using belreren.Helpers;
+using belreren.M3U;
+using belreren.M3U.Models;
+using belreren.M3U.Xtream.Entities;
+using belreren.Pages.Other;
+
+namespace Playback
+{
+    public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponentConnector
+    {
+        private sealed partial class EntryAdder
+        {
+            internal async Task AddEntriesAsync()
+            {
+                ApplyEntriesContext applyContext = new ApplyEntriesContext();
+                applyContext.Owner = this;
+                IList loadedList;
+                if (owner.Context.Number == 1)
+                {
+                    loadedList = await PlaylistLoader.LoadFileAsync(owner.Context.Label, owner.Context.Page.loadCancellation.Token);
+                }
+                else
+                {
+                    loadedList = await PlaylistLoader.DownloadAsync(owner.Context.Label, owner.Context.Page.userAgent, owner.Context.Page.loadCancellation.Token);
+                }
+
+                applyContext.Entries = loadedList;
+                if (applyContext.Entries != null && applyContext.Entries.Count > 0)
+                {
+                    await DispatcherHelper.RunAsyncOnUI(applyContext.ApplyEntries);
+                }
+
+                DispatcherHelper.InvokeOnUI(OnCancelComplete);
+            }
+        }
+
+        private async void OnPlayerErrorAsync(object sender, Player.MpvErrorEventArgs args)
+        {
+            ErrorRecoveryContext context = new ErrorRecoveryContext();
+            context.owner = this;
+            context.errorArgs = args;
+            if (!GetSeriesBusy())
+            {
+                positionTimer?.Stop();
+                await DispatcherHelper.RunAsyncOnUI(context.OnPlayerError);
+            }
+
+            RepeatMode mode = GetSearchFilter();
+            switch (mode)
+            {
+                case RepeatMode.One:
+                    if (GetSelectedEntry() != null)
+                    {
+                        await Task.Delay(500);
+                        await DispatcherHelper.RunAsyncOnUI(context.OnPlaybackLoaded);
+                    }
+
+                    break;
+                case RepeatMode.All:
+                    await Task.Delay(500);
+                    await DispatcherHelper.RunAsyncOnUI(context.OnPlaybackEnded);
+                    break;
+            }
+        }
+
+        private async void OnRefreshClickAsync(object sender, RoutedEventArgs args)
+        {
+            PleaseWait waitPage = new PleaseWait
+            {
+                CancelButton =
+                {
+                    Visibility = Visibility.Collapsed
+                }
+            };
+            ShowPage(waitPage);
+            Storyboard showStoryboard = GetResource<Storyboard>(StringResolver.Resolve(-370831047));
+            if (showStoryboard != null)
+            {
+                Storyboard activeStoryboard = showStoryboard.Clone();
+                activeStoryboard.Begin(RefreshIconPath);
+            }
+
+            string loadedText = await PortalClient.ValidateTokenAsync(GetMacAddress(), CancellationToken.None);
+            SetServerAddress(loadedText);
+            waitPage.IsArcsActive = false;
+            DismissTopPage();
+        }
+
+        private sealed class EpgItemContext
+        {
+            public MagEpgItem Item;
+
+            public PlayerPage Owner;
+        }
+
+        private sealed class CategoryEntryContext
+        {
+            public int Index;
+
+            public XtreamCategory Category;
+
+            public CategoryListOwner Owner;
+
+            internal void AddCategoryEntry()
+            {
+                Owner.Filter.Page.vodItems.Add(new M3UEntry(Index, Category.category_name, null, null, Owner.Delay, Category.category_id.ToString(), null, null, 0, UrlTypeEnum.Vod));
+            }
+        }
+
+        private sealed class AudioDeviceMenuContext
+        {
+            public string SelectedName;
+
+            public AudioDeviceOptions Owner;
+
+            internal void AddAudioDeviceItem(AudioDeviceEntry e)
+            {
+                if (e.name.Any())
+                {
+                    MenuItem menuItem = new MenuItem
+                    {
+                        Header = e.description,
+                        Uid = e.name.TrimFast()
+                    };
+                    if (SelectedName.EqualsFast(e.name))
+                    {
+                        menuItem.IsChecked = true;
+                    }
+
+                    menuItem.Click += Owner.owner.OnAudioDeviceMenuClick;
+                    Owner.owner.MuteMenuItem.Items.Add(menuItem);
+                }
+            }
+        }
+
+        private sealed class RefreshContext
+        {
+            public PlaylistSnapshot Source;
+
+            public PlaybackContext Owner;
+
+            internal async Task RefreshAsync()
+            {
+                await Task.Delay(5);
+                if (Source?.GetItems() != null && Source.GetItems().Count > 0)
+                {
+                    Owner.owner.LiveColumn.Visibility = Owner.owner.GetLiveLoaded() ? Visibility.Visible : Visibility.Collapsed;
+                    Owner.owner.liveItems.ReplaceRange((List<M3UEntry>)Source.GetItems(), Owner.owner.loadCancellation.Token);
+                }
+
+                Owner.waitPage.IsArcsActive = false;
+                Owner.owner.DismissTopPage();
+                if (Owner.owner.ControlsGrid.Visibility != Visibility.Visible)
+                {
+                    Owner.owner.SlidePlaylist();
+                }
+            }
+        }
+
+        private sealed class AudioTrackMenuContext
+        {
+            public string SelectedValue;
+
+            public PlayerPage Owner;
+
+            internal void AddOptionItem(KeyValuePair<string, string> e)
+            {
+                if (e.Key.Any())
+                {
+                    MenuItem menuItem = new MenuItem
+                    {
+                        Header = e.Key
+                    };
+                    if (SelectedValue == e.Value)
+                    {
+                        menuItem.IsChecked = true;
+                    }
+
+                    menuItem.Click += Owner.OnSubtitleMenuClick;
+                    Owner.ScheduleMenuItem.Items.Add(menuItem);
+                }
+            }
+        }
+
+        private sealed class EpgContext
+        {
+            public long Timestamp;
+
+            internal bool IsAiringAt(MagEpgItem e)
+            {
+                return e.start_timestamp <= Timestamp && e.stop_timestamp > Timestamp;
+            }
+        }
+
+        private sealed class ApplyEntriesContext
+        {
+            public IList Entries;
+
+            public EntryAdder Owner;
+
+            internal void ApplyEntries()
+            {
+                Owner.owner.Context.Page.liveItems.ReplaceRange((List<M3UEntry>)Entries, Owner.owner.Context.Page.loadCancellation.Token);
+                Owner.owner.Context.Page.VodTab.IsEnabled = false;
+                Owner.owner.Context.Page.LiveEmptyButton.Visibility = Visibility.Collapsed;
+            }
+        }
+
+        private async void OnPlaybackEndedAsync(object sender, EventArgs args)
+        {
+            if (!GetSeriesBusy())
+            {
+                positionTimer?.Stop();
+                await DispatcherHelper.RunAsyncOnUI(StopPlaybackWithLog);
+            }
+
+            RepeatMode mode = GetSearchFilter();
+            switch (mode)
+            {
+                case RepeatMode.One:
+                    if (GetSelectedEntry() != null)
+                    {
+                        await Task.Delay(500);
+                        await DispatcherHelper.RunAsyncOnUI(ApplyPlaylistFilter);
+                    }
+
+                    break;
+                case RepeatMode.All:
+                    await Task.Delay(500);
+                    await DispatcherHelper.RunAsyncOnUI(SetMuteAndNotify);
+                    break;
+            }
+        }
+
+        private async void PlaySeriesEpisodeAsync(string name, string filter, string notice, int mode)
+        {
+            RefreshContext2 context = new RefreshContext2();
+            context.bwp = this;
+            context.bwr = mode;
+            context.bws = filter;
+            context.bwt = notice;
+            context.bwu = name;
+            if (liveLoadCts != null && !liveLoadCts.IsCancellationRequested)
+            {
+                liveLoadCts.Cancel();
+                liveLoadCts = null;
+            }
+
+            if (FilterText.Any())
+            {
+                ClearFilter();
+            }
+
+            if (context.bws.IsNullOrEmpty())
+            {
+                pageNumber = 1;
+                return;
+            }
+
+            if (context.bwt.IsNullOrEmpty())
+            {
+                NotificationMessage = StringResolver.Resolve(-370831050) + context.bwt;
+            }
+
+            loadCancellation = new CancellationTokenSource();
+            liveLoadCts = new CancellationTokenSource();
+            context.bwq = new PleaseWait();
+            context.bwq.CancelClick += context.bwv;
+            ShowPage(context.bwq);
+            SeriesColumn.Visibility = Visibility.Collapsed;
+            await Task.Run(() => context.cxc(), loadCancellation.Token);
+        }
+
+        private sealed partial class CategoryHostContext
+        {
+            public PlayerPage Page;
+
+            public IList Categories;
+
+            internal async Task LoadCategoriesAsync()
+            {
+                CategoryLoadScope scope = new CategoryLoadScope();
+                scope.Context = this;
+                scope.Ratio = MainWindow.ConfigMng.Instance.LogoSize;
+                if (Page.seriesMode == 'X')
+                {
+                    await Categories.ForEachAsync<XtreamCategory>(scope.byi, 1);
+                }
+                else
+                {
+                    await Categories.ForEachAsync<MagGenre>(scope.byi, 1);
+                }
+
+                DispatcherHelper.InvokeOnUI(cwz, DispatcherPriority.Send);
+            }
+        }
+
+        private sealed class MagCategoryContext
+        {
+            public int Index;
+
+            public MagCategory Category;
+
+            public CategoryListOwner Owner;
+
+            internal void AddMagCategoryEntry()
+            {
+                Owner.Filter.Page.vodItems.Add(new M3UEntry(Index, Category.title, null, null, Owner.Delay, Category.id.ToString(), null, null, 0, UrlTypeEnum.Vod));
+            }
+        }
+
+        private sealed class PageDismisser
+        {
+            public FrameworkElement Target;
+
+            public PlayerPage Page;
+
+            internal void ShowElement(object sender, EventArgs e)
+            {
+                Page.RemoveOverlay(Target);
+            }
+        }
+
+        private sealed partial class CancelContext
+        {
+            public PlayerPage Page;
+
+            public PleaseWait WaitPage;
+
+            public string Label;
+
+            internal void OnCancelClick(object sender, RoutedEventArgs e)
+            {
+                if (Page.loadCancellation != null && !Page.loadCancellation.IsCancellationRequested)
+                {
+                    Page.loadCancellation.Cancel();
+                }
+
+                if (Page.liveLoadCts != null && !Page.liveLoadCts.IsCancellationRequested)
+                {
+                    Page.liveLoadCts.Cancel();
+                }
+
+                DispatcherHelper.CheckBeginInvokeOnUI(ResetBusyState);
+            }
+
+            internal void ResetBusyState()
+            {
+                WaitPage.IsArcsActive = false;
+                Page.DismissTopPage();
+            }
+        }
+    }
+}

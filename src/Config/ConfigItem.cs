@@ -1,0 +1,11 @@
+namespace belreren.Config
+{
+    public class ConfigItem
+    {
+        public ConfigItem()
+        {
+        }
+
+        public string Location { get; set; }
+    }
+}

@@ -1,0 +1,165 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading.Tasks;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
+using libmpv.Json;
+using belreren;
+using belreren.Classes;
+using belreren.Controls.OpenDialog;
+using belreren.Helpers;
+
+public sealed class AccountStore
+{
+    private static List<Account> accounts = new List<Account>();
+
+    public static List<Account> GetAccounts()
+    {
+        return accounts;
+    }
+
+    public static void SetAccounts(List<Account> value)
+    {
+        accounts = value;
+    }
+
+    public static async Task RefreshInBackground()
+    {
+        await Task.Run(delegate
+        {
+            string path = MainWindow.ConfigMng.RoamingDir + StringResolver.Resolve(-370824424);
+            if (File.Exists(path))
+            {
+                accounts = LoadAccounts(path);
+            }
+            if (accounts == null)
+            {
+                accounts = new List<Account>();
+            }
+        });
+    }
+
+    public static async Task ProcessAccountAsync(Account account)
+    {
+        await Task.Run(delegate
+        {
+            if (!accounts.Contains(account))
+            {
+            }
+        });
+    }
+
+    public static async Task<bool> ConfirmAccountDialogAsync(Account account, AccountDialogResult dialogResult)
+    {
+        return await RunAccountDialogAsync(account, dialogResult);
+    }
+
+    public static async Task<bool> RunAccountDialogAsync(Account account, AccountDialogResult dialogResult)
+    {
+        return await Task.Run(delegate
+        {
+            bool result3 = false;
+            account.AccountType = AccType.M3U;
+            account.IsUrlValid = false;
+            account.AccountLoginUrl = dialogResult.AccTextBoxResultOne;
+            account.AccountName = dialogResult.AccTextBoxResultTwo;
+            for (int i = 0; i < accounts.Count; i++)
+            {
+                if (accounts[i].AccountLoginUrl == account.AccountLoginUrl)
+                {
+                    return false;
+                }
+            }
+            if (Auth.ValidateAccount(account) != 200)
+            {
+                return false;
+            }
+            accounts.Add(account);
+            result3 = true;
+            return result3;
+        });
+    }
+
+    public static async Task<ImageSource> LoadImageAsync(string path)
+    {
+        BitmapFrame frame = await Task.Run(delegate
+        {
+            BitmapFrame result = null;
+            if (AppDomain.CurrentDomain.BaseDirectory != null)
+            {
+                result = BitmapFrame.Create(new Uri(path));
+            }
+            return result;
+        });
+        return frame;
+    }
+
+    public static async Task<bool> ValidateAccountAsync(Account account)
+    {
+        return await Task.Run(delegate
+        {
+            bool result = false;
+            int count = accounts.Count;
+            for (int i = 0; i < accounts.Count; i++)
+            {
+                if (accounts[i] == account)
+                {
+                    result = true;
+                    accounts.RemoveAt(i);
+                    break;
+                }
+            }
+            if (count == accounts.Count)
+            {
+                result = false;
+            }
+            return result;
+        });
+    }
+
+    private static List<Account> LoadAccounts(string a)
+    {
+        string path = MainWindow.ConfigMng.RoamingDir;
+        if (!Directory.Exists(path))
+        {
+            Directory.CreateDirectory(path);
+            return null;
+        }
+        List<Account> list = null;
+        if (File.Exists(a))
+        {
+            using (Stream stream = FileExtensions.OpenForRead(a))
+            {
+                try
+                {
+                    list = JsonSerializer.DeserializeObject<List<Account>>(stream);
+                }
+                catch
+                {
+                }
+            }
+        }
+        return list;
+    }
+
+    public static void SaveAccounts(List<Account> a)
+    {
+        string path = MainWindow.ConfigMng.RoamingDir;
+        if (!Directory.Exists(path))
+        {
+            Directory.CreateDirectory(path);
+        }
+        string path2 = path + StringResolver.Resolve(-370824424);
+        using (Stream stream = FileExtensions.OpenForWrite(path2))
+        {
+            try
+            {
+                JsonSerializer.SerializeObject(stream, a);
+            }
+            catch
+            {
+            }
+        }
+    }
+}

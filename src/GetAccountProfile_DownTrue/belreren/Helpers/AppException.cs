@@ -1,0 +1,12 @@
+using System;
+
+public sealed class AppException : Exception
+{
+    public AppException()
+    {
+    }
+
+    public AppException(string message) : base(message)
+    {
+    }
+}

@@ -1,0 +1,218 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Controls;
+using System.Windows.Markup;
+using System.Windows.Media;
+
+using belreren.M3U;
+using belreren.M3U.Models;
+using belreren.M3U.Xtream.Entities;
+
+using libmpv.Extensions;
+
+namespace Playback
+{
+	public sealed partial class PlayerPage : Page, IComponentConnector, INotifyPropertyChanged
+	{
+		private sealed class CategoryItemContext
+		{
+			public int Index;
+
+			public MagCategory Category;
+
+			public CategoryContext Context;
+
+			internal void AddSeriesEntry()
+			{
+				this.Context.Loader.Page.seriesItems.Add(new M3UEntry(this.Index, this.Category.title, null, null, this.Context.Position, null, this.Category.id, null, 0, UrlTypeEnum.Series));
+			}
+		}
+
+		private sealed class LiveEntryBuilder
+		{
+			public string Title;
+
+			public double Position;
+
+			public LiveContext Context;
+
+			internal void AddLiveEntry()
+			{
+				this.Context.Request.Page.liveItems.Add(new M3UEntry(this.Context.Request.Index, this.Title, this.Context.Request.Label, null, this.Position, null, null, null, 0, UrlTypeEnum.Live));
+			}
+		}
+
+		private sealed class LogoLoader
+		{
+			public PlayerPage Owner;
+
+			public CancellationToken Token;
+
+			internal async void RefreshFirstListAsync()
+			{
+				if (this.Owner.liveItems != null && this.Owner.liveItems.Count > 0)
+				{
+					await this.Owner.liveItems.ParallelForEachAsync(this.LoadFirstLogoAsync, 2, this.Token).ConfigureAwait(false);
+				}
+				this.Owner.liveLoadCts?.Dispose();
+				this.Owner.liveLoadCts = null;
+			}
+
+			internal async Task LoadFirstLogoAsync(M3UEntry entry, CancellationToken token)
+			{
+				M3UEntry pendingEntry = entry;
+				ImageSource logo = await ImageExtensions.LoadImageAsync(entry.LogoUrl, this.Owner.userAgent, token);
+				pendingEntry.Logo = logo;
+			}
+
+			internal async void RefreshSecondListAsync()
+			{
+				if (this.Owner.vodItems != null && this.Owner.vodItems.Count > 0)
+				{
+					await this.Owner.vodItems.ParallelForEachAsync(this.LoadSecondLogoAsync, 2, this.Token).ConfigureAwait(false);
+				}
+				this.Owner.liveLoadCts?.Dispose();
+				this.Owner.liveLoadCts = null;
+			}
+
+			internal async Task LoadSecondLogoAsync(M3UEntry entry, CancellationToken token)
+			{
+				M3UEntry pendingEntry = entry;
+				ImageSource logo = await ImageExtensions.LoadImageAsync(entry.LogoUrl, this.Owner.userAgent, token);
+				pendingEntry.Logo = logo;
+			}
+
+			internal async void RefreshThirdListAsync()
+			{
+				if (this.Owner.seriesItems != null && this.Owner.seriesItems.Count > 0)
+				{
+					await this.Owner.seriesItems.ParallelForEachAsync(this.LoadThirdLogoAsync, 2, this.Token).ConfigureAwait(false);
+				}
+				this.Owner.liveLoadCts?.Dispose();
+				this.Owner.liveLoadCts = null;
+			}
+
+			internal async Task LoadThirdLogoAsync(M3UEntry entry, CancellationToken token)
+			{
+				M3UEntry pendingEntry = entry;
+				ImageSource logo = await ImageExtensions.LoadImageAsync(entry.LogoUrl, this.Owner.userAgent, token);
+				pendingEntry.Logo = logo;
+			}
+		}
+
+		private sealed class AspectMenuState
+		{
+			public string TrackName;
+
+			public PlayerPage Owner;
+
+			internal void MarkCheckedMenuItem(object item)
+			{
+				MenuItem menuItem = item as MenuItem;
+				if (menuItem != null)
+				{
+					menuItem.IsChecked = (string)menuItem.Header == this.TrackName;
+				}
+			}
+
+			internal void ApplySubtitleTrack()
+			{
+				this.Owner.Player.SubtitleTrack = this.TrackName;
+			}
+		}
+
+		private sealed class TrackSelectionContext
+		{
+			public string TrackName;
+
+			public ActionState Context;
+		}
+
+		private sealed partial class PlaybackStateMachine : IAsyncStateMachine
+		{
+			public int State;
+
+			public AsyncVoidMethodBuilder Builder;
+
+			public M3UEntry Entry;
+
+			public PlayerPage Owner;
+
+			private PlayEntry Resolved;
+
+			private string Link;
+
+			private string BasePath;
+
+			private bool UseTmpLink;
+
+			private PlayEntry LiveEntry;
+
+			private string LiveToken;
+
+			private PlayEntry LiveFallbackEntry;
+
+			private List<MagEpgItem> EpgItems;
+
+			private List<MagEpgItem> EpgResult;
+
+			private PlayEntry VodEntry;
+
+			private string VodToken;
+
+			private PlayEntry VodFallbackEntry;
+
+			private PlayEntry SeriesEntry;
+
+			private string SeriesToken;
+
+			private PlayEntry SeriesFallbackEntry;
+
+			private string HeaderFields;
+
+			private string Referrer;
+
+			private string UserAgent;
+
+			private string HttpProxy;
+
+			private int RepeatMode;
+
+			private Image LogoTarget;
+
+			private ImageSource LogoSource;
+
+			private EpgContext EpgFilter;
+
+			private string EpgUrl;
+
+			private List<XtreamEpgListings> XtreamListings;
+
+			private List<XtreamEpgListings> ListingsResult;
+
+			private Exception Failure;
+
+			private string ErrorMessage;
+
+			private string TruncatedMessage;
+
+			private int SpaceIndex;
+
+			private TaskAwaiter DelayAwaiter;
+
+			private TaskAwaiter<PlayEntry> EntryAwaiter;
+
+			private TaskAwaiter<string> TokenAwaiter;
+
+			private TaskAwaiter<List<MagEpgItem>> EpgAwaiter;
+
+			private TaskAwaiter<ImageSource> LogoAwaiter;
+
+			private TaskAwaiter<List<XtreamEpgListings>> ListingsAwaiter;
+		}
+	}
+}

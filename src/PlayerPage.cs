@@ -1,0 +1,667 @@
+using System;
+using System.ComponentModel;
+using System.Globalization;
+using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Markup;
+using System.Windows.Media;
+using System.Windows.Media.Animation;
+using libmpv.Extensions;
+using libmpv.Host.Types;
+using libmpv.Player;
+using libmpv.VistaDialog;
+using belreren;
+using belreren.Controls.Subtitles;
+using belreren.Helpers;
+using belreren.M3U;
+using belreren.M3U.Models;
+using belreren.Pages.Other;
+using belreren.Scheduling;
+using static belreren.MainWindow;
+
+#nullable disable
+namespace Playback;
+
+public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponentConnector
+{
+  private void PasteFromClipboard(object e, RoutedEventArgs s)
+  {
+    if (Clipboard.ContainsText(TextDataFormat.Text))
+    {
+      ActionState clipboardState = new ActionState();
+      clipboardState.Page = this;
+      clipboardState.Label = Clipboard.GetText(TextDataFormat.Text);
+      clipboardState.Number = clipboardState.Label.IndexOfAnyArray(new string[2]
+      {
+        StringResolver.Resolve(-370828545),
+        StringResolver.Resolve(-370830691)
+      });
+      if (clipboardState.Number != -1)
+      {
+        TrackSelectionContext selection = new TrackSelectionContext();
+        selection.Context = clipboardState;
+        selection.TrackName = selection.Context.Label.FastIndexOfStringInsensitive(StringResolver.Resolve(-370830698)) == -1 ? selection.Context.Label.SafeExtension() : StringResolver.Resolve(-370829509);
+        EntryAdder adder = new EntryAdder();
+        adder.owner = selection;
+        string upperInvariant = adder.owner.TrackName.FastToUpper();
+        if (upperInvariant == StringResolver.Resolve(-370830758))
+        {
+          liveItems.Clear();
+          loadCancellation = new CancellationTokenSource();
+          adder.waitPage = new PleaseWait();
+          adder.waitPage.CancelClick += new RoutedEventHandler(adder.OnCancelRequested);
+          ShowPage((Page) adder.waitPage);
+          Task.Run(new Func<Task>(adder.RefreshAsync), loadCancellation.Token);
+        }
+        else if (upperInvariant == StringResolver.Resolve(-370830751) || upperInvariant == StringResolver.Resolve(-370830724) || upperInvariant == StringResolver.Resolve(-370830729) || upperInvariant == StringResolver.Resolve(-370830718))
+        {
+          if (Player.IsMediaLoaded)
+          {
+            LoadingPageContext loading = new LoadingPageContext();
+            loading.Adder = adder;
+            loading.WaitPage = new PleaseWait()
+            {
+              CancelButton = {
+                Visibility = Visibility.Collapsed
+              }
+            };
+            ShowPage((Page) loading.WaitPage);
+            Task.Run(new Action(loading.Run));
+          }
+        }
+        else
+        {
+          adder.name = adder.owner.Context.Label.SafeFileName();
+          adder.duration = ConfigMng.Instance.LogoSize;
+          DispatcherHelper.CheckBeginInvokeOnUI(new Action(adder.AddEntry));
+          PlayEntryAsync(new M3UEntry(0, adder.name, adder.owner.Context.Label, (string) null, adder.duration, (string) null, (string) null, (string) null, 0, UrlTypeEnum.Live));
+        }
+      }
+    }
+    RootPage.Focus();
+  }
+
+  private void CopyCurrentUrl(object e, RoutedEventArgs s)
+  {
+    if (!Player.CurrentUrl.Any())
+      return;
+    Clipboard.SetData(DataFormats.Text, (object) Player.CurrentUrl);
+    NotificationMessage = StringResolver.Resolve(-370830683);
+  }
+
+  private void SetAspectRatioFromMenu(object e, RoutedEventArgs s)
+  {
+    if (!(e is MenuItem menuItem))
+      return;
+    aspectRatio = menuItem.Header.ToString();
+    if (aspectRatio.IsNullOrEmpty())
+      aspectRatio = StringResolver.Resolve(-370831033);
+    Player.AspectRatio = aspectRatio;
+    CheckAspectMenuItem(aspectRatio);
+    NotificationMessage = StringResolver.Resolve(-370830652) + aspectRatio + StringResolver.Resolve(-370820473);
+    MainWindow.Log.Write(StringResolver.Resolve(-370830616) + aspectRatio + StringResolver.Resolve(-370820473));
+  }
+
+  private void CycleAspectRatio(object e, RoutedEventArgs s)
+  {
+    int num = this.AspectMenu.Items.IndexOfEnumerable<object>(AspectRatioCache.PredicateCache ?? (AspectRatioCache.PredicateCache = new Func<object, bool>(AspectRatioCache.Instance.IsCheckedItem)));
+    if (num != -1 && num < this.AspectMenu.Items.Count - 3)
+    {
+      ((MenuItem) this.AspectMenu.Items[num]).IsChecked = false;
+      if (!(this.AspectMenu.Items[num + 1] is MenuItem menuItem1))
+        return;
+      this.aspectRatio = menuItem1.Header.ToString();
+      if (this.aspectRatio.IsNullOrEmpty())
+        this.aspectRatio = StringResolver.Resolve(-370831033);
+      this.Player.AspectRatio = this.aspectRatio;
+      menuItem1.IsChecked = true;
+      this.NotificationMessage = StringResolver.Resolve(-370830652) + this.aspectRatio + StringResolver.Resolve(-370820473);
+      MainWindow.Log.Write(StringResolver.Resolve(-370830616) + this.aspectRatio + StringResolver.Resolve(-370820473));
+    }
+    else
+    {
+      if (!(this.AspectMenu.Items[0] is MenuItem menuItem2))
+        return;
+      this.aspectRatio = menuItem2.Header.ToString();
+      if (this.aspectRatio.IsNullOrEmpty())
+        this.aspectRatio = StringResolver.Resolve(-370831033);
+      this.Player.AspectRatio = this.aspectRatio;
+      CheckAspectMenuItem(this.aspectRatio);
+      this.NotificationMessage = StringResolver.Resolve(-370830652) + this.aspectRatio + StringResolver.Resolve(-370820473);
+      MainWindow.Log.Write(StringResolver.Resolve(-370830616) + this.aspectRatio + StringResolver.Resolve(-370820473));
+    }
+  }
+
+  private void SetClockAlignment(object e, RoutedEventArgs s)
+  {
+    if (!(e is MenuItem menuItem))
+      return;
+    int intInvariant = FastNumber.ParseInt(menuItem.Uid);
+    switch (intInvariant)
+    {
+      case 0:
+        DigitalClock.HorizontalAlignment = HorizontalAlignment.Right;
+        DigitalClock.VerticalAlignment = VerticalAlignment.Top;
+        DigitalClock.Margin = new Thickness(0.0, 50.0, 50.0, 0.0);
+        break;
+      case 1:
+        DigitalClock.HorizontalAlignment = HorizontalAlignment.Right;
+        DigitalClock.VerticalAlignment = VerticalAlignment.Bottom;
+        DigitalClock.Margin = new Thickness(0.0, 0.0, 50.0, 110.0);
+        break;
+      case 2:
+        DigitalClock.HorizontalAlignment = HorizontalAlignment.Left;
+        DigitalClock.VerticalAlignment = VerticalAlignment.Top;
+        DigitalClock.Margin = new Thickness(50.0, 50.0, 0.0, 0.0);
+        break;
+      case 3:
+        DigitalClock.HorizontalAlignment = HorizontalAlignment.Left;
+        DigitalClock.VerticalAlignment = VerticalAlignment.Bottom;
+        DigitalClock.Margin = new Thickness(50.0, 0.0, 0.0, 110.0);
+        break;
+    }
+    int alignment = ConfigMng.Instance.DigitalClockAlignment;
+    if (DigitalClock.ContextMenu != null && alignment < 4 && intInvariant < 4)
+    {
+      ((MenuItem) DigitalClock.ContextMenu.Items[alignment]).IsChecked = false;
+      ((MenuItem) DigitalClock.ContextMenu.Items[intInvariant]).IsChecked = true;
+    }
+    ConfigMng.Instance.DigitalClockAlignment = intInvariant;
+  }
+
+  private void CheckAspectMenuItem(string e)
+  {
+    for (int index = 0; index < this.AspectMenu.Items.Count; ++index)
+    {
+      if (this.AspectMenu.Items[index] is MenuItem menuItem)
+      {
+        string str = menuItem.Header.ToString();
+        menuItem.IsChecked = str == e;
+      }
+    }
+  }
+
+  private void ResetPlaybackState()
+  {
+    if (clockTimer is {IsEnabled: true})
+    {
+      clockTimer.Stop();
+      Player.ShowText(StringExtensions.Empty, StringResolver.Resolve(-370830386));
+    }
+    InfoMenuItem.IsEnabled = false;
+    IsBuffering = false;
+    EpgNotification = null;
+    this.LogoImage.Visibility = Visibility.Collapsed;
+    this.LogoImage.Source = (ImageSource) null;
+    if (positionTimer is {IsEnabled: true})
+    {
+      positionTimer.Stop();
+      Player.Stop();
+      MainWindow.Log.Write(StringResolver.Resolve(-370830376));
+    }
+    this.NotificationText.Visibility = Visibility.Collapsed;
+    LoadStateAsync();
+    ToggleIsPlaying = false;
+    this.PositionSlider.Value = 0.0;
+    this.PositionSlider.Maximum = 100.0;
+    MediaLoadedVisibility = Visibility.Collapsed;
+    this.OpenMenuItem.IsEnabled = false;
+    this.RecordMenuItem.IsChecked = false;
+    try
+    {
+      this.MuteIconPath.Fill = this.GetResource<Brush>(StringResolver.Resolve(-370826983));
+    }
+    catch
+    {
+    }
+    DurationTime = StringResolver.Resolve(-370831019);
+    PositionTime = StringResolver.Resolve(-370831019);
+  }
+
+  private void ShutdownPlayer()
+  {
+    isLoading = true;
+    epgLoadCts?.Dispose();
+    epgLoadCts = (CancellationTokenSource) null;
+    loadCancellation?.Dispose();
+    loadCancellation = (CancellationTokenSource) null;
+    liveLoadCts?.Dispose();
+    liveLoadCts = (CancellationTokenSource) null;
+    clockTimer2?.Stop();
+    holdTimer?.Stop();
+    positionTimer?.Stop();
+    hideControlsTimer?.Stop();
+    clockTimer?.Stop();
+    SetSearchFilter(RepeatMode.Off);
+    SetSelectedEntry((M3UEntry) null);
+    ConfigMng.SaveConfig();
+    MainWindow.Log.Write(StringResolver.Resolve(-370807527));
+    try
+    {
+      if (Player != null)
+      {
+        IsBuffering = false;
+        Player.Stop();
+        if (GetVodLoaded())
+        {
+          Player.MediaPaused -= new EventHandler(OnPositionTimerStopped);
+          Player.MediaResumed -= new EventHandler(OnPositionTimerStarted);
+          Player.MediaLoaded -= new EventHandler(OnPlaybackEndedAsync);
+          Player.MediaError -= new EventHandler<MpvErrorEventArgs>(OnPlayerErrorAsync);
+          Player.MediaFinished -= new EventHandler(OnSettingsChangedAsync);
+          Player.MediaUnloaded -= new EventHandler(OnSourceChangedAsync);
+        }
+      }
+    }
+    catch
+    {
+    }
+    try
+    {
+      if (VideoView != null)
+      {
+        VideoView.VideoMouseWheel -= new VideoMouseEventHandler<MouseWheelDeltaEventArgs>(OnVolumeWheel);
+        VideoView.VideoPreviewKeyDown -= new KeyEventHandler(HandleKeyDown);
+      }
+      this.ChannelGrid.MouseDoubleClick -= new MouseButtonEventHandler(OnLiveRowClick);
+      this.MovieGrid.MouseDoubleClick -= new MouseButtonEventHandler(OnVodRowClick);
+      this.SeriesGrid.MouseDoubleClick -= new MouseButtonEventHandler(OnSeriesRowClick);
+      this.ChannelGrid.PreviewKeyDown -= new KeyEventHandler(HandleKeyDown);
+      this.MovieGrid.PreviewKeyDown -= new KeyEventHandler(HandleKeyDown);
+      this.SeriesGrid.PreviewKeyDown -= new KeyEventHandler(HandleKeyDown);
+      Drop -= new DragEventHandler(OnDrop);
+      DragEnter -= new DragEventHandler(OnDragOver);
+      this.ChannelGrid.Drop -= new DragEventHandler(OnDrop);
+      this.ChannelGrid.DragEnter -= new DragEventHandler(OnDragOver);
+      MainWindow.EnableScreenSaver();
+    }
+    catch
+    {
+    }
+    MainWindow.ShowContent();
+    MainWindow.SwitchState(MainWindow.ViewState.Live);
+    MainWindow.RemovePage();
+    LibraryPage.Restore();
+  }
+
+  private void FocusPageOnClick(object e, MouseButtonEventArgs s)
+  {
+    FocusManager.SetIsFocusScope((DependencyObject) this, true);
+    FocusManager.SetFocusedElement((DependencyObject) this, (IInputElement) this);
+  }
+
+  private void ToggleInfoOverlay(object e, RoutedEventArgs s)
+  {
+    if (this.Player.IsMediaLoaded && !this.clockTimer.IsEnabled)
+    {
+      this.clockTimer.Start();
+      this.Player.ShowInfo();
+    }
+    else
+    {
+      if (!this.clockTimer.IsEnabled)
+        return;
+      this.clockTimer.Stop();
+      this.Player.ShowText(StringExtensions.Empty, StringResolver.Resolve(-370830386));
+    }
+  }
+
+  private void TakeSnapshot(object e, RoutedEventArgs s)
+  {
+    if (this.GetLiveBusy() || !this.Player.IsPlaying)
+      return;
+    this.SetLiveBusy(true);
+    try
+    {
+      try
+      {
+        if (ConfigMng.Instance.SnapshotsLocation.IsNullOrEmpty())
+          ConfigMng.Instance.SnapshotsLocation = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), StringResolver.Resolve(-370825980), StringResolver.Resolve(-370825883));
+        this.Player.TakeSnapshot(PathExtensions.BuildDatedFilePath(ConfigMng.Instance.SnapshotsLocation, StringResolver.Resolve(-370829754), StringResolver.Resolve(-370829739)));
+        this.NotificationMessage = StringResolver.Resolve(-370829713);
+      }
+      catch (Exception ex)
+      {
+        this.NotificationMessage = string.Format(StringResolver.Resolve(-370829954), (object) ex.GetType(), (object) ex.Message);
+      }
+    }
+    finally
+    {
+      this.SetLiveBusy(false);
+    }
+  }
+
+  private void OpenSubtitleFile(object e, RoutedEventArgs s)
+  {
+    if (this.Player == null || !this.Player.IsMediaLoaded)
+      return;
+    VistaOpenFileDialog vistaOpenFileDialog = new VistaOpenFileDialog()
+    {
+      Multiselect = false,
+      Title = StringResolver.Resolve(-370807502),
+      RestoreDirectory = true,
+      Filter = StringResolver.Resolve(-370807482)
+    };
+    bool? nullable = vistaOpenFileDialog.ShowDialog((Window) MainWindow.Instance);
+    if (!nullable.Value)
+      return;
+    string fileName = vistaOpenFileDialog.FileName;
+    this.Player.RemoveSubtitle();
+    this.Player.AddSubtitle(fileName);
+    this.NotificationMessage = StringResolver.Resolve(-370829971) + fileName.SafeFileName();
+  }
+
+  private void CheckScheduledRecordings(object e, EventArgs s)
+  {
+    if (!SchedulerService.HasScheduledTasks())
+    {
+      this.scheduleTimer.Stop();
+      DispatcherHelper.CheckInvokeOnUI(new Action(this.RestartPlayback));
+    }
+    else
+    {
+      ScheduledAction scheduledAction = SchedulerService.CheckSchedules();
+      switch (scheduledAction)
+      {
+        case ScheduledAction.StartRecording:
+          DispatcherHelper.CheckInvokeOnUI(new Action(this.StartRecording));
+          break;
+        case ScheduledAction.StopRecording:
+          DispatcherHelper.CheckInvokeOnUI(new Action(this.StopRecording));
+          break;
+        default:
+          DispatcherHelper.CheckInvokeOnUI(new Action(this.HandleScheduleStop));
+          break;
+      }
+    }
+  }
+
+  private void CycleRepeatMode(object e, RoutedEventArgs s)
+  {
+    try
+    {
+      switch (ConfigMng.Instance.RepeatMode)
+      {
+        case 0:
+          this.SetSearchFilter(RepeatMode.One);
+          ConfigMng.Instance.RepeatMode = 1;
+          this.FullscreenIconPath.Data = this.GetResource<Geometry>(StringResolver.Resolve(-370830199));
+          this.NotificationMessage = StringResolver.Resolve(-370807399);
+          MainWindow.Log.Write(StringResolver.Resolve(-370807382));
+          break;
+        case 1:
+          this.SetSearchFilter(RepeatMode.All);
+          ConfigMng.Instance.RepeatMode = 2;
+          this.FullscreenIconPath.Data = this.GetResource<Geometry>(StringResolver.Resolve(-370830192));
+          this.NotificationMessage = StringResolver.Resolve(-370807335);
+          MainWindow.Log.Write(StringResolver.Resolve(-370807318));
+          break;
+        default:
+          this.SetSearchFilter(RepeatMode.Off);
+          ConfigMng.Instance.RepeatMode = 0;
+          this.FullscreenIconPath.Data = this.GetResource<Geometry>(StringResolver.Resolve(-370830238));
+          this.NotificationMessage = StringResolver.Resolve(-370807783);
+          MainWindow.Log.Write(StringResolver.Resolve(-370807766));
+          break;
+      }
+    }
+    catch
+    {
+    }
+  }
+
+  private void ToggleRecording(object e, RoutedEventArgs s)
+  {
+    if (this.Player.IsPlaying && !this.Player.IsRecording)
+      this.PrepareRecordingSchedule((object) null, new RoutedEventArgs());
+    else
+    {
+      if (!this.Player.IsPlaying || !this.Player.IsRecording)
+        return;
+      this.StopRecording((object) null, new RoutedEventArgs());
+    }
+  }
+
+  private void CancelScheduledRecording(object e, RoutedEventArgs s)
+  {
+    Storyboard resource = this.GetResource<Storyboard>(StringResolver.Resolve(-370828689));
+    resource.Clone().Begin((FrameworkElement) this.RecordingSchedule);
+    if (!this.RecordingSchedule.IsStart)
+    {
+      this.scheduleTimer.Stop();
+      this.NotificationText.Visibility = Visibility.Collapsed;
+      SchedulerService.ClearSchedules();
+    }
+    if (this.RecordingSchedule.IsEnd)
+      return;
+    SchedulerService.RemoveAction(ScheduledAction.StopRecording);
+  }
+
+  private void ApplyRecordingSchedule(object e, RoutedEventArgs s)
+  {
+    Storyboard resource = this.GetResource<Storyboard>(StringResolver.Resolve(-370828689));
+    resource.Clone().Begin((FrameworkElement) this.RecordingSchedule);
+    System.DateTime startDate = this.RecordingSchedule.StartDate;
+    System.DateTime endDate = this.RecordingSchedule.EndDate;
+    if (this.scheduleTimer.IsEnabled)
+    {
+      this.scheduleTimer.Stop();
+      this.NotificationText.Visibility = Visibility.Collapsed;
+      SchedulerService.ClearSchedules();
+    }
+    System.DateTime now = System.DateTime.Now;
+    System.DateTime? nullable = new System.DateTime?();
+    if (this.RecordingSchedule.IsEnd && (this.RecordingSchedule.EndHour > now.Hour || this.RecordingSchedule.EndMinute > now.Minute))
+      nullable = new System.DateTime?(new System.DateTime(endDate.Year, endDate.Month, endDate.Day, this.RecordingSchedule.EndHour, this.RecordingSchedule.EndMinute, 0));
+    if (!this.RecordingSchedule.IsStart)
+      return;
+    if (this.RecordingSchedule.StartHour >= now.Hour || this.RecordingSchedule.StartMinute >= now.Minute)
+    {
+      System.DateTime start = new System.DateTime(startDate.Year, startDate.Month, startDate.Day, this.RecordingSchedule.StartHour, this.RecordingSchedule.StartMinute, 0);
+      SchedulerService.ScheduleRecording(start, nullable);
+      this.NotificationText.Text = StringResolver.Resolve(-370807719) + start.ToString((IFormatProvider) CultureInfo.InvariantCulture);
+      this.scheduleTimer.Start();
+      this.NotificationText.Visibility = Visibility.Visible;
+    }
+    else
+    {
+      if (!nullable.HasValue)
+        return;
+      SchedulerService.ScheduleRecording(now, nullable);
+      this.NotificationText.Visibility = Visibility.Visible;
+      this.scheduleTimer.Start();
+    }
+  }
+
+  private void PrepareRecordingSchedule(object e, RoutedEventArgs s)
+  {
+    if (!this.Player.IsPlaying || this.Player.IsRecording)
+      return;
+    if (!this.scheduleTimer.IsEnabled)
+    {
+      this.RecordingSchedule.SetNewSchedule();
+      SchedulerService.ClearSchedules();
+    }
+    Storyboard resource = this.GetResource<Storyboard>(StringResolver.Resolve(-370831076));
+    resource.Clone().Begin((FrameworkElement) this.RecordingSchedule);
+  }
+
+  private void ShowInfoOverlay(object e, RoutedEventArgs s)
+  {
+    if (!this.Player.IsMediaLoaded)
+      return;
+    Storyboard resource = this.GetResource<Storyboard>(StringResolver.Resolve(-370831076));
+    resource.Clone().Begin((FrameworkElement) this.InfoOverlay);
+  }
+
+  private void HideInfoOverlay(object e, RoutedEventArgs s)
+  {
+    Storyboard resource = this.GetResource<Storyboard>(StringResolver.Resolve(-370828689));
+    resource.Clone().Begin((FrameworkElement) this.InfoOverlay);
+  }
+
+  private void LoadDownloadedSubtitle(object e, DownloadedSubEventArgs s)
+  {
+    if (!this.Player.IsMediaLoaded || !s.FilePath.Any())
+      return;
+    this.Player.RemoveSubtitle();
+    this.Player.AddSubtitle(s.FilePath);
+    this.NotificationMessage = StringResolver.Resolve(-370829971) + s.FilePath.SafeFileName();
+  }
+
+  private void StopRecording(object e, RoutedEventArgs s)
+  {
+    this.RecordMenuItem.IsChecked = false;
+    this.LoadingIndicator.IsActive = false;
+    this.NotificationText.Visibility = Visibility.Collapsed;
+    if (this.Player.IsPlaying && this.Player.IsRecording)
+    {
+      this.Player.StopRecording();
+      this.NotificationMessage = StringResolver.Resolve(-370807721);
+      try
+      {
+        this.MuteIconPath.Fill = this.GetResource<Brush>(StringResolver.Resolve(-370826983));
+      }
+      catch
+      {
+      }
+    }
+    this.scheduleTimer.Stop();
+    if (!SchedulerService.HasScheduledTasks())
+      return;
+    SchedulerService.ClearSchedules();
+  }
+
+  private void ToggleSettingsPopup(object e, RoutedEventArgs s) => this.SettingsPopup.IsOpen = !this.SettingsPopup.IsOpen;
+
+  private void OnContrastChanged(object e, RoutedPropertyChangedEventArgs<double> s)
+  {
+    this.Player.Contrast = (long) s.NewValue;
+    ConfigMng.Instance.Contrast = s.NewValue;
+  }
+
+  private void OnBrightnessChanged(object e, RoutedPropertyChangedEventArgs<double> s)
+  {
+    this.Player.Brightness = (long) s.NewValue;
+    ConfigMng.Instance.Brightness = s.NewValue;
+  }
+
+  private void OnSaturationChanged(object e, RoutedPropertyChangedEventArgs<double> s)
+  {
+    this.Player.Saturation = (long) s.NewValue;
+    ConfigMng.Instance.Saturation = s.NewValue;
+  }
+
+  private void OnHueChanged(object e, RoutedPropertyChangedEventArgs<double> s)
+  {
+    this.Player.Hue = (long) s.NewValue;
+    ConfigMng.Instance.Hue = s.NewValue;
+  }
+
+  private void ResetContrast(object e, RoutedEventArgs s)
+  {
+    this.Player.Contrast = 0;
+    this.BrightnessSlider.Value = 0.0;
+    ConfigMng.Instance.Contrast = 0.0;
+  }
+
+  private void ResetBrightness(object e, RoutedEventArgs s)
+  {
+    this.Player.Brightness = 0;
+    this.BrightnessSlider2.Value = 0.0;
+    ConfigMng.Instance.Brightness = 0.0;
+  }
+
+  private void ResetSaturation(object e, RoutedEventArgs s)
+  {
+    this.Player.Saturation = 0;
+    this.SaturationSlider.Value = 0.0;
+    ConfigMng.Instance.Saturation = 0.0;
+  }
+
+  private void ResetHue(object e, RoutedEventArgs s)
+  {
+    this.Player.Hue = 0;
+    this.HueSlider.Value = 0.0;
+    ConfigMng.Instance.Hue = 0.0;
+  }
+
+  private void OnPlaylistMouseDown(object e, MouseButtonEventArgs s)
+  {
+    if (this.ControlsGrid.Visibility == Visibility.Visible)
+      return;
+    this.SlidePlaylist();
+  }
+
+  private void SlidePlaylist()
+  {
+    if (this.ControlsGrid.Visibility != Visibility.Visible)
+    {
+      Storyboard resource = this.GetResource<Storyboard>(StringResolver.Resolve(-370835231)).Clone();
+      resource.Begin((FrameworkElement) this.OverlayBorder);
+      resource.Completed += new EventHandler(this.HidePlaylistOverlay);
+      ThicknessAnimation animation = new ThicknessAnimation(new Thickness(0.0, 0.0, -40.0, 0.0), this.animationDuration);
+      this.OverlayBorder.BeginAnimation(FrameworkElement.MarginProperty, (AnimationTimeline) animation);
+      this.ControlsGrid.Visibility = Visibility.Visible;
+      this.GetResource<Storyboard>(StringResolver.Resolve(-370807696)).Begin((FrameworkElement) this.ControlsGrid);
+      this.ControlsGrid.BeginAnimation(FrameworkElement.MarginProperty, (AnimationTimeline) new ThicknessAnimation(new Thickness(0.0, 0.0, 0.0, 0.0), this.animationDuration));
+      this.Cursor = System.Windows.Input.Cursors.Arrow;
+      this.NotificationMessage = StringResolver.Resolve(-370807656);
+      this.TogglePlaylist = true;
+    }
+    else
+      this.ClosePlaylist((object) null, new RoutedEventArgs());
+  }
+
+  private void OnPlaylistButtonClick(object e, RoutedEventArgs s) => this.SlidePlaylist();
+
+  private void ToggleDigitalClock(object e, RoutedEventArgs s)
+  {
+    ConfigMng.Instance.IsDigitalClock = !ConfigMng.Instance.IsDigitalClock;
+    if (ConfigMng.Instance.IsDigitalClock)
+    {
+      if (this.RecordMenuItem.IsChecked)
+      {
+        this.LoadingIndicator.Margin = new Thickness(0.0, 95.0, 30.0, 0.0);
+        this.NotificationText.Margin = new Thickness(0.0, 160.0, 30.0, 0.0);
+      }
+      System.DateTime now = System.DateTime.Now;
+      this.DigitalClock.Hours = now.Hour;
+      this.DigitalClock.Minutes = now.Minute;
+      this.DigitalClock.Seconds = now.Second;
+      this.clockTimer2.Start();
+      Storyboard resource = this.GetResource<Storyboard>(StringResolver.Resolve(-370831076));
+      resource.Clone().Begin((FrameworkElement) this.DigitalClock);
+    }
+    else
+    {
+      this.clockTimer2.Stop();
+      Storyboard resource = this.GetResource<Storyboard>(StringResolver.Resolve(-370828689));
+      resource.Clone().Begin((FrameworkElement) this.DigitalClock);
+      this.LoadingIndicator.Margin = new Thickness(0.0, 55.0, 30.0, 0.0);
+      this.NotificationText.Margin = new Thickness(0.0, 120.0, 30.0, 0.0);
+    }
+  }
+
+  private void ClosePlaylist(object e, RoutedEventArgs s)
+  {
+    try
+    {
+      Storyboard storyboard = this.GetResource<Storyboard>(StringResolver.Resolve(-370835231)).Clone();
+      storyboard.Completed += new EventHandler(this.FadeOutControls);
+      storyboard.Begin((FrameworkElement) this.ControlsGrid);
+      double num = ConfigMng.Instance.PlaylistWidth - ConfigMng.Instance.PlaylistWidth * 2.0;
+      ThicknessAnimation animation = new ThicknessAnimation(new Thickness(0.0, 0.0, num, 0.0), this.animationDuration);
+      this.ControlsGrid.BeginAnimation(FrameworkElement.MarginProperty, (AnimationTimeline) animation);
+      this.NotificationMessage = StringResolver.Resolve(-370807637);
+      this.RootPage.Focus();
+    }
+    catch
+    {
+    }
+  }
+}

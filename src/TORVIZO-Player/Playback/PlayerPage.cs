@@ -1,0 +1,326 @@
+using libmpv.Extensions;
+using belreren.Controls.MessageBox;
+using belreren.Controls.OpenDialog;
+using belreren.Helpers;
+using belreren.M3U.Models;
+using belreren.M3U.Xtream.Entities;
+using belreren.MainWindow;
+using belreren.Pages.Other;
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Markup;
+using System.Windows.Threading;
+
+namespace Playback
+{
+	public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponentConnector
+	{
+		private async void PlayByIdAsync(string source, string title)
+		{
+			CancelContext context = new CancelContext();
+			context.Page = this;
+			context.Label = source;
+			if (liveLoadCts != null && !liveLoadCts.IsCancellationRequested)
+			{
+				liveLoadCts.Cancel();
+				liveLoadCts = null;
+			}
+			if (context.Label.IsNullOrEmpty())
+			{
+				context.Label = StringResolver.Resolve(-370830071);
+			}
+			if (FilterText.Any())
+			{
+				ClearFilter();
+			}
+			string pin = ConfigMng.Instance.Pin;
+			if (pin.Any() && (context.Label == StringResolver.Resolve(-370830071) || title.IndexOfAnyArrayInsensitive(new string[4]
+			{
+				StringResolver.Resolve(-370829910),
+				StringResolver.Resolve(-370829916),
+				StringResolver.Resolve(-370829890),
+				StringResolver.Resolve(-370819828)
+			}) != -1))
+			{
+				MsgBoxResult result = await PinDialog.Show(pin, this);
+				if (result != MsgBoxResult.Yes)
+				{
+					if (result == MsgBoxResult.No)
+					{
+						NotificationMessage = StringResolver.Resolve(-370829883);
+					}
+					return;
+				}
+			}
+			if (!title.IsNullOrEmpty())
+			{
+				NotificationMessage = string.Concat(StringResolver.Resolve(-370831050), title);
+			}
+			if (loadCancellation != null && !loadCancellation.IsCancellationRequested)
+			{
+				loadCancellation.Cancel();
+				loadCancellation = null;
+			}
+			loadCancellation = new CancellationTokenSource();
+			liveLoadCts = new CancellationTokenSource();
+			context.WaitPage = new PleaseWait();
+			context.WaitPage.CancelClick += context.OnCancelClick;
+			ShowPage(context.WaitPage);
+			VodColumn.Visibility = Visibility.Collapsed;
+			await Task.Run(context.RunLoadAsync, loadCancellation.Token);
+		}
+
+		private sealed class CategoryLoadScope
+		{
+			public double Ratio;
+
+			public CategoryHostContext Context;
+
+			internal async Task AddEntryAsync(XtreamCategory category, int categoryId)
+			{
+				CategoryUiContext context = new CategoryUiContext();
+				context.Owner = this;
+				context.CategoryId = categoryId;
+				context.Category = category;
+				await DispatcherHelper.RunAsyncOnUI(context.Apply, DispatcherPriority.Send);
+			}
+
+			internal async Task AddEntryAsync(MagGenre genre, int genreId)
+			{
+				GenreContext context = new GenreContext();
+				context.Owner = this;
+				context.Index = genreId;
+				context.Genre = genre;
+				await DispatcherHelper.RunAsyncOnUI(context.Apply, DispatcherPriority.Send);
+			}
+		}
+
+		private sealed class CategoryListLoader
+		{
+			public PlayerPage Page;
+
+			public System.Collections.IList Items;
+
+			internal async Task LoadCategoriesAsync()
+			{
+				CategoryContext context = new CategoryContext();
+				context.Loader = this;
+				context.LogoSize = ConfigMng.Instance.LogoSize;
+				if (Page.seriesMode == 'X')
+				{
+					await Items.ForEachAsync<XtreamCategory>(context.AddCategoryAsync);
+				}
+				else
+				{
+					await Items.ForEachAsync<MagCategory>(context.AddCategoryAsync);
+				}
+				DispatcherHelper.InvokeOnUI(ApplyItems, DispatcherPriority.Send);
+			}
+
+			internal void ApplyItems()
+			{
+				Page.seriesEntries = ((Page.seriesItems.Count > 0) ? new List<M3UEntry>(Page.seriesItems) : new List<M3UEntry>());
+				Page.SeriesEmptyButton.IsEnabled = true;
+			}
+		}
+
+		private sealed class LoadRequest
+		{
+			public string Label;
+
+			public string Expected;
+
+			public int Index;
+
+			public PlayerPage Page;
+
+			internal bool Matches(string e)
+			{
+				return e == Expected;
+			}
+		}
+
+		private sealed class DelayedRefresher
+		{
+			public PlaylistSnapshot Source;
+
+			public CancelContext Context;
+
+			internal async Task RunDelayedAsync()
+			{
+				await Task.Delay(5);
+				if (Source?.GetItems() != null && Source.GetItems().Count > 0)
+				{
+					Context.Page.VodColumn.Visibility = (Context.Page.GetLiveLoaded() ? Visibility.Visible : Visibility.Collapsed);
+					Context.Page.vodItems.Clear();
+					Context.Page.vodItems.ReplaceRange((List<M3UEntry>)Source.GetItems(), Context.Page.loadCancellation.Token);
+				}
+				Context.WaitPage.IsArcsActive = false;
+				Context.Page.DismissTopPage();
+				if (Context.Page.ControlsGrid.Visibility != Visibility.Visible)
+				{
+					Context.Page.SlidePlaylist();
+				}
+			}
+		}
+
+		private sealed class AudioTrackMenuHandler
+		{
+			public string TrackName;
+
+			public PlayerPage Page;
+
+			internal void UpdateMenuCheck(object e)
+			{
+				if (e is MenuItem)
+				{
+					MenuItem menuItem = e as MenuItem;
+					menuItem.IsChecked = ((string)menuItem.Header == TrackName);
+				}
+			}
+
+			internal void ApplyVideoTrack()
+			{
+				Page.Player.VideoTrack = TrackName;
+			}
+		}
+
+		private sealed class CancelHandler
+		{
+			public PleaseWait WaitView;
+
+			public CancelContext2 Context;
+
+			internal void OnCancelClick(object e, RoutedEventArgs s)
+			{
+				if (Context.Page.loadCancellation != null && !Context.Page.loadCancellation.IsCancellationRequested)
+				{
+					Context.Page.loadCancellation.Cancel();
+				}
+				DispatcherHelper.CheckBeginInvokeOnUI(HideWaitView);
+			}
+
+			internal void HideWaitView()
+			{
+				WaitView.IsArcsActive = false;
+				Context.Page.DismissTopPage();
+			}
+
+			internal async Task LoadPlaylistAsync()
+			{
+				PlaylistLoadContext context = new PlaylistLoadContext();
+				context.Handler = this;
+				context.Entries = await PlaylistLoader.LoadFileAsync(Context.FilePath, Context.Page.loadCancellation.Token);
+				if (context.Entries != null && context.Entries.Count > 0)
+				{
+					await DispatcherHelper.RunAsyncOnUI(context.ApplyEntries);
+				}
+				DispatcherHelper.InvokeOnUI(HideWaitViewOnUi);
+			}
+
+			internal void HideWaitViewOnUi()
+			{
+				WaitView.IsArcsActive = false;
+				Context.Page.DismissTopPage();
+			}
+		}
+
+		private sealed class SubtitleHandler
+		{
+			public string Url;
+
+			public LoadingPageContext Context;
+
+			internal void ApplySubtitle()
+			{
+				Context.Owner.owner.Context.Page.Player.RemoveSubtitle();
+				Context.Owner.owner.Context.Page.Player.AddSubtitle(Url);
+				Context.Owner.owner.Context.Page.NotificationMessage = string.Concat(StringResolver.Resolve(-370829971), Context.Owner.owner.Context.Label.SafeFileName());
+			}
+		}
+
+		private async void OnPageEventAsync(object sender, EventArgs e)
+		{
+			LoadStateAsync();
+			await DispatcherHelper.RunAsyncOnUI(LoadTrackLists);
+		}
+
+		private async Task LoadSourceAsync(belreren.M3U.UrlTypeEnum urlType, CancellationToken token)
+		{
+			LogoLoader loader = new LogoLoader();
+			loader.Owner = this;
+			loader.Token = token;
+			try
+			{
+				switch (urlType)
+				{
+				case belreren.M3U.UrlTypeEnum.Live:
+					await DispatcherHelper.RunAsyncOnUI(loader.RefreshFirstListAsync, DispatcherPriority.Background);
+					break;
+				case belreren.M3U.UrlTypeEnum.Vod:
+					await DispatcherHelper.RunAsyncOnUI(loader.RefreshSecondListAsync, DispatcherPriority.Background);
+					break;
+				case belreren.M3U.UrlTypeEnum.Series:
+					await DispatcherHelper.RunAsyncOnUI(loader.RefreshThirdListAsync, DispatcherPriority.Background);
+					break;
+				default:
+					liveLoadCts?.Dispose();
+					liveLoadCts = null;
+					break;
+				}
+			}
+			catch
+			{
+			}
+		}
+
+		private sealed partial class GenreContext
+		{
+			public int Index;
+
+			public MagGenre Genre;
+
+			public CategoryLoadScope Owner;
+		}
+
+		private sealed class SeriesEntryAdder
+		{
+			public int Index;
+
+			public XtreamCategory Category;
+
+			public CategoryContext Context;
+
+			internal void AddSeriesEntry()
+			{
+				Context.Loader.Page.seriesItems.Add(new M3UEntry(Index, Category.category_name, null, null, Context.LogoSize, Category.category_id.ToString(), null, null, 0, belreren.M3U.UrlTypeEnum.Series));
+			}
+		}
+
+		private sealed class ReplaceEntriesAction
+		{
+			public System.Collections.IList Entries;
+
+			public LiveContext Context;
+
+			internal void ReplaceEntries()
+			{
+				Context.Request.Page.liveItems.ReplaceRange((List<M3UEntry>)Entries, Context.Request.Page.loadCancellation.Token);
+				Context.Request.Page.VodTab.IsEnabled = false;
+				Context.Request.Page.LiveEmptyButton.Visibility = Visibility.Collapsed;
+			}
+		}
+
+		private sealed partial class ChannelRefresher
+		{
+			public PlaylistSnapshot Source;
+
+			public RefreshContext2 Context;
+		}
+	}
+}

@@ -1,0 +1,63 @@
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Controls;
+using libmpv.Extensions;
+using Playback;
+using belreren.Controls.MessageBox;
+using belreren.Helpers;
+
+namespace belreren.Controls.OpenDialog
+{
+    public partial class PinDialog : Page
+    {
+        private readonly string _pinPassword;
+        private static MsgBoxResult? _result;
+        private static PlayerPage _localPlayer;
+
+        public PinDialog(string password)
+        {
+            InitializeComponent();
+            _pinPassword = password;
+        }
+
+        public static async Task<MsgBoxResult> Show(string password, PlayerPage lp)
+        {
+            DispatcherHelper.CheckBeginInvokeOnUI(() => {
+                _localPlayer = lp;
+                if (lp != null && lp.IsPlaying()) {
+                    lp.Pause();
+                }
+            });
+            await Task.Run(async () => {
+                while (_result == null) {
+                    await Task.Delay(100);
+                }
+            });
+
+            DispatcherHelper.CheckBeginInvokeOnUI(() => {
+                if (_localPlayer != null && !_localPlayer.IsPlaying()) {
+                    _localPlayer.Play();
+                }
+            });
+            var tmp = _result;
+            _result = null;
+            return tmp ?? MsgBoxResult.Cancel;
+        }
+
+        private void Unlock_OnClick(object sender, RoutedEventArgs e)
+        {
+            var tmpPass = PinBox.Password;
+            if (tmpPass.Any() && tmpPass == _pinPassword) {
+                _result = MsgBoxResult.Yes;
+            }
+            else {
+                _result = MsgBoxResult.No;
+            }
+        }
+
+        private void Cancel_OnClick(object sender, RoutedEventArgs e)
+        {
+            _result = MsgBoxResult.Cancel;
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using System.Windows;
+
+namespace belreren.Controls.Subtitles
+{
+    public class DownloadedSubEventArgs : RoutedEventArgs
+    {
+        public DownloadedSubEventArgs(RoutedEvent routedEvent, string filePath) : base(routedEvent)
+        {
+            FilePath = filePath;
+        }
+
+        public string FilePath { get; }
+    }
+}

@@ -1,0 +1,641 @@
+using System;
+using System.ComponentModel;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Media.Animation;
+using libmpv.Extensions;
+using libmpv.VistaDialog;
+using belreren.Helpers;
+using belreren.M3U;
+using belreren.M3U.Models;
+using belreren.Pages.Other;
+
+
+namespace Playback
+{
+    public sealed partial class PlayerPage : INotifyPropertyChanged
+    {
+        private void OnSpeedMenuClick(object e, RoutedEventArgs s)
+        {
+            var handler = new AudioTrackMenuHandler();
+            handler.Page = this;
+            var item = (MenuItem) e;
+            if (item == null || item.IsChecked)
+            {
+                return;
+            }
+
+            handler.TrackName = (string) item.Header;
+            AsyncEnumerableExtensions.ForEachEnumerable(RemoveMenuItem.Items, handler.UpdateMenuCheck, CancellationToken.None);
+            DispatcherHelper.CheckBeginInvokeOnUI(handler.ApplyVideoTrack);
+        }
+        private void OnSubtitleMenuClick(object e, RoutedEventArgs s)
+        {
+            var state = new SubtitleMenuState();
+            state.Page = this;
+            var item = (MenuItem) e;
+            if (item == null || item.IsChecked)
+            {
+                return;
+            }
+
+            state.TrackName = (string) item.Header;
+            AsyncEnumerableExtensions.ForEachEnumerable(ScheduleMenuItem.Items, state.CheckMenuItem, CancellationToken.None);
+            DispatcherHelper.CheckBeginInvokeOnUI(state.SelectTrack);
+        }
+        private void OnAudioDeviceMenuClick(object e, RoutedEventArgs s)
+        {
+            var selector = new AudioDeviceSelector();
+            selector.Page = this;
+            var item = (MenuItem) e;
+            if (item == null || item.IsChecked)
+            {
+                return;
+            }
+
+            selector.DeviceId = item.Uid;
+            AsyncEnumerableExtensions.ForEachEnumerable(MuteMenuItem.Items, selector.SetMenuItemChecked, CancellationToken.None);
+            belreren.MainWindow.ConfigMng.Instance.AudioDevice = selector.DeviceId;
+            DispatcherHelper.CheckBeginInvokeOnUI(selector.ApplyAudioDevice);
+        }
+        private void OnAspectMenuClick(object e, RoutedEventArgs s)
+        {
+            var state = new AspectMenuState();
+            state.Owner = this;
+            var item = (MenuItem) e;
+            if (item == null || item.IsChecked)
+            {
+                return;
+            }
+
+            state.TrackName = (string) item.Header;
+            AsyncEnumerableExtensions.ForEachEnumerable(MoveUpMenuItem.Items, state.MarkCheckedMenuItem, CancellationToken.None);
+            DispatcherHelper.CheckBeginInvokeOnUI(state.ApplySubtitleTrack);
+        }
+        private void ToggleFullscreenMode()
+        {
+            OverlayGrid.Visibility = Visibility.Collapsed;
+            NotificationMessage = !ToggleFullscreenState ? StringResolver.Resolve(-370830471) : StringResolver.Resolve(-370830509);
+            switchState = (int)belreren.MainWindow.SwitchState(belreren.MainWindow.ViewState.FullScreen);
+            ToggleFullscreenState = switchState == 1;
+            FocusManager.SetIsFocusScope(this, true);
+            FocusManager.SetFocusedElement(this, this);
+        }
+        public void ClearFilter()
+        {
+            FilterText = libmpv.Extensions.StringExtensions.Empty;
+        }
+
+        private void HideGuideChannelPanel(object e, RoutedEventArgs s)
+        {
+            var gk = this.GetResource<Storyboard>(StringResolver.Resolve(-370828689));
+            gk.Begin(GuideChannelView);
+        }
+        private void ToggleEpgPanel(object e, RoutedEventArgs s)
+        {
+            if (EpgListItems != null && GuideChannelView.Visibility != Visibility.Visible && EpgListItems.Count > 0)
+            {
+                GuideChannelView.EpgChannelName = StringResolver.Resolve(-370830453) + Player.MediaTitle;
+                var ic = this.GetResource<Storyboard>(StringResolver.Resolve(-370830440));
+                ic.Begin(GuideChannelView);
+            }
+            else if (GuideChannelView.Visibility == Visibility.Visible)
+            {
+                HideGuideChannelPanel(e, new RoutedEventArgs());
+            }
+        }
+        private static string TrimAfterFirstSpace(string e)
+        {
+            var index = e.IndexOf(' ');
+            if (index != -1)
+            {
+                var tail = libmpv.Extensions.StringExtensions.UnsafeSubstring(e, index, e.Length - index);
+                return libmpv.Extensions.StringExtensions.SafeTrim(tail);
+            }
+
+            return libmpv.Extensions.StringExtensions.SafeTrim(e);
+        }
+        private void OnLiveRowClick(object e, System.Windows.Input.MouseButtonEventArgs s)
+        {
+            try
+            {
+                if (e is DataGrid dg1 && dg1.SelectedItems.Count == 1)
+                {
+                    if (LiveSourceCollectionView.CurrentItem is M3UEntry entry)
+                    {
+                        if (string.IsNullOrEmpty(entry.Url))
+                        {
+                            PlayByIdAsync(entry.Id, entry.Title);
+                        }
+                        else
+                        {
+                            PlayEntryAsync(entry);
+                        }
+                    }
+                }
+            }
+            catch
+            {
+            }
+        }
+        private void OnVodRowClick(object e, System.Windows.Input.MouseButtonEventArgs s)
+        {
+            try
+            {
+                if (e is DataGrid dg2 && dg2.SelectedItems.Count == 1)
+                {
+                    if (VodSourceCollectionView.CurrentItem is M3UEntry entry)
+                    {
+                        if (string.IsNullOrEmpty(entry.Url))
+                        {
+                            PlayVodByIdAsync(entry.Id, entry.Title);
+                        }
+                        else
+                        {
+                            PlayEntryAsync(entry);
+                        }
+                    }
+                }
+            }
+            catch
+            {
+            }
+        }
+        private void OnSeriesRowClick(object e, System.Windows.Input.MouseButtonEventArgs s)
+        {
+            try
+            {
+                if (e is DataGrid dg3 && dg3.SelectedItems.Count == 1)
+                {
+                    if (SeriesSourceCollectionView.CurrentItem is M3UEntry entry)
+                    {
+                        if (seriesMode == 'X')
+                        {
+                            if (string.IsNullOrEmpty(entry.Url) && pageNumber < 3)
+                            {
+                                PlaySeriesEpisodeAsync(entry.Id, entry.Id, entry.Title, pageNumber);
+                                pageNumber += 1;
+                            }
+                            else
+                            {
+                                PlayEntryAsync(entry);
+                            }
+                        }
+                        else
+                        {
+                            if ((string.IsNullOrEmpty(entry.Url) || pageNumber < 4))
+                            {
+                                PlaySeriesEpisodeAsync(entry.Id, entry.StreamType, entry.Title, pageNumber);
+                                pageNumber += 1;
+                            }
+                            else
+                            {
+                                PlayEntryAsync(entry);
+                            }
+                        }
+                    }
+                }
+            }
+            catch
+            {
+            }
+        }
+        private void OnSeekBarPressed(object e, System.Windows.Input.MouseButtonEventArgs s)
+        {
+            positionTimer.Stop();
+
+            if (holdTimer == null)
+            {
+                holdTimer = new System.Windows.Threading.DispatcherTimer()
+                {
+                    Interval = new TimeSpan(0, 0, 0, 0, 500), IsEnabled = false
+                };
+                holdTimer.Tick += OnPositionTick;
+            }
+            else
+            {
+                holdTimer.Stop();
+            }
+
+            Player.Pause();
+            holdTimer.Start();
+        }
+        private void OnSeekBarReleased(object e, System.Windows.Input.MouseButtonEventArgs s)
+        {
+            Player.Position = PositionPlayer;
+            holdTimer?.Stop();
+            Player.Resume();
+            positionTimer.Start();
+        }
+
+
+        private void OnMuteToggled(object e, RoutedEventArgs s)
+        {
+            ToggleIsMuted = !Player.IsMuted;
+            Player.IsMuted = ToggleIsMuted;
+            NotificationMessage = ToggleIsMuted ? StringResolver.Resolve(-370830415) : StringResolver.Resolve(-370830430);
+        }
+        private void OnPlayPauseClick(object e, RoutedEventArgs s)
+        {
+            if (Player.IsPlaying)
+            {
+                Player.Pause();
+            }
+            else
+            {
+                Player.Resume();
+            }
+        }
+        private void PlaySelectedItem()
+        {
+            M3UEntry entry;
+
+            if (LiveTab.IsSelected)
+            {
+                if (ChannelGrid.Items.Count > 0)
+                {
+                    entry = LiveSourceCollectionView.CurrentItem as M3UEntry;
+                    if (entry != null)
+                    {
+                        if (!(GetSelectedEntry() != null && entry.Index == GetSelectedEntry().Index) || entry.Index == GetSelectedEntry().Index && !Player.IsPlaying)
+                        {
+                            if (string.IsNullOrEmpty(entry.Url))
+                            {
+                                PlayByIdAsync(entry.Id, entry.Title);
+                            }
+                            else
+                            {
+                                PlayEntryAsync(entry);
+                            }
+                        }
+                    }
+                }
+            }
+            else if (VodTab.IsSelected)
+            {
+                if (MovieGrid.Items.Count > 0)
+                {
+                    entry = VodSourceCollectionView.CurrentItem as M3UEntry;
+                    if (entry != null)
+                    {
+                        if (!(GetSelectedEntry() != null && entry.Index == GetSelectedEntry().Index) || entry.Index == GetSelectedEntry().Index && !Player.IsPlaying)
+                        {
+                            if (string.IsNullOrEmpty(entry.Url))
+                            {
+                                PlayVodByIdAsync(entry.Id, entry.Title);
+                            }
+                            else
+                            {
+                                PlayEntryAsync(entry);
+                            }
+                        }
+                    }
+                }
+            }
+            else if (SeriesTab.IsSelected && SeriesGrid.Items.Count > 0)
+            {
+                entry = SeriesSourceCollectionView.CurrentItem as M3UEntry;
+                if (entry != null)
+                {
+                    if (!(GetSelectedEntry() != null && entry.Index == GetSelectedEntry().Index) || entry.Index == GetSelectedEntry().Index && !Player.IsPlaying)
+                    {
+                        if ((seriesMode == 'X' && pageNumber < 3) && string.IsNullOrEmpty(entry.Url))
+                        {
+                            PlaySeriesEpisodeAsync(entry.Id, entry.Id, entry.Title, pageNumber);
+                            pageNumber += 1;
+                        }
+                        else
+                        {
+                            if (seriesMode != 'X' && (string.IsNullOrEmpty(entry.Url) || pageNumber < 4))
+                            {
+                                PlaySeriesEpisodeAsync(entry.Id, entry.StreamType, entry.Title, pageNumber);
+                                pageNumber += 1;
+                            }
+                            else
+                            {
+                                PlayEntryAsync(entry);
+                            }
+                        }
+                    }
+                }
+            }
+        }
+        private void MoveToNextItem(bool e)
+        {
+            M3UEntry entry;
+            if (LiveTab.IsSelected)
+            {
+                if (ChannelGrid.Items.Count > 0)
+                {
+                    if (ChannelGrid.Items.Count - 1 > LiveSourceCollectionView.CurrentPosition)
+                    {
+                        LiveSourceCollectionView.MoveCurrentToNext();
+                    }
+                    else
+                    {
+                        LiveSourceCollectionView.MoveCurrentToFirst();
+                    }
+
+                    entry = LiveSourceCollectionView.CurrentItem as M3UEntry;
+                    if (entry != null)
+                    {
+                        ChannelGrid.ScrollIntoView(entry);
+                        if (e)
+                        {
+                            PlayEntryAsync(entry);
+                        }
+                    }
+                }
+            }
+            else if (VodTab.IsSelected)
+            {
+                if (MovieGrid.Items.Count > 0)
+                {
+                    if (MovieGrid.Items.Count - 1 > VodSourceCollectionView.CurrentPosition)
+                    {
+                        VodSourceCollectionView.MoveCurrentToNext();
+                    }
+                    else
+                    {
+                        VodSourceCollectionView.MoveCurrentToFirst();
+                    }
+
+                    entry = VodSourceCollectionView.CurrentItem as M3UEntry;
+                    if (entry != null)
+                    {
+                        MovieGrid.ScrollIntoView(entry);
+                        if (e)
+                        {
+                            PlayEntryAsync(entry);
+                        }
+                    }
+                }
+            }
+            else if (SeriesTab.IsSelected && SeriesGrid.Items.Count > 0)
+            {
+                if (SeriesGrid.Items.Count - 1 > SeriesSourceCollectionView.CurrentPosition)
+                {
+                    SeriesSourceCollectionView.MoveCurrentToNext();
+                }
+                else
+                {
+                    SeriesSourceCollectionView.MoveCurrentToFirst();
+                }
+
+                entry = SeriesSourceCollectionView.CurrentItem as M3UEntry;
+                if (entry != null)
+                {
+                    SeriesGrid.ScrollIntoView(entry);
+                    if (e)
+                    {
+                        PlayEntryAsync(entry);
+                    }
+                }
+            }
+
+        }
+        private void MoveToPreviousItem(bool e)
+        {
+            M3UEntry entry;
+            if (LiveTab.IsSelected)
+            {
+                if (ChannelGrid.Items.Count > 0 && LiveSourceCollectionView.CurrentPosition > 0)
+                {
+                    LiveSourceCollectionView.MoveCurrentToPrevious();
+                    entry = LiveSourceCollectionView.CurrentItem as M3UEntry;
+                    if (entry != null)
+                    {
+                        ChannelGrid.ScrollIntoView(entry);
+                        if (e)
+                        {
+                            PlayEntryAsync(entry);
+                        }
+                    }
+                }
+            }
+            else if (VodTab.IsSelected)
+            {
+                if (MovieGrid.Items.Count > 0 && VodSourceCollectionView.CurrentPosition > 0)
+                {
+                    VodSourceCollectionView.MoveCurrentToPrevious();
+                    entry = VodSourceCollectionView.CurrentItem as M3UEntry;
+                    if (entry != null)
+                    {
+                        MovieGrid.ScrollIntoView(entry);
+                        if (e)
+                        {
+                            PlayEntryAsync(entry);
+                        }
+                    }
+                }
+            }
+            else if (SeriesTab.IsSelected && SeriesGrid.Items.Count > 0 && SeriesSourceCollectionView.CurrentPosition > 0)
+            {
+                SeriesSourceCollectionView.MoveCurrentToPrevious();
+                entry = SeriesSourceCollectionView.CurrentItem as M3UEntry;
+                if (entry != null)
+                {
+                    SeriesGrid.ScrollIntoView(entry);
+                    if (e)
+                    {
+                        PlayEntryAsync(entry);
+                    }
+                }
+            }
+        }
+
+        private void OnNextClick(object e, RoutedEventArgs s)
+        {
+            MoveToNextItem(true);
+        }
+        private void OnPreviousClick(object e, RoutedEventArgs s)
+        {
+            MoveToPreviousItem(true);
+        }
+        private void OnPageUnloaded(object e, RoutedEventArgs s)
+        {
+            SetSearchFilter(RepeatMode.None);
+            SetSelectedEntry(null);
+
+            if (Player != null)
+            {
+                if (Player.IsMediaLoaded && Player.IsRecording)
+                {
+                    StopRecording(null, new RoutedEventArgs());
+                }
+
+                if (clockTimer.IsEnabled)
+                {
+                    clockTimer.Stop();
+                    Player.ShowText(libmpv.Extensions.StringExtensions.Empty, StringResolver.Resolve(-370830386));
+                }
+
+                if (Player.IsPlaying)
+                {
+                    belreren.MainWindow.Log.arb(StringResolver.Resolve(-370830376));
+                    NotificationMessage = StringResolver.Resolve(-370830845);
+                }
+
+                positionTimer.Stop();
+                Player.Stop();
+                ResetPlaybackState();
+                TitleText.Text = libmpv.Extensions.StringExtensions.Empty;
+            }
+
+            ToggleIsPlaying = false;
+
+            LogoImage.Visibility = Visibility.Collapsed;
+            GuideView.LogoImage.Visibility = Visibility.Collapsed;
+            LogoImage.Source = null;
+            GuideView.LogoImage.Source = null;
+            GuideChannelView.LogoChannelView.Source = null;
+            GuideChannelView.LogoChannelView.Visibility = Visibility.Collapsed;
+            SetSelectedEntry(null);
+            EpgListItems?.Clear();
+        }
+        private void OnFullscreenClick(object e, RoutedEventArgs s)
+        {
+            ToggleFullscreenMode();
+        }
+        private void UpdateFullscreenUi(object e, RoutedEventArgs s)
+        {
+            switchState = (int)belreren.MainWindow.SwitchState(belreren.MainWindow.ViewState.Compact);
+            OverlayGrid.Visibility = switchState == 0 ? Visibility.Visible : Visibility.Collapsed;
+            var playStr = switchState != 0 ? StringResolver.Resolve(-370830811) : StringResolver.Resolve(-370830805);
+            NotificationMessage = StringResolver.Resolve(-370830800) + playStr;
+        }
+        private void OnFullscreenDoubleClick(object e, System.Windows.Input.MouseButtonEventArgs s)
+        {
+            ShutdownPlayer();
+        }
+        private void OnControlsShown(object e, RoutedEventArgs s)
+        {
+            ShutdownPlayer();
+        }
+        private void OnPositionTimerStarted(object e, EventArgs s)
+        {
+            positionTimer?.Start();
+            DispatcherHelper.CheckBeginInvokeOnUI(EnableToggleIsPlaying);
+        }
+        private void OnPositionTimerStopped(object e, EventArgs s)
+        {
+            positionTimer?.Stop();
+            DispatcherHelper.CheckBeginInvokeOnUI(DisableToggleIsPlaying);
+        }
+        private void HideKeyboardPanel(object e, RoutedEventArgs s)
+        {
+            var gk = this.GetResource<Storyboard>(StringResolver.Resolve(-370828689));
+            gk.Begin(KeyboardControl);
+        }
+        private void ToggleKeyboardPanel(object e, RoutedEventArgs s)
+        {
+            if (KeyboardControl.Visibility != Visibility.Visible)
+            {
+                var ic = this.GetResource<Storyboard>(StringResolver.Resolve(-370830440));
+                ic.Begin(KeyboardControl);
+            }
+            else if (KeyboardControl.Visibility == Visibility.Visible)
+            {
+                HideKeyboardPanel(e, new RoutedEventArgs());
+            }
+        }
+        private void RemoveLiveItem(object e, RoutedEventArgs s)
+        {
+            var entry = LiveSourceCollectionView.CurrentItem as M3UEntry;
+            if (entry != null)
+            {
+                liveItems.Remove(entry);
+            }
+        }
+        private void ClearLiveItems(object e, RoutedEventArgs s)
+        {
+            liveItems.Clear();
+        }
+        private void RemoveVodItem(object e, RoutedEventArgs s)
+        {
+            var entry = VodSourceCollectionView.CurrentItem as M3UEntry;
+            if (entry != null)
+            {
+                vodItems.Remove(entry);
+            }
+        }
+        private void ClearVodItems(object e, RoutedEventArgs s)
+        {
+            vodItems.Clear();
+        }
+        private void RemoveSeriesItem(object e, RoutedEventArgs s)
+        {
+            var entry = SeriesSourceCollectionView.CurrentItem as M3UEntry;
+            if (entry != null)
+            {
+                seriesItems.Remove(entry);
+            }
+        }
+        private void ClearSeriesItems(object e, RoutedEventArgs s)
+        {
+            seriesItems.Clear();
+        }
+        private void OpenPlaylistFile(object e, RoutedEventArgs s)
+        {
+            var by = new VistaOpenFileDialog
+            {
+                Multiselect = false,
+                Title = StringResolver.Resolve(-370827264),
+                RestoreDirectory = true,
+                Filter = LookupStrings.FourthName
+            };
+
+            if (by.ShowDialog(belreren.MainWindow.Instance).Value == false)
+            {
+                return;
+            }
+
+            var context = new CancelContext2();
+            context.Page = this;
+            context.FileName = by.FileName;
+            context.Extension = libmpv.Extensions.StringExtensions.FastToUpper(libmpv.Extensions.StringExtensions.SafeExtension(context.FileName));
+            var handler = new CancelHandler();
+            handler.Context = context;
+            var extension = handler.Context.Extension;
+
+            if (extension == StringResolver.Resolve(-370830758) || extension == StringResolver.Resolve(-370830763))
+            {
+                liveItems.Clear();
+                loadCancellation = new CancellationTokenSource();
+                handler.WaitView = new PleaseWait();
+                handler.WaitView.CancelClick += handler.OnCancelClick;
+                ShowPage(handler.WaitView);
+                Task.Run(() => handler.LoadPlaylistAsync(), loadCancellation.Token);
+            }
+            else if (extension == StringResolver.Resolve(-370830751) || extension == StringResolver.Resolve(-370830724) ||
+                     extension == StringResolver.Resolve(-370830729) || extension == StringResolver.Resolve(-370830718))
+            {
+                if (Player.IsMediaLoaded)
+                {
+                    Player.RemoveSubtitle();
+                    Player.AddSubtitle(handler.Context.FileName);
+                    NotificationMessage = StringResolver.Resolve(-370829971) + libmpv.Extensions.StringExtensions.SafeFileName(handler.Context.FileName);
+                }
+            }
+            else if (AsyncEnumerableExtensions.AnyEnumerable<string>(LookupStrings.AllNames, handler.Context.HasExtension))
+            {
+                var logoSize = belreren.MainWindow.ConfigMng.Instance.LogoSize;
+                var cek = libmpv.Extensions.StringExtensions.SafeFileName(handler.Context.FileName);
+                liveItems.Clear();
+                liveItems.Add(new M3UEntry(0, cek, handler.Context.FileName, null, logoSize, null, null, null, 0, UrlTypeEnum.Live));
+                PlayEntryAsync(new M3UEntry(0, cek, handler.Context.FileName, null, logoSize, null, null, null, 0, UrlTypeEnum.Live));
+            }
+        }
+        private void OnFullscreenToggled(object e, EventArgs s)
+        {
+            DispatcherHelper.CheckInvokeOnUI(UpdatePlaybackProgress);
+        }
+        private void OnControlsHidden(object e, EventArgs s)
+        {
+            DispatcherHelper.CheckInvokeOnUI(ShowMediaInfo);
+        }
+    }
+}
