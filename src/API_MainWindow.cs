@@ -599,7 +599,7 @@ namespace Playback {
         private void StopPlaybackWithLog() {
             TitleText.Text = libmpv.Extensions.StringExtensions.Empty;
             NotificationMessage = StringResolver.Resolve(-370806919);
-            belreren.MainWindow.Log.Write(StringResolver.Resolve(-370806910));
+            belreren.MainWindow.Log.WriteLog(StringResolver.Resolve(-370806910));
             Player.Stop();
             ResetPlaybackState();
         }
@@ -621,7 +621,7 @@ namespace Playback {
             }
             NotificationMessage = StringResolver.Resolve(-370806833) + Player.MediaTitle;
             InfoMenuItem.IsEnabled = true;
-            belreren.MainWindow.Log.Write(StringResolver.Resolve(-370806818) + Player.MediaTitle);
+            belreren.MainWindow.Log.WriteLog(StringResolver.Resolve(-370806818) + Player.MediaTitle);
         }
         private void UpdatePlaybackProgress() {
             bool pausedForCache = Player.IsPausedForCache;
@@ -677,7 +677,7 @@ namespace Playback {
         }
 
         private void RestartPlayback() {
-            belreren.MainWindow.Log.Write(StringResolver.Resolve(-370807245));
+            belreren.MainWindow.Log.WriteLog(StringResolver.Resolve(-370807245));
             StopRecording(null, new System.Windows.RoutedEventArgs());
         }
     }

@@ -29,6 +29,26 @@ namespace Playback
     {
         private sealed partial class ClickStateMachine : IAsyncStateMachine
         {
+            public int State;
+            public AsyncVoidMethodBuilder Builder;
+            public PlayerPage Page;
+            public object Context;
+            public RoutedEventArgs RoutedArgs;
+            private TaskAwaiter PendingAwaiter;
+            private AudioDeviceOptions AudioSettings;
+            private System.Collections.Generic.List<AudioDeviceEntry> AudioDevices;
+            private AudioDeviceMenuContext Transition;
+            private string Label;
+            private string Tag;
+            private double StartOpacity;
+            private double EndOpacity;
+            private int Elapsed;
+            private DateTime StartedAt;
+            private Storyboard ShowStoryboard;
+            private Storyboard HideStoryboard;
+            private int Step;
+            private int Phase;
+
             void IAsyncStateMachine.MoveNext()
             {
                 int num = this.State;
@@ -124,19 +144,19 @@ namespace Playback
                                     case 0:
                                     {
                                         this.Page.SetSearchFilter(RepeatMode.Off);
-                                        this.Page.FullscreenIconPath.Data = this.Page.GetResource<Geometry>("m0,0 v24 h24 v-24 z m8,12 h-4 v-8h-2v10h6v-2z m7.5,0 c0,-1.1 -0.9,-2 -2,-2s-2,0.9 -2,2 0.9,2 2,2 2,-0.9 2,-2z");
+                                        this.Page.FullscreenIconPath.Data = this.Page.GetResource<Geometry>(StringResolver.Resolve(-370830238));
                                         break;
                                     }
                                     case 1:
                                     {
                                         this.Page.SetSearchFilter(RepeatMode.One);
-                                        this.Page.FullscreenIconPath.Data = this.Page.GetResource<Geometry>("m0,0 v24 h24 v-24z m10,4v5h3v-3h2v6h-4v-3h-3v-3h2zm1.5,9h1.5v-3h-6v6h3v3h-3v-3z");
+                                        this.Page.FullscreenIconPath.Data = this.Page.GetResource<Geometry>(StringResolver.Resolve(-370830199));
                                         break;
                                     }
                                     default:
                                     {
                                         this.Page.SetSearchFilter(RepeatMode.All);
-                                        this.Page.FullscreenIconPath.Data = this.Page.GetResource<Geometry>("m0,0 v24 h24 v-24 z m7.356,12.894 c0.445,-0.395 1.112,-0.592 2,-0.592 0.784,0 1.435,0.213 1.952,0.639 0.518,0.427 0.851,1.055 1,1.885 l-1.956,0.252 c-0.036,-0.351 -0.262,-0.624 -0.677,-0.819 -0.217,-0.103 -0.436,-0.155 -0.66,-0.155 -0.366,0 -0.662,0.126 -0.888,0.376 -0.226,0.25 -0.339,0.602 -0.339,1.056 0,0.38 0.101,0.682 0.304,0.907 0.203,0.224 0.489,0.337 0.858,0.337 0.582,0 0.957,-0.262 1.127,-0.786l1.944,0.167c-0.253,1.018 -1.005,1.527 -2.256,1.527 -0.82,0 -1.504,-0.26 -2.052,-0.781 -0.548,-0.521 -0.822,-1.21 -0.822,-2.069 0.002,-0.873 0.224,-1.554 0.669,-1.949zm6.946,3.2 h-2.725l-0.512,1.812h-1.907l2.2,-7h2.144l2.175,7h-2.02z");
+                                        this.Page.FullscreenIconPath.Data = this.Page.GetResource<Geometry>(StringResolver.Resolve(-370830192));
                                         break;
                                     }
                                 }
@@ -273,6 +293,27 @@ namespace Playback
             [DebuggerHidden]
             void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine e)
             {
+            }
+        }
+
+        private sealed class AspectRatioCache
+        {
+            public static readonly AspectRatioCache Instance = new AspectRatioCache();
+            public static Func<object, bool> PredicateCache;
+            public static MouseWheelEventHandler MouseWheelHandler;
+
+            internal bool IsCheckedItem(object e)
+            {
+                return e is MenuItem menuItem && menuItem.IsChecked;
+            }
+
+            internal void OnPreviewMouseWheel(object sender, MouseWheelEventArgs e)
+            {
+                if (sender is PlayerPage page && page.VolumeSlider.IsMouseOver)
+                {
+                    page.VolumePlayer = e.Delta > 0 ? page.VolumePlayer + 5.0 : page.VolumePlayer - 5.0;
+                    e.Handled = true;
+                }
             }
         }
     }

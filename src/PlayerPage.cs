@@ -55,14 +55,14 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
           adder.waitPage = new PleaseWait();
           adder.waitPage.CancelClick += new RoutedEventHandler(adder.OnCancelRequested);
           ShowPage((Page) adder.waitPage);
-          Task.Run(new Func<Task>(adder.RefreshAsync), loadCancellation.Token);
+          Task.Run(new Func<Task>(adder.AddEntriesAsync), loadCancellation.Token);
         }
         else if (upperInvariant == StringResolver.Resolve(-370830751) || upperInvariant == StringResolver.Resolve(-370830724) || upperInvariant == StringResolver.Resolve(-370830729) || upperInvariant == StringResolver.Resolve(-370830718))
         {
           if (Player.IsMediaLoaded)
           {
             LoadingPageContext loading = new LoadingPageContext();
-            loading.Adder = adder;
+            loading.Owner = adder;
             loading.WaitPage = new PleaseWait()
             {
               CancelButton = {
@@ -103,7 +103,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
     Player.AspectRatio = aspectRatio;
     CheckAspectMenuItem(aspectRatio);
     NotificationMessage = StringResolver.Resolve(-370830652) + aspectRatio + StringResolver.Resolve(-370820473);
-    MainWindow.Log.Write(StringResolver.Resolve(-370830616) + aspectRatio + StringResolver.Resolve(-370820473));
+    MainWindow.Log.WriteLog(StringResolver.Resolve(-370830616) + aspectRatio + StringResolver.Resolve(-370820473));
   }
 
   private void CycleAspectRatio(object e, RoutedEventArgs s)
@@ -120,7 +120,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
       this.Player.AspectRatio = this.aspectRatio;
       menuItem1.IsChecked = true;
       this.NotificationMessage = StringResolver.Resolve(-370830652) + this.aspectRatio + StringResolver.Resolve(-370820473);
-      MainWindow.Log.Write(StringResolver.Resolve(-370830616) + this.aspectRatio + StringResolver.Resolve(-370820473));
+      MainWindow.Log.WriteLog(StringResolver.Resolve(-370830616) + this.aspectRatio + StringResolver.Resolve(-370820473));
     }
     else
     {
@@ -132,7 +132,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
       this.Player.AspectRatio = this.aspectRatio;
       CheckAspectMenuItem(this.aspectRatio);
       this.NotificationMessage = StringResolver.Resolve(-370830652) + this.aspectRatio + StringResolver.Resolve(-370820473);
-      MainWindow.Log.Write(StringResolver.Resolve(-370830616) + this.aspectRatio + StringResolver.Resolve(-370820473));
+      MainWindow.Log.WriteLog(StringResolver.Resolve(-370830616) + this.aspectRatio + StringResolver.Resolve(-370820473));
     }
   }
 
@@ -201,7 +201,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
     {
       positionTimer.Stop();
       Player.Stop();
-      MainWindow.Log.Write(StringResolver.Resolve(-370830376));
+      MainWindow.Log.WriteLog(StringResolver.Resolve(-370830376));
     }
     this.NotificationText.Visibility = Visibility.Collapsed;
     LoadStateAsync();
@@ -239,7 +239,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
     SetSearchFilter(RepeatMode.Off);
     SetSelectedEntry((M3UEntry) null);
     ConfigMng.SaveConfig();
-    MainWindow.Log.Write(StringResolver.Resolve(-370807527));
+    MainWindow.Log.WriteLog(StringResolver.Resolve(-370807527));
     try
     {
       if (Player != null)
@@ -250,9 +250,9 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
         {
           Player.MediaPaused -= new EventHandler(OnPositionTimerStopped);
           Player.MediaResumed -= new EventHandler(OnPositionTimerStarted);
-          Player.MediaLoaded -= new EventHandler(OnPlaybackEndedAsync);
+          Player.MediaLoaded -= new EventHandler(OnMediaLoadedAsync);
           Player.MediaError -= new EventHandler<MpvErrorEventArgs>(OnPlayerErrorAsync);
-          Player.MediaFinished -= new EventHandler(OnSettingsChangedAsync);
+          Player.MediaFinished -= new EventHandler(OnPlaybackEndedAsync);
           Player.MediaUnloaded -= new EventHandler(OnSourceChangedAsync);
         }
       }
@@ -283,7 +283,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
     {
     }
     MainWindow.ShowContent();
-    MainWindow.SwitchState(MainWindow.ViewState.Live);
+    MainWindow.SwitchState(MainWindow.ViewState.Normal);
     MainWindow.RemovePage();
     LibraryPage.Restore();
   }
@@ -391,21 +391,21 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
           ConfigMng.Instance.RepeatMode = 1;
           this.FullscreenIconPath.Data = this.GetResource<Geometry>(StringResolver.Resolve(-370830199));
           this.NotificationMessage = StringResolver.Resolve(-370807399);
-          MainWindow.Log.Write(StringResolver.Resolve(-370807382));
+          MainWindow.Log.WriteLog(StringResolver.Resolve(-370807382));
           break;
         case 1:
           this.SetSearchFilter(RepeatMode.All);
           ConfigMng.Instance.RepeatMode = 2;
           this.FullscreenIconPath.Data = this.GetResource<Geometry>(StringResolver.Resolve(-370830192));
           this.NotificationMessage = StringResolver.Resolve(-370807335);
-          MainWindow.Log.Write(StringResolver.Resolve(-370807318));
+          MainWindow.Log.WriteLog(StringResolver.Resolve(-370807318));
           break;
         default:
           this.SetSearchFilter(RepeatMode.Off);
           ConfigMng.Instance.RepeatMode = 0;
           this.FullscreenIconPath.Data = this.GetResource<Geometry>(StringResolver.Resolve(-370830238));
           this.NotificationMessage = StringResolver.Resolve(-370807783);
-          MainWindow.Log.Write(StringResolver.Resolve(-370807766));
+          MainWindow.Log.WriteLog(StringResolver.Resolve(-370807766));
           break;
       }
     }

@@ -1,11 +1,17 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
+using System.Text;
+using System.Text.RegularExpressions;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
+using belreren.M3U;
+using belreren.M3U.Models;
 using belreren.M3U.Xtream.Entities;
 using libmpv.HttpWeb;
+using libmpv.Json;
 
 public sealed partial class PlaylistLoader
 {
@@ -28,6 +34,7 @@ public sealed partial class PlaylistLoader
         {
             using (HttpWebClient client = new HttpWebClient())
             {
+                client.UserAgent = option;
                 client.KeepAlive = true;
                 client.AllowAutoRedirect = true;
                 client.AutomaticDecompression = true;
@@ -89,11 +96,112 @@ public sealed partial class PlaylistLoader
     private sealed partial class StreamParseContext
     {
         public Stream Source;
+
+        private static readonly Regex attributePattern = new Regex(@"([\w\-]+)\s*=\s*""([^""]*)""", RegexOptions.Compiled);
+
+        // Reads an M3U/M3U8 playlist: "#EXTM3U", then "#EXTINF:-1 tvg-id=.. tvg-logo=.. group-title=..,Title" lines,
+        // each followed by the stream address. Without the header the text is no playlist and gives no entries.
+        internal List<M3UEntry> Parse()
+        {
+            List<M3UEntry> entries = new List<M3UEntry>();
+            using (StreamReader reader = new StreamReader(Source, Encoding.UTF8, true))
+            {
+                string line = reader.ReadLine();
+                while (line != null && line.Trim().Length == 0)
+                    line = reader.ReadLine();
+                if (line == null || !line.TrimStart().StartsWith("#EXTM3U", StringComparison.OrdinalIgnoreCase))
+                    return entries;
+
+                double logoSize = LogoSize();
+                string info = null;
+                while ((line = reader.ReadLine()) != null)
+                {
+                    line = line.Trim();
+                    if (line.StartsWith("#EXTINF", StringComparison.OrdinalIgnoreCase))
+                    {
+                        info = line;
+                    }
+                    else if (line.Length > 0 && line[0] != '#')
+                    {
+                        entries.Add(CreateEntry(entries.Count + 1, info, line, logoSize));
+                        info = null;
+                    }
+                }
+            }
+
+            return entries;
+        }
+
+        private static M3UEntry CreateEntry(int index, string info, string url, double logoSize)
+        {
+            string title = null;
+            Dictionary<string, string> attributes = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            if (info != null)
+            {
+                int comma = -1;
+                bool quoted = false;
+                for (int i = 0; i < info.Length && comma == -1; i++)
+                {
+                    if (info[i] == '"')
+                        quoted = !quoted;
+                    else if (info[i] == ',' && !quoted)
+                        comma = i;
+                }
+
+                string head = comma == -1 ? info : info.Substring(0, comma);
+                foreach (Match match in attributePattern.Matches(head))
+                    attributes[match.Groups[1].Value] = match.Groups[2].Value;
+                if (comma != -1)
+                    title = info.Substring(comma + 1).Trim();
+            }
+
+            attributes.TryGetValue("tvg-logo", out string logo);
+            attributes.TryGetValue("tvg-id", out string id);
+            attributes.TryGetValue("group-title", out string group);
+            if (string.IsNullOrEmpty(title))
+                attributes.TryGetValue("tvg-name", out title);
+            if (string.IsNullOrEmpty(title))
+                title = url;
+            return new M3UEntry(index, title, url, logo, logoSize, id, group, null, 0, UrlTypeEnum.Live);
+        }
+
+        // The list's logo size is a setting of the main window; without it (no window yet) the settings' default.
+        private static double LogoSize()
+        {
+            try
+            {
+                return ConfiguredLogoSize();
+            }
+            catch
+            {
+                return 30.0;
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static double ConfiguredLogoSize() => belreren.MainWindow.ConfigMng.Instance.LogoSize;
     }
 
     private sealed partial class PlayerApiContext
     {
         public string Password;
         public string Username;
+
+        // player_api.php of the portal the program is connected to ({"user_info":{..},..}).
+        internal MagPlayerApi Fetch()
+        {
+            Uri portal = new Uri(PortalClient.PortalAddress());
+            string host = string.Format(StringResolver.Resolve(-370822817), portal.Host, portal.Port);
+            using (HttpWebClient client = new HttpWebClient())
+            {
+                client.UserAgent = PortalClient.UserAgent();
+                client.Accept = LookupStrings.SecondName;
+                client.AllowAutoRedirect = true;
+                client.AutomaticDecompression = true;
+                client.HttpProxy = PortalClient.HttpProxy();
+                string content = client.DownloadString(new Uri(host + StringResolver.Resolve(-370832387) + Username + StringResolver.Resolve(-370832868) + Password));
+                return string.IsNullOrEmpty(content) ? null : JsonSerializer.DeserializeObject<MagPlayerApi>(content);
+            }
+        }
     }
 }

@@ -6,6 +6,7 @@ using belreren.M3U.Models;
 using belreren.M3U.Xtream.Entities;
 using System;
 using System.Collections.Generic;
+using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -75,7 +76,7 @@ public sealed partial class XtreamApi
             {
                 double logoSize = belreren.MainWindow.ConfigMng.Instance.LogoSize;
                 m3UEntries = new List<M3UEntry>(channels.Count);
-                channels.ForEachEnumerable((channel, index) => m3UEntries.Add(new M3UEntry(index, channel.name, channel.stream_id.ToString(), channel.stream_icon, logoSize, string.Empty, string.Empty, string.Empty, Constants.UrlXtream, UrlTypeEnum.Live, channel.epg_channel_id)), 1, cancellation);
+                channels.ForEachEnumerable((channel, index) => m3UEntries.Add(new M3UEntry(index, channel.name, channel.stream_id.ToString(), channel.stream_icon, logoSize, channel.stream_id.ToString(), "live", string.Empty, Constants.UrlXtream, UrlTypeEnum.Live, channel.epg_channel_id)), 1, cancellation);
             }
         }
         catch
@@ -107,7 +108,7 @@ public sealed partial class XtreamApi
             {
                 double logoSize = belreren.MainWindow.ConfigMng.Instance.LogoSize;
                 m3UEntries = new List<M3UEntry>(channelsList.Count);
-                channelsList.ForEachEnumerable((channel, index) => m3UEntries.Add(new M3UEntry(index, channel.name, channel.stream_id.ToString(), channel.stream_icon, logoSize, string.Empty, string.Empty, string.Empty, Constants.UrlXtream, UrlTypeEnum.Live, channel.epg_channel_id)), 1, cancellation);
+                channelsList.ForEachEnumerable((channel, index) => m3UEntries.Add(new M3UEntry(index, channel.name, channel.stream_id.ToString(), channel.stream_icon, logoSize, channel.container_extension, "movie", string.Empty, Constants.UrlXtream, UrlTypeEnum.Vod, channel.epg_channel_id)), 1, cancellation);
             }
         }
         catch
@@ -136,7 +137,7 @@ public sealed partial class XtreamApi
                 int index = 1;
                 double logoSize = belreren.MainWindow.ConfigMng.Instance.LogoSize;
                 m3UEntries = new List<M3UEntry>(data.Count);
-                data.ForEachEnumerable(series => m3UEntries.Add(new M3UEntry(index++, series.name, series.series_id.ToString(), series.cover, logoSize, "series", string.Empty, string.Empty, Constants.UrlXtream, UrlTypeEnum.Series)), cancellation);
+                data.ForEachEnumerable(series => m3UEntries.Add(new M3UEntry(index++, series.name, string.Empty, series.cover, logoSize, series.series_id.ToString(), "series", string.Empty, Constants.UrlXtream, UrlTypeEnum.Series)), cancellation);
             }
         }
         catch
@@ -186,11 +187,27 @@ public sealed partial class XtreamApi
 
     public static async Task<List<XtreamEpgListings>> LoadEpgAsync(string url, string username, string password, string stream_id, CancellationToken cancellation)
     {
-        return url.IsNullOrEmpty() ? null : await LoadShortEpgAsync(url, username, password, stream_id, cancellation);
+        List<XtreamEpgListings> listings = url.IsNullOrEmpty() ? null : await LoadShortEpgAsync(url, username, password, stream_id, cancellation);
+        listings?.ForEach(listing => { listing.title = DecodeBase64(listing.title); listing.description = DecodeBase64(listing.description); });
+        return listings;
+    }
+
+    private static string DecodeBase64(string text)
+    {
+        try
+        {
+            return text.IsNullOrEmpty() ? text : Encoding.UTF8.GetString(Convert.FromBase64String(text));
+        }
+        catch (FormatException)
+        {
+            return text;
+        }
     }
 
     public static string BuildStreamUrl(string url, string username, string password, string stream_id, UrlTypeEnum type, string streamType, string token)
     {
+        if (type == UrlTypeEnum.Live && token == "not_use")
+            token = "ts";
         return url.IsNullOrEmpty()
             ? StringExtensions.Empty
             : type == UrlTypeEnum.Live
@@ -265,12 +282,12 @@ public sealed partial class XtreamApi
 
     public static async Task<List<XtreamEpgListings>> LoadEpgListingsAsync(string url, string username, string password, CancellationToken cancellation)
     {
-        return await GetContentApiAsync<List<XtreamEpgListings>>(url, username, password, null, ContentKind.EpgListings, cancellation);
+        return (await GetContentApiAsync<XtreamEpg>(url, username, password, null, ContentKind.EpgListings, cancellation))?.epg_listings;
     }
 
     public static async Task<List<XtreamEpgListings>> LoadShortEpgAsync(string url, string username, string password, string stream_id, CancellationToken cancellation)
     {
-        return await GetContentApiAsync<List<XtreamEpgListings>>(url, username, password, stream_id, ContentKind.ShortEpg, cancellation);
+        return (await GetContentApiAsync<XtreamEpg>(url, username, password, stream_id, ContentKind.ShortEpg, cancellation))?.epg_listings;
     }
 
     public static async Task<XtreamPlayerApi> LoadPlayerInfoByIdAsync(string url, string username, string password, CancellationToken cancellation)

@@ -28,7 +28,7 @@ namespace Playback
 
 			internal void AddSeriesEntry()
 			{
-				this.Context.Loader.Page.seriesItems.Add(new M3UEntry(this.Index, this.Category.title, null, null, this.Context.Position, null, this.Category.id, null, 0, UrlTypeEnum.Series));
+				this.Context.Loader.Page.seriesItems.Add(new M3UEntry(this.Index, this.Category.title, null, null, this.Context.LogoSize, null, this.Category.id, null, 0, UrlTypeEnum.Series));
 			}
 		}
 
@@ -132,87 +132,13 @@ namespace Playback
 			public ActionState Context;
 		}
 
-		private sealed partial class PlaybackStateMachine : IAsyncStateMachine
+		private sealed class ActionState
 		{
-			public int State;
+			public PlayerPage Page;
 
-			public AsyncVoidMethodBuilder Builder;
+			public string Label;
 
-			public M3UEntry Entry;
-
-			public PlayerPage Owner;
-
-			private PlayEntry Resolved;
-
-			private string Link;
-
-			private string BasePath;
-
-			private bool UseTmpLink;
-
-			private PlayEntry LiveEntry;
-
-			private string LiveToken;
-
-			private PlayEntry LiveFallbackEntry;
-
-			private List<MagEpgItem> EpgItems;
-
-			private List<MagEpgItem> EpgResult;
-
-			private PlayEntry VodEntry;
-
-			private string VodToken;
-
-			private PlayEntry VodFallbackEntry;
-
-			private PlayEntry SeriesEntry;
-
-			private string SeriesToken;
-
-			private PlayEntry SeriesFallbackEntry;
-
-			private string HeaderFields;
-
-			private string Referrer;
-
-			private string UserAgent;
-
-			private string HttpProxy;
-
-			private int RepeatMode;
-
-			private Image LogoTarget;
-
-			private ImageSource LogoSource;
-
-			private EpgContext EpgFilter;
-
-			private string EpgUrl;
-
-			private List<XtreamEpgListings> XtreamListings;
-
-			private List<XtreamEpgListings> ListingsResult;
-
-			private Exception Failure;
-
-			private string ErrorMessage;
-
-			private string TruncatedMessage;
-
-			private int SpaceIndex;
-
-			private TaskAwaiter DelayAwaiter;
-
-			private TaskAwaiter<PlayEntry> EntryAwaiter;
-
-			private TaskAwaiter<string> TokenAwaiter;
-
-			private TaskAwaiter<List<MagEpgItem>> EpgAwaiter;
-
-			private TaskAwaiter<ImageSource> LogoAwaiter;
-
-			private TaskAwaiter<List<XtreamEpgListings>> ListingsAwaiter;
+			public int Number;
 		}
 	}
 }

@@ -29,11 +29,14 @@ namespace belreren
 
             ConfigMng = new SettingsMng();
             ConfigMng.LoadConfig();
+            Log = new FileLogger(ConfigMng.RoamingDir);
+            System.Windows.Media.Animation.Storyboard.SetTarget((System.Windows.Media.Animation.Storyboard)FindResource("BlurShow"), GridBlur);
+            System.Windows.Media.Animation.Storyboard.SetTarget((System.Windows.Media.Animation.Storyboard)FindResource("BlurHide"), GridBlur);
 
             AppWindow.Height = ConfigMng.Instance.Height;
             AppWindow.Width = ConfigMng.Instance.Width;
 
-            if (ConfigMng.Instance.Theme.FirstOrDefault() != '\0' && ConfigMng.Instance.Theme.FirstOrDefault() != 'R')
+            if (ConfigMng.Instance.Theme.FirstOrDefault() != '\0' && char.ToUpperInvariant(ConfigMng.Instance.Theme.FirstOrDefault()) != 'R')
             {
                 var temp = libthemes.Themes.Theme.FromName(ConfigMng.Instance.Theme);
                 if (temp != null)
@@ -193,6 +196,13 @@ namespace belreren
 
         private ViewState _currentState = ViewState.Normal;
 
+        public enum ViewState
+        {
+            PiP = 0,
+            Fullscreen = 1,
+            Normal = 2
+        }
+
         public static ViewState SwitchState(ViewState state)
         {
             Instance.ViewSwitcher(state);
@@ -305,6 +315,16 @@ namespace belreren
         public static void SetBlurEffect()
         {
             Instance.PageBlurEffect();
+        }
+
+        public static void AddModalDialog(Page dialog)
+        {
+            AddPage(dialog);
+        }
+
+        public static void RemoveModalDialog()
+        {
+            RemovePage();
         }
 
         public static void RemovePage()
@@ -421,6 +441,8 @@ namespace belreren
                 {
                     ActiveContent.Content = null;
                 }
+                ActiveContent.Content = page;
+                StartAnimation("FadeIn", ActiveContent);
             };
             data2.Begin(ActiveContent);
         }
@@ -428,6 +450,7 @@ namespace belreren
         private void PageCreator(Page page)
         {
             var frame = new Frame() { Opacity = 0, Content = page };
+            frame.Background = System.Windows.Media.Brushes.Transparent;
             Grid.SetRowSpan(frame, 2);
 
             var hider = FindResource("HiderShow") as System.Windows.Media.Animation.Storyboard;
@@ -453,11 +476,15 @@ namespace belreren
             {
                 PageRemover();
             }
-            ContentOnTop.Children.Clear();
+            ContentOnTop.Children.RemoveRange(1, ContentOnTop.Children.Count - 1);
         }
 
         private void PageRemover()
         {
+            if (ContentOnTop.Children.Count < 2)
+            {
+                return;
+            }
             HiderGrid.Visibility = Visibility.Collapsed;
             StartAnimation("FadeOut", HiderGrid);
 
@@ -487,7 +514,7 @@ namespace belreren
             {
                 string s;
                 Theme t;
-                switch (ConfigMng.Instance.Theme.FirstOrDefault())
+                switch (char.ToUpperInvariant(ConfigMng.Instance.Theme.FirstOrDefault()))
                 {
                     case 'W':
                         s = "red";

@@ -79,7 +79,7 @@ namespace Playback
         {
             OverlayGrid.Visibility = Visibility.Collapsed;
             NotificationMessage = !ToggleFullscreenState ? StringResolver.Resolve(-370830471) : StringResolver.Resolve(-370830509);
-            switchState = (int)belreren.MainWindow.SwitchState(belreren.MainWindow.ViewState.FullScreen);
+            switchState = (int)belreren.MainWindow.SwitchState(belreren.MainWindow.ViewState.Fullscreen);
             ToggleFullscreenState = switchState == 1;
             FocusManager.SetIsFocusScope(this, true);
             FocusManager.SetFocusedElement(this, this);
@@ -247,6 +247,62 @@ namespace Playback
             else
             {
                 Player.Resume();
+            }
+        }
+        public bool IsPlaying()
+        {
+            return Player.IsPlaying;
+        }
+        public void Pause()
+        {
+            Player.Pause();
+        }
+        public void Play()
+        {
+            Player.Resume();
+        }
+        private void HandleKeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.OriginalSource is System.Windows.Controls.Primitives.TextBoxBase || e.OriginalSource is PasswordBox)
+            {
+                return;
+            }
+
+            bool ctrl = (Keyboard.Modifiers & ModifierKeys.Control) != 0;
+            e.Handled = true;
+            switch (e.Key)
+            {
+                case Key.Enter: PlaySelectedItem(); break;
+                case Key.Space: OnPlayPauseClick(sender, e); break;
+                case Key.S when !ctrl: OnPageUnloaded(sender, e); break;
+                case Key.Down: MoveToNextItem(false); break;
+                case Key.Up: MoveToPreviousItem(false); break;
+                case Key.PageDown: MoveToNextItem(true); break;
+                case Key.PageUp: MoveToPreviousItem(true); break;
+                case Key.Right: Player.Position = Player.Position + 10.0; break;
+                case Key.Left: Player.Position = Player.Position - 10.0; break;
+                case Key.Add:
+                case Key.OemPlus: VolumePlayer += 5.0; break;
+                case Key.Subtract:
+                case Key.OemMinus: VolumePlayer -= 5.0; break;
+                case Key.M: OnMuteToggled(sender, e); break;
+                case Key.F:
+                case Key.F11: ToggleFullscreenMode(); break;
+                case Key.Escape when switchState == 1: ToggleFullscreenMode(); break;
+                case Key.P: UpdateFullscreenUi(sender, e); break;
+                case Key.L: SlidePlaylist(); break;
+                case Key.I: ToggleInfoOverlay(sender, e); break;
+                case Key.T: TakeSnapshot(sender, e); break;
+                case Key.R: ToggleRecording(sender, e); break;
+                case Key.A: CycleAspectRatio(sender, e); break;
+                case Key.C when !ctrl: ToggleDigitalClock(sender, e); break;
+                case Key.G: ToggleEpgPanel(sender, e); break;
+                case Key.K:
+                case Key.F1: ToggleKeyboardPanel(sender, e); break;
+                case Key.O when ctrl: OpenPlaylistFile(sender, e); break;
+                case Key.V when ctrl: PasteFromClipboard(sender, e); break;
+                case Key.C when ctrl: CopyCurrentUrl(sender, e); break;
+                default: e.Handled = false; break;
             }
         }
         private void PlaySelectedItem()
@@ -457,7 +513,7 @@ namespace Playback
         }
         private void OnPageUnloaded(object e, RoutedEventArgs s)
         {
-            SetSearchFilter(RepeatMode.None);
+            SetSearchFilter(RepeatMode.Off);
             SetSelectedEntry(null);
 
             if (Player != null)
@@ -475,7 +531,7 @@ namespace Playback
 
                 if (Player.IsPlaying)
                 {
-                    belreren.MainWindow.Log.arb(StringResolver.Resolve(-370830376));
+                    belreren.MainWindow.Log.WriteLog(StringResolver.Resolve(-370830376));
                     NotificationMessage = StringResolver.Resolve(-370830845);
                 }
 
@@ -502,7 +558,7 @@ namespace Playback
         }
         private void UpdateFullscreenUi(object e, RoutedEventArgs s)
         {
-            switchState = (int)belreren.MainWindow.SwitchState(belreren.MainWindow.ViewState.Compact);
+            switchState = (int)belreren.MainWindow.SwitchState(belreren.MainWindow.ViewState.PiP);
             OverlayGrid.Visibility = switchState == 0 ? Visibility.Visible : Visibility.Collapsed;
             var playStr = switchState != 0 ? StringResolver.Resolve(-370830811) : StringResolver.Resolve(-370830805);
             NotificationMessage = StringResolver.Resolve(-370830800) + playStr;

@@ -34,13 +34,13 @@ public sealed partial class PortalClient
         "00:2a:79:00:00:00"
     };
 
-    private static string deviceId = "00:1a:79:00:00:01";
+    private static string deviceId = string.Empty;
 
-    private static string baseUrl = "Authorization: Bearer Basic YOUR_BASE64_CREDENTIALS";
+    private static string baseUrl = string.Empty;
 
-    private static string accountLogin = "0.0.0.0";
+    private static string accountLogin = string.Empty;
 
-    private static string accountPassword = "0.0.0.0";
+    private static string accountPassword = string.Empty;
 
     private static string localeCode = "-1:-1:-1:-1:-1:";
 
@@ -65,7 +65,7 @@ public sealed partial class PortalClient
 
     private static string userAgent = StringResolver.Resolve(-370834286);
 
-    private static readonly Regex urlPattern = new Regex(@"(?<pr>(http[s]?|ftp):\/)?\/?(?<ip>[^:\/\s]+)((\/\w+)*\/)(?<nme>[\w\-\.]+[^#?\s]+)?(?<quest>#[\w\-]+)?", RegexOptions.IgnoreCase | RegexOptions.Compiled);
+    private static readonly Regex urlPattern = new Regex(@"(?<=ajax_loader\s*=[^;\n]*)\/((?:[\w\-]+\/)*[\w\-]+\.php)", RegexOptions.IgnoreCase | RegexOptions.Compiled);
 
     #endregion
 
@@ -77,7 +77,7 @@ public sealed partial class PortalClient
 
     public static string BaseUrl() => baseUrl;
 
-    public static void BaseUrl(string e) => baseUrl = e.Any() ? e : "Authorization: Bearer Basic YOUR_BASE64_CREDENTIALS";
+    public static void BaseUrl(string e) => baseUrl = e.Any() ? e : string.Empty;
 
     public static string AccountLogin() => accountLogin;
 
@@ -1182,7 +1182,7 @@ public sealed partial class PortalClient
                         sb.Append("+");
                         break;
                     case '/':
-                        sb.Append(@"\/");
+                        sb.Append("%2F");
                         break;
                     case ':':
                         // 冒号编码为%3A / Encode colon as %3A
@@ -1263,6 +1263,11 @@ public sealed partial class PortalClient
     {
         public double logoSizeValue;
         public EntryListHolder entryHolder;
+
+        internal void AddIndexedChannel(MagChannel e, int index)
+        {
+            entryHolder.channelEntries.Add(new M3UEntry(index, e.name, e.cmd, e.logo, logoSizeValue, e.id, null, null, e.use_http_tmp_link, UrlTypeEnum.Live));
+        }
     }
 
     private sealed class SeriesSearchState
@@ -1309,6 +1314,14 @@ public sealed partial class PortalClient
         public double logoSize;
         public ChannelListState listState;
         public Action<MagChannel> channelAction;
+
+        internal void AddChannelEntry(MagChannel e)
+        {
+            List<M3UEntry> entries = listState.channelList;
+            int index = nextIndex;
+            nextIndex = index + 1;
+            entries.Add(new M3UEntry(index, e.name, e.cmd, e.logo, logoSize, e.id, null, null, e.use_http_tmp_link, UrlTypeEnum.Live));
+        }
     }
 
     private sealed class SeriesPageState
@@ -1337,6 +1350,14 @@ public sealed partial class PortalClient
         public double logoSize;
         public VodListState listState;
         public Action<MagVod> vodAction;
+
+        internal void AddVodEntry(MagVod e)
+        {
+            List<M3UEntry> entries = listState.vodEntries;
+            int index = nextIndex;
+            nextIndex = index + 1;
+            entries.Add(new M3UEntry(index, e.name, e.cmd, e.screenshot_uri, logoSize, e.id, e.category_id, e.description, e.accessed, UrlTypeEnum.Vod));
+        }
     }
 
     private sealed class HttpRequestWorker<T>
@@ -1370,11 +1391,12 @@ public sealed partial class PortalClient
                     if (token.Any())
                     {
                         client.PreAuthenticate = true;
-                        client.AddHeader("authorization", "Token:" + token);
+                        client.AddHeader("authorization", "Bearer " + token);
                     }
 
                     // 添加授权头 / Add authorization header
-                    client.AddHeader("authorization", "Basic " + BaseUrl() + StringResolver.Resolve(-370821311));
+                    else if (BaseUrl().Any())
+                        client.AddHeader("authorization", "Basic " + BaseUrl() + StringResolver.Resolve(-370821311));
 
                     if (mac.Any())
                     {

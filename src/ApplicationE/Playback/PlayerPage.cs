@@ -49,7 +49,7 @@ namespace Playback
             }
         }
 
-        private async void OnPlayerErrorAsync(object sender, Player.MpvErrorEventArgs args)
+        private async void OnPlayerErrorAsync(object sender, libmpv.Player.MpvErrorEventArgs args)
         {
             ErrorRecoveryContext context = new ErrorRecoveryContext();
             context.owner = this;
@@ -78,7 +78,7 @@ namespace Playback
             }
         }
 
-        private async void OnRefreshClickAsync(object sender, RoutedEventArgs args)
+        private async void RunAsyncAction(object sender, RoutedEventArgs args)
         {
             PleaseWait waitPage = new PleaseWait
             {
@@ -106,6 +106,14 @@ namespace Playback
             public MagEpgItem Item;
 
             public PlayerPage Owner;
+
+            internal void ShowNotification()
+            {
+                Owner.epgNotificationItem = Item;
+                Owner.RaisePropertyChanged(nameof(EpgNotification));
+                Storyboard storyboard = Owner.GetResource<Storyboard>(StringResolver.Resolve(Item != null ? -370831076 : -370828689));
+                storyboard.Clone().Begin(Owner.GuideView);
+            }
         }
 
         private sealed class CategoryEntryContext
@@ -197,16 +205,6 @@ namespace Playback
             }
         }
 
-        private sealed class EpgContext
-        {
-            public long Timestamp;
-
-            internal bool IsAiringAt(MagEpgItem e)
-            {
-                return e.start_timestamp <= Timestamp && e.stop_timestamp > Timestamp;
-            }
-        }
-
         private sealed class ApplyEntriesContext
         {
             public IList Entries;
@@ -247,14 +245,28 @@ namespace Playback
             }
         }
 
+        private async void OnMediaLoadedAsync(object sender, EventArgs args)
+        {
+            await DispatcherHelper.RunAsyncOnUI(OnMediaLoaded);
+        }
+
+        private async void OnSourceChangedAsync(object sender, EventArgs args)
+        {
+            if (!GetSeriesBusy())
+            {
+                positionTimer?.Stop();
+                await DispatcherHelper.RunAsyncOnUI(StopPlayback);
+            }
+        }
+
         private async void PlaySeriesEpisodeAsync(string name, string filter, string notice, int mode)
         {
             RefreshContext2 context = new RefreshContext2();
-            context.bwp = this;
-            context.bwr = mode;
-            context.bws = filter;
-            context.bwt = notice;
-            context.bwu = name;
+            context.Page = this;
+            context.Mode = mode;
+            context.Category = filter;
+            context.Title = notice;
+            context.SeriesId = name;
             if (liveLoadCts != null && !liveLoadCts.IsCancellationRequested)
             {
                 liveLoadCts.Cancel();
@@ -266,24 +278,96 @@ namespace Playback
                 ClearFilter();
             }
 
-            if (context.bws.IsNullOrEmpty())
+            if (context.Category.IsNullOrEmpty())
             {
                 pageNumber = 1;
                 return;
             }
 
-            if (context.bwt.IsNullOrEmpty())
+            if (!context.Title.IsNullOrEmpty())
             {
-                NotificationMessage = StringResolver.Resolve(-370831050) + context.bwt;
+                NotificationMessage = StringResolver.Resolve(-370831050) + context.Title;
             }
 
             loadCancellation = new CancellationTokenSource();
             liveLoadCts = new CancellationTokenSource();
-            context.bwq = new PleaseWait();
-            context.bwq.CancelClick += context.bwv;
-            ShowPage(context.bwq);
+            context.WaitPage = new PleaseWait();
+            context.WaitPage.CancelClick += context.OnCancelClick;
+            ShowPage(context.WaitPage);
             SeriesColumn.Visibility = Visibility.Collapsed;
-            await Task.Run(() => context.cxc(), loadCancellation.Token);
+            await Task.Run(() => context.RunLoadAsync(), loadCancellation.Token);
+        }
+
+        private sealed class RefreshContext2
+        {
+            public PlayerPage Page;
+
+            public PleaseWait WaitPage;
+
+            public int Mode;
+
+            public string Category;
+
+            public string Title;
+
+            public string SeriesId;
+
+            internal void OnCancelClick(object sender, RoutedEventArgs e)
+            {
+                if (Page.loadCancellation != null && !Page.loadCancellation.IsCancellationRequested)
+                {
+                    Page.loadCancellation.Cancel();
+                }
+
+                if (Page.liveLoadCts != null && !Page.liveLoadCts.IsCancellationRequested)
+                {
+                    Page.liveLoadCts.Cancel();
+                }
+
+                DispatcherHelper.CheckBeginInvokeOnUI(ResetBusyState);
+            }
+
+            internal void ResetBusyState()
+            {
+                WaitPage.IsArcsActive = false;
+                Page.DismissTopPage();
+            }
+
+            internal async Task RunLoadAsync()
+            {
+                ChannelRefresher refresher = new ChannelRefresher();
+                refresher.Context = this;
+                if (Page.seriesMode == 'X')
+                {
+                    string query = string.Concat(Page.GetStreamScheme(), StringResolver.Resolve(-370828545), Page.GetStreamHost(), StringResolver.Resolve(-370821240), Page.GetStreamPort());
+                    refresher.Source = await XtreamApi.LoadPlaylistByKindAsync(query, Page.GetUsername(), Page.GetPassword(), Category, Mode, Page.loadCancellation.Token);
+                }
+                else
+                {
+                    refresher.Source = await PortalClient.LoadSourceAsync(Title, SeriesId, Category, Page.GetMacAddress(), Page.GetServerAddress(), Mode, Page.loadCancellation.Token);
+                }
+
+                await DispatcherHelper.InvokeSynchronouslyOnUI<Task>(refresher.RefreshAsync, DispatcherPriority.Send);
+                if (Page.loadCancellation != null && !Page.loadCancellation.IsCancellationRequested)
+                {
+                    Page.loadCancellation.Cancel();
+                    Page.loadCancellation = null;
+                }
+
+                if (Page.GetLiveLoaded() && Page.liveLoadCts != null && !Page.liveLoadCts.IsCancellationRequested)
+                {
+                    await Page.LoadSourceAsync(UrlTypeEnum.Series, Page.liveLoadCts.Token);
+                }
+                else if (Page.liveLoadCts != null)
+                {
+                    if (!Page.liveLoadCts.IsCancellationRequested)
+                    {
+                        Page.liveLoadCts.Cancel();
+                    }
+
+                    Page.liveLoadCts = null;
+                }
+            }
         }
 
         private sealed partial class CategoryHostContext
@@ -299,14 +383,20 @@ namespace Playback
                 scope.Ratio = MainWindow.ConfigMng.Instance.LogoSize;
                 if (Page.seriesMode == 'X')
                 {
-                    await Categories.ForEachAsync<XtreamCategory>(scope.byi, 1);
+                    await Categories.ForEachAsync<XtreamCategory>(scope.AddEntryAsync, 1);
                 }
                 else
                 {
-                    await Categories.ForEachAsync<MagGenre>(scope.byi, 1);
+                    await Categories.ForEachAsync<MagGenre>(scope.AddEntryAsync, 1);
                 }
 
-                DispatcherHelper.InvokeOnUI(cwz, DispatcherPriority.Send);
+                DispatcherHelper.InvokeOnUI(ApplyItems, DispatcherPriority.Send);
+            }
+
+            internal void ApplyItems()
+            {
+                Page.liveEntries = ((Page.liveItems.Count > 0) ? new List<M3UEntry>(Page.liveItems) : new List<M3UEntry>());
+                Page.LiveEmptyButton.IsEnabled = true;
             }
         }
 
@@ -363,6 +453,42 @@ namespace Playback
             {
                 WaitPage.IsArcsActive = false;
                 Page.DismissTopPage();
+            }
+
+            internal async Task RunLoadAsync()
+            {
+                DelayedRefresher refresher = new DelayedRefresher();
+                refresher.Context = this;
+                if (Page.seriesMode == 'X')
+                {
+                    string query = string.Concat(Page.GetStreamScheme(), StringResolver.Resolve(-370828545), Page.GetStreamHost(), StringResolver.Resolve(-370821240), Page.GetStreamPort());
+                    refresher.Source = await XtreamApi.LoadFilteredChannelsAsync(query, Page.GetUsername(), Page.GetPassword(), (Label == StringResolver.Resolve(-370830071)) ? null : Label, Page.loadCancellation.Token);
+                }
+                else
+                {
+                    refresher.Source = await PortalClient.LoadVodPlaylistAsync(Label, Page.GetMacAddress(), Page.GetServerAddress(), Page.loadCancellation.Token);
+                }
+
+                await DispatcherHelper.InvokeSynchronouslyOnUI<Task>(refresher.RunDelayedAsync, DispatcherPriority.Send);
+                if (Page.loadCancellation != null && !Page.loadCancellation.IsCancellationRequested)
+                {
+                    Page.loadCancellation.Cancel();
+                    Page.loadCancellation = null;
+                }
+
+                if (Page.GetLiveLoaded() && Page.liveLoadCts != null && !Page.liveLoadCts.IsCancellationRequested)
+                {
+                    await Page.LoadSourceAsync(UrlTypeEnum.Vod, Page.liveLoadCts.Token);
+                }
+                else if (Page.liveLoadCts != null)
+                {
+                    if (!Page.liveLoadCts.IsCancellationRequested)
+                    {
+                        Page.liveLoadCts.Cancel();
+                    }
+
+                    Page.liveLoadCts = null;
+                }
             }
         }
     }

@@ -73,18 +73,9 @@ public partial class AddPlaylistAccountDialog
     {
         DispatcherHelper.CheckBeginInvokeOnUI(() =>
         {
-            MainWindow.Instance.SidebarMultiSelect.IsEnabled = false;
-            MainWindow.Instance.SvMultiselect.ReleaseAllRows();
-
-            var dlg = new CustomPopup("", true);
             _result = null;
-            Grid.SetRow(dlg, 0);
             var dialogPanel = new AddPlaylistAccountDialog(account, isEdit);
-
-            MainWindow.Instance.ContentControl.Visibility = Visibility.Collapsed;
-            var dock = MainWindow.Instance.ContentControl.Parent as DockPanel;
-            dock!.Children.Add(dlg);
-            dlg.SetContent(dialogPanel);
+            MainWindow.AddPage(dialogPanel);
         });
 
         await Task.Run(async () =>
@@ -94,14 +85,7 @@ public partial class AddPlaylistAccountDialog
 
         DispatcherHelper.CheckBeginInvokeOnUI(() =>
         {
-            var dock = MainWindow.Instance.ContentControl.Parent as DockPanel;
-            if (dock != null)
-                for (var i = dock.Children.Count - 1; i >= 0; i--)
-                    if (dock.Children[i] is CustomPopup)
-                        dock.Children.RemoveAt(i);
-
-            MainWindow.Instance.ContentControl.Visibility = Visibility.Visible;
-            MainWindow.Instance.SidebarMultiSelect.IsEnabled = true;
+            MainWindow.RemovePage();
 
             MainWindow.Instance.UpdateLayout();
         });

@@ -46,6 +46,7 @@ public sealed class AccountStore
         {
             if (!accounts.Contains(account))
             {
+                accounts.Add(account);
             }
         });
     }
@@ -62,11 +63,11 @@ public sealed class AccountStore
             bool result3 = false;
             account.AccountType = AccType.M3U;
             account.IsUrlValid = false;
-            account.AccountLoginUrl = dialogResult.AccTextBoxResultOne;
-            account.AccountName = dialogResult.AccTextBoxResultTwo;
+            account.Address = dialogResult.AccTextBoxResultOne;
+            account.Name = dialogResult.AccTextBoxResultTwo;
             for (int i = 0; i < accounts.Count; i++)
             {
-                if (accounts[i].AccountLoginUrl == account.AccountLoginUrl)
+                if (accounts[i].Address == account.Address)
                 {
                     return false;
                 }
@@ -89,6 +90,7 @@ public sealed class AccountStore
             if (AppDomain.CurrentDomain.BaseDirectory != null)
             {
                 result = BitmapFrame.Create(new Uri(path));
+                result.Freeze();
             }
             return result;
         });

@@ -4,7 +4,7 @@ using belreren.Controls.OpenDialog;
 using belreren.Helpers;
 using belreren.M3U.Models;
 using belreren.M3U.Xtream.Entities;
-using belreren.MainWindow;
+using static belreren.MainWindow;
 using belreren.Pages.Other;
 using System;
 using System.Collections.Generic;
@@ -21,6 +21,57 @@ namespace Playback
 	public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponentConnector
 	{
 		private async void PlayByIdAsync(string source, string title)
+		{
+			PlaybackContext context = new PlaybackContext();
+			context.owner = this;
+			context.url = source.IsNullOrEmpty() ? StringResolver.Resolve(-370830071) : source;
+			if (liveLoadCts != null && !liveLoadCts.IsCancellationRequested)
+			{
+				liveLoadCts.Cancel();
+				liveLoadCts = null;
+			}
+			if (FilterText.Any())
+			{
+				ClearFilter();
+			}
+			string pin = ConfigMng.Instance.Pin;
+			if (pin.Any() && (context.url == StringResolver.Resolve(-370830071) || title.IndexOfAnyArrayInsensitive(new string[4]
+			{
+				StringResolver.Resolve(-370829910),
+				StringResolver.Resolve(-370829916),
+				StringResolver.Resolve(-370829890),
+				StringResolver.Resolve(-370819828)
+			}) != -1))
+			{
+				MsgBoxResult result = await PinDialog.Show(pin, this);
+				if (result != MsgBoxResult.Yes)
+				{
+					if (result == MsgBoxResult.No)
+					{
+						NotificationMessage = StringResolver.Resolve(-370829883);
+					}
+					return;
+				}
+			}
+			if (!title.IsNullOrEmpty())
+			{
+				NotificationMessage = string.Concat(StringResolver.Resolve(-370831050), title);
+			}
+			if (loadCancellation != null && !loadCancellation.IsCancellationRequested)
+			{
+				loadCancellation.Cancel();
+				loadCancellation = null;
+			}
+			loadCancellation = new CancellationTokenSource();
+			liveLoadCts = new CancellationTokenSource();
+			context.waitPage = new PleaseWait();
+			context.waitPage.CancelClick += context.OnCancelClick;
+			ShowPage(context.waitPage);
+			LiveColumn.Visibility = Visibility.Collapsed;
+			await Task.Run(context.RefreshAsync, loadCancellation.Token);
+		}
+
+		private async void PlayVodByIdAsync(string source, string title)
 		{
 			CancelContext context = new CancelContext();
 			context.Page = this;
@@ -100,6 +151,20 @@ namespace Playback
 			}
 		}
 
+		private sealed class CategoryUiContext
+		{
+			public int CategoryId;
+
+			public XtreamCategory Category;
+
+			public CategoryLoadScope Owner;
+
+			internal void Apply()
+			{
+				Owner.Context.Page.liveItems.Add(new M3UEntry(CategoryId, Category.category_name, null, null, Owner.Ratio, Category.category_id.ToString(), null, null, 0, belreren.M3U.UrlTypeEnum.Live));
+			}
+		}
+
 		private sealed class CategoryListLoader
 		{
 			public PlayerPage Page;
@@ -129,6 +194,31 @@ namespace Playback
 			}
 		}
 
+		private sealed class CategoryContext
+		{
+			public CategoryListLoader Loader;
+
+			public double LogoSize;
+
+			internal async Task AddCategoryAsync(XtreamCategory category, int index)
+			{
+				SeriesEntryAdder adder = new SeriesEntryAdder();
+				adder.Context = this;
+				adder.Index = index;
+				adder.Category = category;
+				await DispatcherHelper.RunAsyncOnUI(adder.AddSeriesEntry, DispatcherPriority.Send);
+			}
+
+			internal async Task AddCategoryAsync(MagCategory category, int index)
+			{
+				CategoryItemContext item = new CategoryItemContext();
+				item.Context = this;
+				item.Index = index;
+				item.Category = category;
+				await DispatcherHelper.RunAsyncOnUI(item.AddSeriesEntry, DispatcherPriority.Send);
+			}
+		}
+
 		private sealed class LoadRequest
 		{
 			public string Label;
@@ -142,6 +232,20 @@ namespace Playback
 			internal bool Matches(string e)
 			{
 				return e == Expected;
+			}
+		}
+
+		private sealed class CancelContext2
+		{
+			public PlayerPage Page;
+
+			public string FileName;
+
+			public string Extension;
+
+			internal bool HasExtension(string e)
+			{
+				return e == Extension;
 			}
 		}
 
@@ -190,6 +294,46 @@ namespace Playback
 			}
 		}
 
+		private sealed class SubtitleMenuState
+		{
+			public string TrackName;
+
+			public PlayerPage Page;
+
+			internal void CheckMenuItem(object e)
+			{
+				if (e is MenuItem menuItem)
+				{
+					menuItem.IsChecked = ((string)menuItem.Header == TrackName);
+				}
+			}
+
+			internal void SelectTrack()
+			{
+				Page.Player.AudioTrack = TrackName;
+			}
+		}
+
+		private sealed class AudioDeviceSelector
+		{
+			public string DeviceId;
+
+			public PlayerPage Page;
+
+			internal void SetMenuItemChecked(object e)
+			{
+				if (e is MenuItem menuItem)
+				{
+					menuItem.IsChecked = (menuItem.Uid == DeviceId);
+				}
+			}
+
+			internal void ApplyAudioDevice()
+			{
+				Page.Player.AudioDevice = DeviceId;
+			}
+		}
+
 		private sealed class CancelHandler
 		{
 			public PleaseWait WaitView;
@@ -215,7 +359,7 @@ namespace Playback
 			{
 				PlaylistLoadContext context = new PlaylistLoadContext();
 				context.Handler = this;
-				context.Entries = await PlaylistLoader.LoadFileAsync(Context.FilePath, Context.Page.loadCancellation.Token);
+				context.Entries = await PlaylistLoader.LoadFileAsync(Context.FileName, Context.Page.loadCancellation.Token);
 				if (context.Entries != null && context.Entries.Count > 0)
 				{
 					await DispatcherHelper.RunAsyncOnUI(context.ApplyEntries);
@@ -227,6 +371,20 @@ namespace Playback
 			{
 				WaitView.IsArcsActive = false;
 				Context.Page.DismissTopPage();
+			}
+		}
+
+		private sealed class PlaylistLoadContext
+		{
+			public System.Collections.IList Entries;
+
+			public CancelHandler Handler;
+
+			internal void ApplyEntries()
+			{
+				Handler.Context.Page.liveItems.ReplaceRange((List<M3UEntry>)Entries, Handler.Context.Page.loadCancellation.Token);
+				Handler.Context.Page.VodTab.IsEnabled = false;
+				Handler.Context.Page.LiveEmptyButton.Visibility = Visibility.Collapsed;
 			}
 		}
 
@@ -244,10 +402,37 @@ namespace Playback
 			}
 		}
 
+		private sealed class LoadingPageContext
+		{
+			public EntryAdder Owner;
+
+			public PleaseWait WaitPage;
+
+			internal void Run()
+			{
+				SubtitleHandler handler = new SubtitleHandler();
+				handler.Context = this;
+				handler.Url = Owner.owner.Context.Label;
+				DispatcherHelper.InvokeOnUI(handler.ApplySubtitle);
+				DispatcherHelper.InvokeOnUI(HideWaitPage);
+			}
+
+			internal void HideWaitPage()
+			{
+				WaitPage.IsArcsActive = false;
+				Owner.owner.Context.Page.DismissTopPage();
+			}
+		}
+
 		private async void OnPageEventAsync(object sender, EventArgs e)
 		{
 			LoadStateAsync();
 			await DispatcherHelper.RunAsyncOnUI(LoadTrackLists);
+		}
+
+		private void LoadStateAsync()
+		{
+			DispatcherHelper.CheckInvokeOnUI(ClearTrackMenus);
 		}
 
 		private async Task LoadSourceAsync(belreren.M3U.UrlTypeEnum urlType, CancellationToken token)
@@ -286,6 +471,11 @@ namespace Playback
 			public MagGenre Genre;
 
 			public CategoryLoadScope Owner;
+
+			internal void Apply()
+			{
+				Owner.Context.Page.liveItems.Add(new M3UEntry(Index, Genre.title, null, null, Owner.Ratio, Genre.id, null, null, 0, belreren.M3U.UrlTypeEnum.Live));
+			}
 		}
 
 		private sealed class SeriesEntryAdder
@@ -316,11 +506,62 @@ namespace Playback
 			}
 		}
 
+		private sealed class LiveContext
+		{
+			public LoadRequest Request;
+
+			public PleaseWait WaitPage;
+
+			internal void OnCancelClick(object e, RoutedEventArgs s)
+			{
+				if (Request.Page.loadCancellation != null && !Request.Page.loadCancellation.IsCancellationRequested)
+				{
+					Request.Page.loadCancellation.Cancel();
+				}
+				DispatcherHelper.CheckBeginInvokeOnUI(HideWaitView);
+			}
+
+			internal void HideWaitView()
+			{
+				WaitPage.IsArcsActive = false;
+				Request.Page.DismissTopPage();
+			}
+
+			internal async Task RunAsync()
+			{
+				ReplaceEntriesAction action = new ReplaceEntriesAction();
+				action.Context = this;
+				action.Entries = await PlaylistLoader.LoadFileAsync(Request.Label, Request.Page.loadCancellation.Token);
+				if (action.Entries != null && action.Entries.Count > 0)
+				{
+					await DispatcherHelper.RunAsyncOnUI(action.ReplaceEntries);
+				}
+				DispatcherHelper.InvokeOnUI(HideWaitView);
+			}
+		}
+
 		private sealed partial class ChannelRefresher
 		{
 			public PlaylistSnapshot Source;
 
 			public RefreshContext2 Context;
+
+			internal async Task RefreshAsync()
+			{
+				await Task.Delay(5);
+				if (Source?.GetItems() != null && Source.GetItems().Count > 0)
+				{
+					Context.Page.SeriesColumn.Visibility = (Context.Page.GetLiveLoaded() ? Visibility.Visible : Visibility.Collapsed);
+					Context.Page.seriesItems.Clear();
+					Context.Page.seriesItems.ReplaceRange((List<M3UEntry>)Source.GetItems(), Context.Page.loadCancellation.Token);
+				}
+				Context.WaitPage.IsArcsActive = false;
+				Context.Page.DismissTopPage();
+				if (Context.Page.ControlsGrid.Visibility != Visibility.Visible)
+				{
+					Context.Page.SlidePlaylist();
+				}
+			}
 		}
 	}
 }

@@ -35,5 +35,9 @@ namespace belreren.Classes
         public string UserAgent { get; set; }
 
         public bool ForceUserAgent { get; set; }
+
+        public AccType AccountType { get; set; }
+
+        public bool IsUrlValid { get; set; }
     }
 }

@@ -13,6 +13,6 @@ namespace belreren.Classes
 
         public TextChangedEventHandler SearchBarEvent { get; set; }
 
-        public UIElement Buttons { get; set; }
+        public FrameworkElement Buttons { get; set; }
     }
 }

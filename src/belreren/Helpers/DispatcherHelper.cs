@@ -89,8 +89,7 @@ namespace belreren.Helpers
         public static T InvokeSynchronouslyOnUI<T>(Func<T> callback, DispatcherPriority priority)
         {
             if (UIDispatcher == null) {
-                callback.Invoke();
-                return default(T);
+                return callback.Invoke();
             }
             return UIDispatcher.Invoke(callback, priority, CancellationToken.None);
         }

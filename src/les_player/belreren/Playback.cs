@@ -2,22 +2,10 @@ using libmpv;
 using libmpv.Extensions;
 using libmpv.Player;
 using libthemes;
-using libthemes.Dialogs;
-using libthemes.Foundation;
-using libthemes.Framework;
-using belreren.Custom.Controls;
 using belreren.M3U;
-using belreren.M3U.Downloader;
-using belreren.M3U.M3uLoader;
 using belreren.M3U.Models;
-using belreren.M3U.MxSingle;
 using belreren.M3U.Xtream.Entities;
-using belreren.MainWindow;
-using belreren.MainWindow.MediaStreamLinks;
-using belreren.MainWindow.Views.Pages;
-using belreren.Service;
-using belreren.Xtream_Codes_API;
-using belreren.Xtream_Codes_API.Models;
+using static belreren.MainWindow;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -50,9 +38,9 @@ namespace Playback
 			{
 				this.Player.MediaPaused += new EventHandler(this.OnPositionTimerStopped);
 				this.Player.MediaResumed += new EventHandler(this.OnPositionTimerStarted);
-				this.Player.MediaLoaded += new EventHandler(this.OnPlaybackEndedAsync);
+				this.Player.MediaLoaded += new EventHandler(this.OnMediaLoadedAsync);
 				this.Player.MediaError += new EventHandler<MpvErrorEventArgs>(this.OnPlayerErrorAsync);
-				this.Player.MediaFinished += new EventHandler(this.OnSettingsChangedAsync);
+				this.Player.MediaFinished += new EventHandler(this.OnPlaybackEndedAsync);
 				this.Player.MediaUnloaded += new EventHandler(this.OnSourceChangedAsync);
 				this.Player.MediaTracksChanged += new EventHandler(this.OnPageEventAsync);
 				this.SetVodLoaded(true);
@@ -63,7 +51,7 @@ namespace Playback
 			this.GuideView.LogoImage.Source = null;
 			this.GuideChannelView.LogoChannelView.Source = null;
 			this.GuideChannelView.LogoChannelView.Visibility = Visibility.Hidden;
-			this.SetSearchFilter(RepeatMode.None);
+			this.SetSearchFilter(RepeatMode.Off);
 			this.SetSelectedEntry(null);
 			this.StopRecording(null, new RoutedEventArgs());
 			if (this.positionTimer != null && this.positionTimer.IsEnabled)
@@ -105,7 +93,7 @@ namespace Playback
 					{
 						if (this.seriesMode == 'X')
 						{
-							string apiUrl = this.GetStreamScheme() + "/player_api.php?username=" + this.GetStreamHost() + "&password=" + this.GetStreamPort();
+							string apiUrl = this.GetStreamScheme() + StringResolver.Resolve(-370828545) + this.GetStreamHost() + StringResolver.Resolve(-370821240) + this.GetStreamPort();
 							streamUrl = XtreamApi.BuildStreamUrl(apiUrl, this.GetUsername(), this.GetPassword(), entry.Url, entry.UrlType, entry.StreamType, (entry.UrlType == UrlTypeEnum.Live) ? "not_use" : entry.Id);
 						}
 						else
@@ -249,16 +237,16 @@ namespace Playback
 							switch (repeatMode)
 							{
 							case 0:
-								this.SetSearchFilter(RepeatMode.None);
-								this.FullscreenIconPath.Data = this.GetResource<Geometry>("m11.328021,19.000006l0,-13.999992l2,0l0,13.999992l-2,0z");
+								this.SetSearchFilter(RepeatMode.Off);
+								this.FullscreenIconPath.Data = this.GetResource<Geometry>(StringResolver.Resolve(-370830238));
 								break;
 							case 1:
 								this.SetSearchFilter(RepeatMode.One);
-								this.FullscreenIconPath.Data = this.GetResource<Geometry>("m8.328057,8.000012l5,-5l0,14.000015l-5,-5z");
+								this.FullscreenIconPath.Data = this.GetResource<Geometry>(StringResolver.Resolve(-370830199));
 								break;
 							default:
 								this.SetSearchFilter(RepeatMode.All);
-								this.FullscreenIconPath.Data = this.GetResource<Geometry>("m17.328062,6.000014l3,0l0,11.999992l-3,0l-12,0l0,-3l11.999993,0l-10.999993,-8.999992l0,3l-4,0l0,-5l22,1.136484l0,-0.136476z");
+								this.FullscreenIconPath.Data = this.GetResource<Geometry>(StringResolver.Resolve(-370830192));
 								break;
 							}
 						}
@@ -295,7 +283,7 @@ namespace Playback
 							}
 							else if (this.seriesMode == 'X')
 							{
-								string epgUrl = this.GetStreamScheme() + "/player_api.php?username=" + this.GetStreamHost() + "&password=" + this.GetStreamPort();
+								string epgUrl = this.GetStreamScheme() + StringResolver.Resolve(-370828545) + this.GetStreamHost() + StringResolver.Resolve(-370821240) + this.GetStreamPort();
 								List<XtreamEpgListings> results = await XtreamApi.LoadEpgAsync(epgUrl, this.GetUsername(), this.GetPassword(), entry.Id, this.epgLoadCts.Token);
 								if (results != null)
 								{
@@ -330,7 +318,7 @@ namespace Playback
 				this.Player.Stop();
 				this.IsBuffering = false;
 				string message = ex.Message.SafeTrim();
-				Log.arb("EN PARSING ERROR : " + message);
+				Log.WriteLog("EN PARSING ERROR : " + message);
 				if (message.Length > 70)
 				{
 					string head = message.UnsafeSubstring(0, 70);

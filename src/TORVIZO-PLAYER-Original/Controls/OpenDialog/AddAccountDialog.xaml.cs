@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics;
-using System.Runtime.Remoting.Messaging;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;

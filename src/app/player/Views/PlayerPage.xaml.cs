@@ -19,19 +19,15 @@ using System.Windows.Threading;
 using libmpv.Collections;
 using libmpv.Extensions;
 using libmpv.Host;
-using libmpv.Host.Events;
 using libmpv.Host.Types;
-using libmpv.Models;
 using libmpv.Player;
-using libmpv.Utils;
 using libthemes.Controls.Loaders;
 using belreren;
 using belreren.Classes;
 using belreren.Helpers;
 using belreren.M3U.Models;
-using belreren.M3U.Net.Api;
 using belreren.M3U.Xtream.Entities;
-using ConfigMng = belreren.MainWindow.ConfigMng;
+using static belreren.MainWindow;
 using Path = System.Windows.Shapes.Path;
 
 namespace Playback;
@@ -662,6 +658,12 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
 	public PlayerPage(Account account, PlaylistSnapshot source)
 	{
 		InitializeComponent();
+		RecordingSchedule.OkRecClick += ApplyRecordingSchedule;
+		RecordingSchedule.CancelRecClick += CancelScheduledRecording;
+		GuideChannelView.CancelEpgClick += HideGuideChannelPanel;
+		InfoOverlay.CancelSubDownloaderClick += HideInfoOverlay;
+		InfoOverlay.DownloadFinished += LoadDownloadedSubtitle;
+		KeyboardControl.CloseClick += HideKeyboardPanel;
 		PlayerFont = ConfigMng.Instance.PlayerFontSize;
 		DigitalClockFontSize = ConfigMng.Instance.DigitalClockFontSize;
 		SetLiveLoaded(ConfigMng.Instance.IsLogo);
@@ -1024,7 +1026,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
 	{
 		CategoryHostContext s = new CategoryHostContext();
 		s.Page = this;
-		s.Items = collection;
+		s.Categories = collection;
 		if (liveItems == null)
 		{
 			liveItems = new ManualObservableCollection<M3UEntry>();

@@ -92,6 +92,16 @@ namespace belreren.Controls.OpenDialog
             return result;
         }
 
+        public static void ShowDialog(Account account, bool isEdit)
+        {
+            MainWindow.AddPage(new Addm3UAccountDialog(account, isEdit));
+        }
+
+        public static void CloseDialog()
+        {
+            MainWindow.RemovePage();
+        }
+
         public void NameBoxClear()
         {
             tbName.Text = string.Empty;

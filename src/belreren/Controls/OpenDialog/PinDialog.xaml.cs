@@ -27,6 +27,12 @@ namespace belreren.Controls.OpenDialog
                 if (lp != null && lp.IsPlaying()) {
                     lp.Pause();
                 }
+                if (lp != null) {
+                    lp.ShowPage(new PinDialog(password));
+                }
+                else {
+                    MainWindow.AddPage(new PinDialog(password));
+                }
             });
             await Task.Run(async () => {
                 while (_result == null) {
@@ -35,6 +41,12 @@ namespace belreren.Controls.OpenDialog
             });
 
             DispatcherHelper.CheckBeginInvokeOnUI(() => {
+                if (_localPlayer != null) {
+                    _localPlayer.DismissTopPage();
+                }
+                else {
+                    MainWindow.RemovePage();
+                }
                 if (_localPlayer != null && !_localPlayer.IsPlaying()) {
                     _localPlayer.Play();
                 }

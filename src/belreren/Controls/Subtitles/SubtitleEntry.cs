@@ -14,6 +14,11 @@ namespace belreren.Controls.Subtitles
             _subtitles = subtitles;
         }
 
+        public SubtitleEntry(Subs subtitles, System.Action<string> downloadCompleteAction) : this(subtitles)
+        {
+            DownloadCompleteAction += downloadCompleteAction;
+        }
+
         public string Name => _subtitles.SubFileName;
 
         public string Language => _subtitles.LanguageName;

@@ -22,6 +22,13 @@ namespace belreren.M3U.Models
             UrlType = urlType;
         }
 
+        public M3UEntry(int num, string title, string url, string logoUrl, double logoSize, string id,
+            string streamType, string descr, int useHttpTmpLink, UrlTypeEnum urlType, string epgChannelId)
+            : this(num, title, url, logoUrl, logoSize, id, streamType, descr, useHttpTmpLink, urlType)
+        {
+            EpgChannelId = epgChannelId;
+        }
+
         
         public int Index { get; set; }
         public string Title { get; set; }
@@ -32,6 +39,7 @@ namespace belreren.M3U.Models
         public int UseHttpTmpLink { get; set; }
         public string Description { get; set; }
         public double LogoSize { get; set; }
+        public string EpgChannelId { get; set; }
 
         public ImageSource Logo {
             get => _logo;

@@ -26,7 +26,7 @@ namespace Playback
 	{
 		private void StartRecording()
 		{
-			MainWindow.Log.arb(StringResolver.Resolve(-370807170));
+			MainWindow.Log.WriteLog(StringResolver.Resolve(-370807170));
 			if (StringExtensions.IsNullOrEmpty(MainWindow.ConfigMng.Instance.RecordingLocation))
 			{
 				MainWindow.ConfigMng.Instance.RecordingLocation = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), StringResolver.Resolve(-370825980), StringResolver.Resolve(-370825880));
@@ -66,7 +66,7 @@ namespace Playback
 		private void StopRecording()
 		{
 			this.StopRecording(null, new RoutedEventArgs());
-			MainWindow.Log.arb(StringResolver.Resolve(-370807245));
+			MainWindow.Log.WriteLog(StringResolver.Resolve(-370807245));
 		}
 
 		private void HandleScheduleStop()
@@ -76,7 +76,7 @@ namespace Playback
 				this.scheduleTimer.Stop();
 				SchedulerService.ClearSchedules();
 				this.StopRecording(null, new RoutedEventArgs());
-				MainWindow.Log.arb(StringResolver.Resolve(-370807245));
+				MainWindow.Log.WriteLog(StringResolver.Resolve(-370807245));
 			}
 		}
 
@@ -123,6 +123,35 @@ namespace Playback
 				context.Index = index;
 				context.Category = category;
 				await DispatcherHelper.RunAsyncOnUI(new Action(context.AddMagCategoryEntry), DispatcherPriority.Send);
+			}
+		}
+
+		private sealed class CategoryLoadContext
+		{
+			public PlayerPage Page;
+
+			public System.Collections.IList Categories;
+
+			internal async Task LoadCategoriesAsync()
+			{
+				CategoryListOwner owner = new CategoryListOwner();
+				owner.Filter = this;
+				owner.Delay = MainWindow.ConfigMng.Instance.LogoSize;
+				if (Page.seriesMode == 'X')
+				{
+					await Categories.ForEachAsync<XtreamCategory>(owner.LoadXtreamCategoryAsync);
+				}
+				else
+				{
+					await Categories.ForEachAsync<MagCategory>(owner.LoadMagCategoryAsync);
+				}
+				DispatcherHelper.InvokeOnUI(ApplyItems, DispatcherPriority.Send);
+			}
+
+			internal void ApplyItems()
+			{
+				Page.vodEntries = ((Page.vodItems.Count > 0) ? new List<M3UEntry>(Page.vodItems) : new List<M3UEntry>());
+				Page.VodEmptyButton.IsEnabled = true;
 			}
 		}
 
@@ -352,6 +381,30 @@ namespace Playback
 			}
 		}
 
+		private sealed class SubtitleTrackContext
+		{
+			public string currentTrack;
+
+			public PlayerPage owner;
+
+			internal void AddTrackItem(KeyValuePair<string, string> item)
+			{
+				if (StringExtensions.Any(item.Key))
+				{
+					MenuItem menuItem = new MenuItem
+					{
+						Header = item.Key
+					};
+					if (currentTrack == item.Value)
+					{
+						menuItem.IsChecked = true;
+					}
+					menuItem.Click += owner.OnAspectMenuClick;
+					owner.MoveUpMenuItem.Items.Add(menuItem);
+				}
+			}
+		}
+
 		private sealed class ErrorRecoveryContext
 		{
 			public PlayerPage owner;
@@ -361,7 +414,7 @@ namespace Playback
 			internal void OnPlayerError()
 			{
 				owner.NotificationMessage = errorArgs.Text;
-				MainWindow.Log.arb(StringResolver.Resolve(-370830079) + errorArgs.Text + StringResolver.Resolve(-370827918));
+				MainWindow.Log.WriteLog(StringResolver.Resolve(-370830079) + errorArgs.Text + StringResolver.Resolve(-370827918));
 				owner.TitleText.Text = StringExtensions.Empty;
 				owner.Player.Stop();
 				owner.ResetPlaybackState();

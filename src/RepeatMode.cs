@@ -1,0 +1,6 @@
+public enum RepeatMode
+{
+    Off = 0,
+    One = 1,
+    All = 2
+}

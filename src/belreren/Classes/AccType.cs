@@ -1,0 +1,7 @@
+namespace belreren.Classes
+{
+    public enum AccType
+    {
+        M3U
+    }
+}

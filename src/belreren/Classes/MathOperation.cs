@@ -1,0 +1,10 @@
+namespace belreren.Classes
+{
+    public enum MathOperation
+    {
+        Add,
+        Subtract,
+        Multiply,
+        Divide
+    }
+}

@@ -1,0 +1,7 @@
+namespace belreren.Controls.MessageBox
+{
+    public enum MessageBoxId
+    {
+        OkOnly
+    }
+}

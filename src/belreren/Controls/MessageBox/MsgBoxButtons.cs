@@ -1,0 +1,8 @@
+namespace belreren.Controls.MessageBox
+{
+    public enum MsgBoxButtons
+    {
+        Ok,
+        YesNoCancel
+    }
+}

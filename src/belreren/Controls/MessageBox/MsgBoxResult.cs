@@ -1,0 +1,10 @@
+namespace belreren.Controls.MessageBox
+{
+    public enum MsgBoxResult
+    {
+        Ok,
+        Yes,
+        No,
+        Cancel
+    }
+}

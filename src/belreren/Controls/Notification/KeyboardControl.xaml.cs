@@ -1,0 +1,28 @@
+namespace belreren.Controls.Notification
+{
+    using System.Windows;
+    using System.Windows.Controls;
+
+    // The help panel that lists the player's keyboard shortcuts.
+    public partial class KeyboardControl : UserControl
+    {
+        public static readonly RoutedEvent CloseClickEvent = EventManager.RegisterRoutedEvent(
+            nameof(CloseClick), RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(KeyboardControl));
+
+        public KeyboardControl()
+        {
+            InitializeComponent();
+        }
+
+        public event RoutedEventHandler CloseClick
+        {
+            add => AddHandler(CloseClickEvent, value);
+            remove => RemoveHandler(CloseClickEvent, value);
+        }
+
+        private void CloseButtonOnClick(object sender, RoutedEventArgs e)
+        {
+            RaiseEvent(new RoutedEventArgs(CloseClickEvent, this));
+        }
+    }
+}

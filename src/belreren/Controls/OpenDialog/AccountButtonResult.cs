@@ -1,0 +1,9 @@
+namespace belreren.Controls.OpenDialog
+{
+    public enum AccountButtonResult
+    {
+        Yes,
+        No,
+        Cancel
+    }
+}

@@ -1,0 +1,21 @@
+using belreren.Classes;
+
+namespace belreren.Controls.OpenDialog
+{
+    public class AccountDialogResult
+    {
+        public AccountDialogResult(AccountButtonResult button, Account account)
+        {
+            Button = button;
+            Account = account;
+        }
+
+        public AccountButtonResult Button { get; }
+
+        public Account Account { get; }
+
+        public string AccTextBoxResultOne => Account?.Address;
+
+        public string AccTextBoxResultTwo => Account?.Name;
+    }
+}

@@ -1,0 +1,4 @@
+namespace belreren.Controls.Subtitles
+{
+    public delegate void DownloadedSubEventHandler(object sender, DownloadedSubEventArgs e);
+}

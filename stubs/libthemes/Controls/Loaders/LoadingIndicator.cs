@@ -1,0 +1,60 @@
+// Stand-in for libthemes' LoadingIndicator: a small spinning arc shown while IsActive is true.
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using System.Windows.Media.Animation;
+using System.Windows.Shapes;
+
+namespace libthemes.Controls.Loaders
+{
+    public class LoadingIndicator : ContentControl
+    {
+        public static readonly DependencyProperty IsActiveProperty = DependencyProperty.Register(
+            "IsActive", typeof(bool), typeof(LoadingIndicator), new PropertyMetadata(false, OnIsActiveChanged));
+
+        public bool IsActive
+        {
+            get { return (bool)GetValue(IsActiveProperty); }
+            set { SetValue(IsActiveProperty, value); }
+        }
+
+        private readonly RotateTransform rotate = new RotateTransform();
+        private readonly Path arc;
+
+        public LoadingIndicator()
+        {
+            Width = 40;
+            Height = 40;
+            IsHitTestVisible = false;
+            arc = new Path
+            {
+                Data = Geometry.Parse("M 20,2 A 18,18 0 0 1 38,20"),
+                StrokeThickness = 4,
+                Stroke = Brushes.White,
+                RenderTransformOrigin = new Point(0.5, 0.5),
+                RenderTransform = rotate,
+                Width = 40,
+                Height = 40
+            };
+            arc.SetResourceReference(Shape.StrokeProperty, "AccentColorBrush");
+            Content = arc;
+            Loaded += (s, e) => Update();
+            Update();
+        }
+
+        private static void OnIsActiveChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ((LoadingIndicator)d).Update();
+        }
+
+        private void Update()
+        {
+            arc.Visibility = IsActive ? Visibility.Visible : Visibility.Hidden;
+            if (IsActive)
+                rotate.BeginAnimation(RotateTransform.AngleProperty, new DoubleAnimation(0, 360, TimeSpan.FromSeconds(1)) { RepeatBehavior = RepeatBehavior.Forever });
+            else
+                rotate.BeginAnimation(RotateTransform.AngleProperty, null);
+        }
+    }
+}
