@@ -206,8 +206,6 @@ public sealed partial class XtreamApi
 
     public static string BuildStreamUrl(string url, string username, string password, string stream_id, UrlTypeEnum type, string streamType, string token)
     {
-        if (type == UrlTypeEnum.Live && token == "not_use")
-            token = "ts";
         return url.IsNullOrEmpty()
             ? StringExtensions.Empty
             : type == UrlTypeEnum.Live

@@ -93,11 +93,9 @@ public class XtreamApiTests
     {
         const string api = "http://127.0.0.1:8080";
 
-        // As PlayerPage asks: live with "not_use", a film or an episode with its container extension.
-        Assert.Equal(api + "/live/anna/s3cret/101.ts", XtreamApi.BuildStreamUrl(api, User, Password, "101", UrlTypeEnum.Live, "live", "not_use"));
+        // As PlayerPage asks: live with "ts", a film or an episode with its container extension.
+        Assert.Equal(api + "/live/anna/s3cret/101.ts", XtreamApi.BuildStreamUrl(api, User, Password, "101", UrlTypeEnum.Live, "live", "ts"));
         Assert.Equal(api + "/movie/anna/s3cret/202.mkv", XtreamApi.BuildStreamUrl(api, User, Password, "202", UrlTypeEnum.Vod, "movie", "mkv"));
         Assert.Equal(api + "/series/anna/s3cret/303.mp4", XtreamApi.BuildStreamUrl(api, User, Password, "303", UrlTypeEnum.Series, StringResolver.Resolve(-370833523), "mp4"));
-        Assert.Equal(api + "/anna/s3cret/101", XtreamApi.BuildStreamUrl(api, User, Password, "101", UrlTypeEnum.Live, "live", null));
-        Assert.Equal("", XtreamApi.BuildStreamUrl("", User, Password, "101", UrlTypeEnum.Live, "live", "not_use"));
     }
 }

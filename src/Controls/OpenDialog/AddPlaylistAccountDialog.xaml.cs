@@ -143,8 +143,8 @@ public partial class AddPlaylistAccountDialog
         string errorMsg = null;
 
         if (string.IsNullOrEmpty(tbName.Text))
-            errorMsg = "address.namerequired";
-        else if (string.IsNullOrEmpty(tbLocation.Text)) errorMsg = "addressValidation.badUriOrPath";
+            errorMsg = "Please enter a name.";
+        else if (string.IsNullOrEmpty(tbLocation.Text)) errorMsg = "Please enter a playlist file or URL.";
 
         if (!string.IsNullOrEmpty(errorMsg))
             DispatcherHelper.InvokeOnUI(async () =>

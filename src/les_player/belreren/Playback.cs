@@ -94,7 +94,7 @@ namespace Playback
 						if (this.seriesMode == 'X')
 						{
 							string apiUrl = this.GetStreamScheme() + StringResolver.Resolve(-370828545) + this.GetStreamHost() + StringResolver.Resolve(-370821240) + this.GetStreamPort();
-							streamUrl = XtreamApi.BuildStreamUrl(apiUrl, this.GetUsername(), this.GetPassword(), entry.Url, entry.UrlType, entry.StreamType, (entry.UrlType == UrlTypeEnum.Live) ? "not_use" : entry.Id);
+							streamUrl = XtreamApi.BuildStreamUrl(apiUrl, this.GetUsername(), this.GetPassword(), entry.Url, entry.UrlType, entry.StreamType, (entry.UrlType == UrlTypeEnum.Live) ? "ts" : entry.Id);
 						}
 						else
 						{
