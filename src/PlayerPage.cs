@@ -455,11 +455,12 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
     }
     System.DateTime now = System.DateTime.Now;
     System.DateTime? nullable = new System.DateTime?();
-    if (this.RecordingSchedule.IsEnd && (this.RecordingSchedule.EndHour > now.Hour || this.RecordingSchedule.EndMinute > now.Minute))
+    System.DateTime minute = now.AddTicks(-(now.Ticks % TimeSpan.TicksPerMinute));
+    if (this.RecordingSchedule.IsEnd && new System.DateTime(endDate.Year, endDate.Month, endDate.Day, this.RecordingSchedule.EndHour, this.RecordingSchedule.EndMinute, 0) > minute)
       nullable = new System.DateTime?(new System.DateTime(endDate.Year, endDate.Month, endDate.Day, this.RecordingSchedule.EndHour, this.RecordingSchedule.EndMinute, 0));
     if (!this.RecordingSchedule.IsStart)
       return;
-    if (this.RecordingSchedule.StartHour >= now.Hour || this.RecordingSchedule.StartMinute >= now.Minute)
+    if (new System.DateTime(startDate.Year, startDate.Month, startDate.Day, this.RecordingSchedule.StartHour, this.RecordingSchedule.StartMinute, 0) >= minute)
     {
       System.DateTime start = new System.DateTime(startDate.Year, startDate.Month, startDate.Day, this.RecordingSchedule.StartHour, this.RecordingSchedule.StartMinute, 0);
       SchedulerService.ScheduleRecording(start, nullable);

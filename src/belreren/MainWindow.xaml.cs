@@ -90,6 +90,7 @@ namespace belreren
 
         private void MainWindow_OnClosing(object sender, CancelEventArgs e)
         {
+            ViewSwitcher(ViewState.Normal);
             ConfigMng.Instance.IsMaximized = (AppWindow.WindowState == WindowState.Maximized);
             ConfigMng.Instance.Width = AppWindow.Width;
             ConfigMng.Instance.Height = AppWindow.Height;

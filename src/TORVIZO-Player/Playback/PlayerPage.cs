@@ -25,45 +25,10 @@ namespace Playback
 			PlaybackContext context = new PlaybackContext();
 			context.owner = this;
 			context.url = source.IsNullOrEmpty() ? StringResolver.Resolve(-370830071) : source;
-			if (liveLoadCts != null && !liveLoadCts.IsCancellationRequested)
+			if (!await BeginCategoryLoadAsync(context.url, title))
 			{
-				liveLoadCts.Cancel();
-				liveLoadCts = null;
+				return;
 			}
-			if (FilterText.Any())
-			{
-				ClearFilter();
-			}
-			string pin = ConfigMng.Instance.Pin;
-			if (pin.Any() && (context.url == StringResolver.Resolve(-370830071) || title.IndexOfAnyArrayInsensitive(new string[4]
-			{
-				StringResolver.Resolve(-370829910),
-				StringResolver.Resolve(-370829916),
-				StringResolver.Resolve(-370829890),
-				StringResolver.Resolve(-370819828)
-			}) != -1))
-			{
-				MsgBoxResult result = await PinDialog.Show(pin, this);
-				if (result != MsgBoxResult.Yes)
-				{
-					if (result == MsgBoxResult.No)
-					{
-						NotificationMessage = StringResolver.Resolve(-370829883);
-					}
-					return;
-				}
-			}
-			if (!title.IsNullOrEmpty())
-			{
-				NotificationMessage = string.Concat(StringResolver.Resolve(-370831050), title);
-			}
-			if (loadCancellation != null && !loadCancellation.IsCancellationRequested)
-			{
-				loadCancellation.Cancel();
-				loadCancellation = null;
-			}
-			loadCancellation = new CancellationTokenSource();
-			liveLoadCts = new CancellationTokenSource();
 			context.waitPage = new PleaseWait();
 			context.waitPage.CancelClick += context.OnCancelClick;
 			ShowPage(context.waitPage);
@@ -76,21 +41,34 @@ namespace Playback
 			CancelContext context = new CancelContext();
 			context.Page = this;
 			context.Label = source;
+			if (context.Label.IsNullOrEmpty())
+			{
+				context.Label = StringResolver.Resolve(-370830071);
+			}
+			if (!await BeginCategoryLoadAsync(context.Label, title))
+			{
+				return;
+			}
+			context.WaitPage = new PleaseWait();
+			context.WaitPage.CancelClick += context.OnCancelClick;
+			ShowPage(context.WaitPage);
+			VodColumn.Visibility = Visibility.Collapsed;
+			await Task.Run(context.RunLoadAsync, loadCancellation.Token);
+		}
+
+		private async Task<bool> BeginCategoryLoadAsync(string label, string title)
+		{
 			if (liveLoadCts != null && !liveLoadCts.IsCancellationRequested)
 			{
 				liveLoadCts.Cancel();
 				liveLoadCts = null;
-			}
-			if (context.Label.IsNullOrEmpty())
-			{
-				context.Label = StringResolver.Resolve(-370830071);
 			}
 			if (FilterText.Any())
 			{
 				ClearFilter();
 			}
 			string pin = ConfigMng.Instance.Pin;
-			if (pin.Any() && (context.Label == StringResolver.Resolve(-370830071) || title.IndexOfAnyArrayInsensitive(new string[4]
+			if (pin.Any() && (label == StringResolver.Resolve(-370830071) || title.IndexOfAnyArrayInsensitive(new string[4]
 			{
 				StringResolver.Resolve(-370829910),
 				StringResolver.Resolve(-370829916),
@@ -105,7 +83,7 @@ namespace Playback
 					{
 						NotificationMessage = StringResolver.Resolve(-370829883);
 					}
-					return;
+					return false;
 				}
 			}
 			if (!title.IsNullOrEmpty())
@@ -119,11 +97,7 @@ namespace Playback
 			}
 			loadCancellation = new CancellationTokenSource();
 			liveLoadCts = new CancellationTokenSource();
-			context.WaitPage = new PleaseWait();
-			context.WaitPage.CancelClick += context.OnCancelClick;
-			ShowPage(context.WaitPage);
-			VodColumn.Visibility = Visibility.Collapsed;
-			await Task.Run(context.RunLoadAsync, loadCancellation.Token);
+			return true;
 		}
 
 		private sealed class CategoryLoadScope

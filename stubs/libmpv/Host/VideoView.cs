@@ -116,6 +116,7 @@ namespace libmpv.Host
             base.OnDrop(e);
             if (e.Data.GetData(DataFormats.FileDrop) is string[] files && files.Length > 0)
                 VideoDragDrop?.Invoke(this, new MouseDragDropEventArgs(files));
+            e.Handled = true;
         }
 
         protected override void OnPreviewKeyDown(KeyEventArgs e)

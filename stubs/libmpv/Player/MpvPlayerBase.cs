@@ -202,11 +202,7 @@ namespace libmpv.Player
             var cts = new CancellationTokenSource();
             recording = cts;
             string source = CurrentUrl;
-            Task.Run(() => RecordAsync(source, filePath, cts.Token)).ContinueWith(t => dispatcher.BeginInvoke(new Action(() =>
-            {
-                if (recording == cts) recording = null;
-                cts.Dispose();
-            })));
+            Task.Run(() => RecordAsync(source, filePath, cts.Token));
         }
 
         public void StopRecording()
@@ -299,13 +295,13 @@ namespace libmpv.Player
         {
             if (gen != generation) return;
             IsPausedForCache = false;
-            if (open.IsFaulted)
+            if (open.IsFaulted || open.IsCanceled)
             {
-                Exception error = open.Exception.GetBaseException();
+                string message = open.Exception?.GetBaseException().Message ?? "Timed out opening " + CurrentUrl;
                 CurrentUrl = null;
                 MediaTitle = null;
                 Display();
-                MediaError?.Invoke(this, new MpvErrorEventArgs(error.Message));
+                MediaError?.Invoke(this, new MpvErrorEventArgs(message));
                 return;
             }
             Duration = open.Result;

@@ -1,5 +1,4 @@
 // Stand-in for libthemes' SysCommands: window dragging and keeping the display awake during playback.
-using System;
 using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Input;
@@ -18,13 +17,6 @@ namespace libthemes.Shells
         public static void CaptionDragMove(Window window, Point screenPoint)
         {
             if (window == null || Mouse.LeftButton != MouseButtonState.Pressed) return;
-            if (window.WindowState == WindowState.Maximized)
-            {
-                double ratio = window.ActualWidth > 0 ? (screenPoint.X - window.Left) / window.ActualWidth : 0.5;
-                window.WindowState = WindowState.Normal;
-                window.Left = screenPoint.X - window.Width * Math.Max(0, Math.Min(1, ratio));
-                window.Top = screenPoint.Y - 10;
-            }
             window.DragMove();
         }
 

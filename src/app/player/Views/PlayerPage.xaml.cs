@@ -1139,7 +1139,8 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
 	private void RemoveOverlay(UIElement control)
 	{
 		PageHost.Children.Remove(control);
-		PageHost.Visibility = Visibility.Collapsed;
+		if (PageHost.Children.Count == 0)
+			PageHost.Visibility = Visibility.Collapsed;
 		RootPage.Focus();
 	}
 
@@ -1150,6 +1151,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
 
 	private void OnDrop(object sender, DragEventArgs e)
 	{
+		e.Handled = true;
 		if (Player != null && e.Data.GetDataPresent(DataFormats.FileDrop) && e.Data.GetData(DataFormats.FileDrop) is string[] s)
 		{
 			LoadDroppedFiles(s);
