@@ -1,8 +1,11 @@
+using System;
 using System.IO;
-using System.Net.Http;
+using System.Net;
 using libmpv.Extensions;
+using libmpv.HttpWeb;
 using belreren.Classes;
 
+// The status that an M3U account's address answers: the HTTP status of a URL, 200 or 404 for a file.
 public static class Auth
 {
     public static int ValidateAccount(Account account)
@@ -14,22 +17,15 @@ public static class Auth
         }
         try
         {
-            using (HttpClient client = new HttpClient())
-            using (HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, address))
+            using (HttpWebClient client = new HttpWebClient { UserAgent = account.UserAgent, AllowAutoRedirect = true })
+            using (client.OpenRead(new Uri(address)))
             {
-                if (!string.IsNullOrEmpty(account.UserAgent))
-                {
-                    request.Headers.TryAddWithoutValidation("User-Agent", account.UserAgent);
-                }
-                using (HttpResponseMessage response = client.Send(request, HttpCompletionOption.ResponseHeadersRead))
-                {
-                    return (int)response.StatusCode;
-                }
+                return 200;
             }
         }
-        catch
+        catch (WebException e)
         {
-            return 0;
+            return (int)((e.Response as HttpWebResponse)?.StatusCode ?? 0);
         }
     }
 }

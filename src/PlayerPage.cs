@@ -456,13 +456,14 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
     System.DateTime now = System.DateTime.Now;
     System.DateTime? nullable = new System.DateTime?();
     System.DateTime minute = now.AddTicks(-(now.Ticks % TimeSpan.TicksPerMinute));
-    if (this.RecordingSchedule.IsEnd && new System.DateTime(endDate.Year, endDate.Month, endDate.Day, this.RecordingSchedule.EndHour, this.RecordingSchedule.EndMinute, 0) > minute)
-      nullable = new System.DateTime?(new System.DateTime(endDate.Year, endDate.Month, endDate.Day, this.RecordingSchedule.EndHour, this.RecordingSchedule.EndMinute, 0));
+    System.DateTime end = new System.DateTime(endDate.Year, endDate.Month, endDate.Day, this.RecordingSchedule.EndHour, this.RecordingSchedule.EndMinute, 0);
+    if (this.RecordingSchedule.IsEnd && end > minute)
+      nullable = new System.DateTime?(end);
     if (!this.RecordingSchedule.IsStart)
       return;
-    if (new System.DateTime(startDate.Year, startDate.Month, startDate.Day, this.RecordingSchedule.StartHour, this.RecordingSchedule.StartMinute, 0) >= minute)
+    System.DateTime start = new System.DateTime(startDate.Year, startDate.Month, startDate.Day, this.RecordingSchedule.StartHour, this.RecordingSchedule.StartMinute, 0);
+    if (start >= minute)
     {
-      System.DateTime start = new System.DateTime(startDate.Year, startDate.Month, startDate.Day, this.RecordingSchedule.StartHour, this.RecordingSchedule.StartMinute, 0);
       SchedulerService.ScheduleRecording(start, nullable);
       this.NotificationText.Text = StringResolver.Resolve(-370807719) + start.ToString((IFormatProvider) CultureInfo.InvariantCulture);
       this.scheduleTimer.Start();

@@ -11,7 +11,6 @@ using belreren.M3U;
 using belreren.M3U.Models;
 using belreren.M3U.Xtream.Entities;
 using libmpv.HttpWeb;
-using libmpv.Json;
 
 public sealed partial class PlaylistLoader
 {
@@ -165,7 +164,7 @@ public sealed partial class PlaylistLoader
             return new M3UEntry(index, title, url, logo, logoSize, id, group, null, 0, UrlTypeEnum.Live);
         }
 
-        // The list's logo size is a setting of the main window; without it (no window yet) the settings' default.
+        // The list's logo size is a setting of the main window; where no window can exist (the tests), the settings' default.
         private static double LogoSize()
         {
             try
@@ -192,16 +191,7 @@ public sealed partial class PlaylistLoader
         {
             Uri portal = new Uri(PortalClient.PortalAddress());
             string host = string.Format(StringResolver.Resolve(-370822817), portal.Host, portal.Port);
-            using (HttpWebClient client = new HttpWebClient())
-            {
-                client.UserAgent = PortalClient.UserAgent();
-                client.Accept = LookupStrings.SecondName;
-                client.AllowAutoRedirect = true;
-                client.AutomaticDecompression = true;
-                client.HttpProxy = PortalClient.HttpProxy();
-                string content = client.DownloadString(new Uri(host + StringResolver.Resolve(-370832387) + Username + StringResolver.Resolve(-370832868) + Password));
-                return string.IsNullOrEmpty(content) ? null : JsonSerializer.DeserializeObject<MagPlayerApi>(content);
-            }
+            return PortalClient.RequestAsync<MagPlayerApi>(host, StringResolver.Resolve(-370832387) + Username + StringResolver.Resolve(-370832868) + Password, null, null, CancellationToken.None).GetAwaiter().GetResult();
         }
     }
 }

@@ -318,16 +318,6 @@ namespace belreren
             Instance.PageBlurEffect();
         }
 
-        public static void AddModalDialog(Page dialog)
-        {
-            AddPage(dialog);
-        }
-
-        public static void RemoveModalDialog()
-        {
-            RemovePage();
-        }
-
         public static void RemovePage()
         {
             Instance.PageRemover();

@@ -1214,7 +1214,7 @@ public sealed partial class PortalClient
     /// Web请求方法 / Web request method
     /// </summary>
     /// <typeparam name="T">返回数据类型 / Return data type</typeparam>
-    private static async Task<T> RequestAsync<T>(string hostUrl, string path, string mac, string token, CancellationToken cancellationToken)
+    internal static async Task<T> RequestAsync<T>(string hostUrl, string path, string mac, string token, CancellationToken cancellationToken)
     {
         HttpRequestWorker<T> worker = new HttpRequestWorker<T>();
         worker.hostUrl = hostUrl;

@@ -144,25 +144,6 @@ namespace belreren.Config
                                 Instance.DigitalClockFontSize = 26.667;
                             }
 
-                            if (Instance.SortType < 0 || Instance.SortType > 2)
-                            {
-                                Instance.SortType = 0;
-                            }
-
-                            if (Instance.RepeatMode < 0 || Instance.RepeatMode > 2)
-                            {
-                                Instance.RepeatMode = 0;
-                            }
-
-                            if (Instance.DigitalClockAlignment < 0 || Instance.DigitalClockAlignment > 3)
-                            {
-                                Instance.DigitalClockAlignment = 0;
-                            }
-
-                            Instance.HeaderFields ??= string.Empty;
-                            Instance.Referrer ??= string.Empty;
-                            Instance.HttpProxy ??= string.Empty;
-
                             if (Instance.AudioDevice.IsNullOrEmpty())
                             {
                                 Instance.AudioDevice = string.Empty;

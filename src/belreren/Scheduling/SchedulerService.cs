@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Globalization;
 
 namespace belreren.Scheduling
@@ -49,15 +50,7 @@ namespace belreren.Scheduling
 
         public static ScheduleEntry GetNextEntry()
         {
-            ScheduleEntry next = null;
-            foreach (ScheduleEntry entry in entries)
-            {
-                if (next == null || entry.Time < next.Time)
-                {
-                    next = entry;
-                }
-            }
-            return next;
+            return entries.MinBy(entry => entry.Time);
         }
 
         public static ScheduledAction CheckSchedules()

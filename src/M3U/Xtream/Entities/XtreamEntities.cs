@@ -5,18 +5,8 @@ namespace belreren.M3U.Xtream.Entities
     // player_api.php (and panel_api.php) without action: {"user_info":{..},"server_info":{..}}
     public class XtreamPlayerApi
     {
-        public XtreamUserInfo user_info { get; set; }
+        public MagUserInfo user_info { get; set; }
         public XtreamServerInfo server_info { get; set; }
-    }
-
-    public class XtreamUserInfo
-    {
-        public string username { get; set; }
-        public string password { get; set; }
-        public string status { get; set; }
-        public string exp_date { get; set; }
-        public string active_cons { get; set; }
-        public string max_connections { get; set; }
     }
 
     public class XtreamServerInfo

@@ -100,7 +100,7 @@ namespace belreren.Controls.OpenDialog
             DispatcherHelper.CheckBeginInvokeOnUI(() =>
             {
                 var dialog = new AddAccountDialog(account, isEdit);
-                MainWindow.AddModalDialog(dialog);
+                MainWindow.AddPage(dialog);
             });
 
             await Task.Run(async () =>
@@ -109,7 +109,7 @@ namespace belreren.Controls.OpenDialog
                     await Task.Delay(100);
             });
 
-            DispatcherHelper.CheckBeginInvokeOnUI(MainWindow.RemoveModalDialog);
+            DispatcherHelper.CheckBeginInvokeOnUI(MainWindow.RemovePage);
 
             var res = _result;
             _result = null;

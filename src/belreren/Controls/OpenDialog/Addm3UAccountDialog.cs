@@ -78,7 +78,7 @@ namespace belreren.Controls.OpenDialog
 
         public static async Task<AccountDialogResult> Show(Account account, bool isEdit)
         {
-            DispatcherHelper.CheckBeginInvokeOnUI(() => ShowDialog(account, isEdit));
+            DispatcherHelper.CheckBeginInvokeOnUI(() => MainWindow.AddPage(new Addm3UAccountDialog(account, isEdit)));
             await Task.Run(async () =>
             {
                 while (_result == null)
@@ -86,20 +86,10 @@ namespace belreren.Controls.OpenDialog
                     await Task.Delay(100);
                 }
             });
-            DispatcherHelper.CheckBeginInvokeOnUI(CloseDialog);
+            DispatcherHelper.CheckBeginInvokeOnUI(MainWindow.RemovePage);
             var result = _result;
             _result = null;
             return result;
-        }
-
-        public static void ShowDialog(Account account, bool isEdit)
-        {
-            MainWindow.AddPage(new Addm3UAccountDialog(account, isEdit));
-        }
-
-        public static void CloseDialog()
-        {
-            MainWindow.RemovePage();
         }
 
         public void NameBoxClear()

@@ -8,7 +8,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using System.Windows.Media.Imaging;
 using libmpv.Extensions;
 using Playback;
 using belreren.Classes;
@@ -50,7 +49,7 @@ namespace belreren.Pages.Other
                 AddButton(buttons, "+ M3U", () => _current.AddAccount(0));
                 AddButton(buttons, "+ Xtream", () => _current.AddAccount(1));
                 AddButton(buttons, "+ MAG", () => _current.AddAccount(2));
-                MainWindow.SetPageCustomization(new PageCustomization { MainTitle = "Library", SearchBarEvent = (s, e) => _current.ShowAccounts(), Buttons = buttons });
+                MainWindow.SetPageCustomization(new PageCustomization { MainTitle = "Library", SearchBarEvent = (s, e) => _current.FilterAccounts(), Buttons = buttons });
             }
             _current.ShowAccounts();
         }
@@ -79,23 +78,32 @@ namespace belreren.Pages.Other
             {
                 accounts = accounts.OrderByDescending(a => a.Name, StringComparer.CurrentCultureIgnoreCase);
             }
-            string filter = MainWindow.GetSearchBarText();
             AccountsPanel.Children.Clear();
             AccountsPanel.Orientation = cfg.AccountView ? Orientation.Vertical : Orientation.Horizontal;
             foreach (Account account in accounts)
             {
-                if (filter.IsNullOrEmpty() || (account.Name ?? string.Empty).IndexOf(filter, StringComparison.CurrentCultureIgnoreCase) >= 0)
-                {
-                    AccountsPanel.Children.Add(CreateItem(account, cfg.AccountSize, cfg.AccountView));
-                }
+                AccountsPanel.Children.Add(CreateItem(account, cfg.AccountSize, cfg.AccountView));
             }
-            MainWindow.SetTitleCountItems(AccountsPanel.Children.Count);
+            FilterAccounts();
+        }
+
+        private void FilterAccounts()
+        {
+            string filter = MainWindow.GetSearchBarText();
+            int count = 0;
+            foreach (Button item in AccountsPanel.Children)
+            {
+                bool match = filter.IsNullOrEmpty() || (((Account)item.Tag).Name ?? string.Empty).IndexOf(filter, StringComparison.CurrentCultureIgnoreCase) >= 0;
+                item.Visibility = match ? Visibility.Visible : Visibility.Collapsed;
+                count += match ? 1 : 0;
+            }
+            MainWindow.SetTitleCountItems(count);
         }
 
         private Button CreateItem(Account account, double size, bool listView)
         {
             double width = listView ? size / 2 : size;
-            var poster = new Image { Width = width, Height = width * 1.4, Stretch = Stretch.Uniform, Source = new BitmapImage(new Uri("pack://application:,,,/Resources/NoImage.png")) };
+            var poster = new Image { Width = width, Height = width * 1.4, Stretch = Stretch.Uniform, Source = ImageExtensions.DefaultImage };
             var name = new TextBlock { Text = account.Name, Margin = new Thickness(6), VerticalAlignment = VerticalAlignment.Center, TextTrimming = TextTrimming.CharacterEllipsis };
             if (!listView)
             {
@@ -104,7 +112,7 @@ namespace belreren.Pages.Other
             var panel = new StackPanel { Orientation = listView ? Orientation.Horizontal : Orientation.Vertical };
             panel.Children.Add(poster);
             panel.Children.Add(name);
-            var item = new Button { Content = panel, Margin = new Thickness(6), Padding = new Thickness(4), HorizontalContentAlignment = HorizontalAlignment.Left, ContextMenu = new ContextMenu() };
+            var item = new Button { Content = panel, Tag = account, Margin = new Thickness(6), Padding = new Thickness(4), HorizontalContentAlignment = HorizontalAlignment.Left, ContextMenu = new ContextMenu() };
             item.Click += (s, e) => OpenAccount(account);
             var edit = new MenuItem { Header = "Edit" };
             edit.Click += (s, e) => EditAccount(account);
@@ -223,7 +231,7 @@ namespace belreren.Pages.Other
                     case 1:
                         XtreamApi.SetUserAgent(account.UserAgent);
                         snapshot = await Task.Run(() => XtreamApi.LoadAccountAsync(account.Address, account.Name, account.Username, account.Password, cancel.Token));
-                        if (snapshot == null || snapshot.GetSeparator() != 'X')
+                        if (snapshot == null || snapshot.GetSeparator() != 'X' || snapshot.GetUserInfo()?.status == null)
                         {
                             error = "The server refused this username and password, or it does not answer.";
                         }
