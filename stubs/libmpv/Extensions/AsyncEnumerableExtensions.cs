@@ -30,9 +30,7 @@ namespace libmpv.Extensions
 
         public static void ForEachEnumerable(this IEnumerable source, Action<object> action, CancellationToken token = default)
         {
-            var items = new List<object>();
-            foreach (object item in source) items.Add(item);
-            foreach (object item in items)
+            foreach (object item in source)
             {
                 if (token.IsCancellationRequested) return;
                 action(item);
@@ -68,6 +66,7 @@ namespace libmpv.Extensions
                     tasks.Add(Task.Run(async () =>
                     {
                         try { if (!token.IsCancellationRequested) await body(item, token).ConfigureAwait(false); }
+                        catch (OperationCanceledException) when (token.IsCancellationRequested) { }
                         finally { gate.Release(); }
                     }));
                 }

@@ -60,17 +60,8 @@ namespace libmpv.Host
             catch (FormatException) { osd.Foreground = Brushes.White; }
         }
 
-        private static MouseInput ButtonOf(MouseButton button)
-        {
-            switch (button)
-            {
-                case MouseButton.Left: return MouseInput.MouseLeft;
-                case MouseButton.Middle: return MouseInput.MouseMiddle;
-                case MouseButton.Right: return MouseInput.MouseRight;
-                case MouseButton.XButton1: return MouseInput.XButton1;
-                default: return MouseInput.XButton2;
-            }
-        }
+        private static MouseInput ButtonOf(MouseButton button) =>
+            button == MouseButton.Left ? MouseInput.MouseLeft : button == MouseButton.Right ? MouseInput.MouseRight : MouseInput.None;
 
         protected override void OnMouseDown(MouseButtonEventArgs e)
         {

@@ -7,12 +7,7 @@ namespace libmpv.Json
 {
     public static class JsonSerializer
     {
-        private static readonly JsonSerializerSettings Settings = new JsonSerializerSettings
-        {
-            DateParseHandling = DateParseHandling.None,
-            MissingMemberHandling = MissingMemberHandling.Ignore,
-            NullValueHandling = NullValueHandling.Include
-        };
+        private static readonly JsonSerializerSettings Settings = new JsonSerializerSettings { DateParseHandling = DateParseHandling.None };
 
         public static T DeserializeObject<T>(string json) => JsonConvert.DeserializeObject<T>(json, Settings);
 

@@ -26,7 +26,7 @@ namespace libmpv.OpenSubtitles
 
         private static readonly HashSet<string> SubtitleExtensions = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
         {
-            ".srt", ".sub", ".ass", ".ssa", ".vtt", ".smi", ".sami", ".txt", ".idx"
+            ".srt", ".ass", ".ssa", ".sub", ".vtt", ".smi"
         };
 
         private string folder;
@@ -85,7 +85,7 @@ namespace libmpv.OpenSubtitles
         {
             if (nameTokens.Length == 0) return null;
             string last = nameTokens[nameTokens.Length - 1];
-            return last.Length == 3 && Subtitles.NameOfLanguage(last) != null ? last : null;
+            return last.Length == 3 && Array.TrueForAll(last.ToCharArray(), char.IsLetter) ? last : null;
         }
     }
 }

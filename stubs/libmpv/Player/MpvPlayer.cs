@@ -9,8 +9,9 @@ namespace libmpv.Player
         {
         }
 
-        public bool Loop { get => loop; set => loop = value; }
-        public bool AutoPlay { get => autoPlay; set => autoPlay = value; }
-        public KeepOpen KeepOpen { get => keepOpen; set => keepOpen = value; }
+        // The stand-in always plays at once, without looping, and pauses at the end: what the program sets here.
+        public bool Loop { set { } }
+        public bool AutoPlay { set { } }
+        public KeepOpen KeepOpen { set { } }
     }
 }

@@ -14,7 +14,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using libmpv.Foundation;
-using libmpv.Player.Keepopen;
 
 namespace libmpv.Player
 {
@@ -30,10 +29,6 @@ namespace libmpv.Player
         private bool paused;
         private double basePosition;
         private CancellationTokenSource recording;
-
-        protected bool autoPlay = true;
-        protected bool loop;
-        protected KeepOpen keepOpen = KeepOpen.No;
 
         internal System.Windows.FrameworkElement View;
         internal string OsdText;
@@ -110,7 +105,7 @@ namespace libmpv.Player
             int gen = ++generation;
             CurrentUrl = url;
             MediaTitle = string.IsNullOrEmpty(title) ? Extensions.StringExtensions.SafeFileName(url) : title;
-            paused = !autoPlay;
+            paused = false;
             IsPausedForCache = true;
             Display();
             OpenAsync(url).ContinueWith(t => dispatcher.BeginInvoke(new Action(() => Opened(gen, t))));
@@ -123,7 +118,7 @@ namespace libmpv.Player
             if (!IsMediaLoaded) return;
             watch.Start();
             clock.Start();
-            Raise(MediaResumed);
+            Raise(() => MediaResumed);
         }
 
         public void Pause()
@@ -132,14 +127,14 @@ namespace libmpv.Player
             paused = true;
             if (!IsMediaLoaded) return;
             Freeze();
-            Raise(MediaPaused);
+            Raise(() => MediaPaused);
         }
 
         public void Stop()
         {
             bool active = IsMediaLoaded || IsPausedForCache;
             Unload();
-            if (active) Raise(MediaUnloaded);
+            if (active) Raise(() => MediaUnloaded);
         }
 
         public void ShowText(string text, string durationMs)
@@ -211,21 +206,13 @@ namespace libmpv.Player
             recording = null;
         }
 
+        // mpv's config file and Lua/JavaScript scripts need mpv itself; the stand-in has nothing to apply them to.
         public void LoadConfig(string confPath)
         {
-            if (!File.Exists(confPath)) return;
-            foreach (string raw in File.ReadAllLines(confPath))
-            {
-                string line = raw.Trim();
-                int eq = line.IndexOf('=');
-                if (line.Length == 0 || line[0] == '#' || eq < 1) continue;
-                Api.SetPropertyString(line.Substring(0, eq).Trim(), line.Substring(eq + 1).Trim());
-            }
         }
 
         public void LoadScripts(string dir)
         {
-            // mpv's Lua/JavaScript scripts need mpv itself; the stand-in has nothing to run them in.
         }
 
         private void Unload()
@@ -308,36 +295,24 @@ namespace libmpv.Player
             IsMediaLoaded = true;
             BuildTrackList(false);
             Display();
-            Raise(MediaLoaded);
-            Raise(MediaTracksChanged);
+            Raise(() => MediaLoaded);
+            Raise(() => MediaTracksChanged);
             if (!paused)
             {
                 watch.Start();
                 clock.Start();
-                Raise(MediaResumed);
+                Raise(() => MediaResumed);
             }
         }
 
         private void OnClock(object sender, EventArgs e)
         {
             if (!IsMediaLoaded || paused || Duration <= 0 || Position < Duration) return;
-            if (loop)
-            {
-                basePosition = 0;
-                watch.Restart();
-                return;
-            }
-            if (keepOpen == KeepOpen.No)
-            {
-                Unload();
-                Raise(MediaFinished);
-                Raise(MediaUnloaded);
-                return;
-            }
+            // At the end it pauses on the last frame, as mpv with keep-open=yes and no loop (how the program sets it).
             paused = true;
             Freeze();
-            Raise(MediaPaused);
-            Raise(MediaFinished);
+            Raise(() => MediaPaused);
+            Raise(() => MediaFinished);
         }
 
         private void BuildTrackList(bool raise = true)
@@ -356,7 +331,7 @@ namespace libmpv.Player
                 { AudioKind, new Dictionary<string, string>() },
                 { SubKind, subs }
             };
-            if (raise) Raise(MediaTracksChanged);
+            if (raise) Raise(() => MediaTracksChanged);
         }
 
         private string TrackId(string kind, string value)
@@ -406,9 +381,7 @@ namespace libmpv.Player
 
         private void Display() => DisplayChanged?.Invoke(this, EventArgs.Empty);
 
-        private void Raise(EventHandler handler)
-        {
-            dispatcher.BeginInvoke(new Action(() => handler?.Invoke(this, EventArgs.Empty)));
-        }
+        // The event is read when the queued call runs, so a handler removed meanwhile is not called.
+        private void Raise(Func<EventHandler> get) => dispatcher.BeginInvoke(new Action(() => get()?.Invoke(this, EventArgs.Empty)));
     }
 }

@@ -1,6 +1,5 @@
 // Stand-in for libmpv's player support types: error arguments, exception, raw property API and time formatting.
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 
 namespace libmpv.Player
@@ -24,14 +23,10 @@ namespace libmpv.Player
 
     public class MpvApi
     {
-        private readonly Dictionary<string, string> properties = new Dictionary<string, string>(StringComparer.Ordinal);
-
+        // Raw mpv properties have no effect on the stand-in.
         public void SetPropertyString(string name, string value)
         {
-            if (string.IsNullOrEmpty(name)) throw new MpvPlayerException("Property name is empty.");
-            properties[name] = value;
         }
-
     }
 
     public static class FormatTimeHelper

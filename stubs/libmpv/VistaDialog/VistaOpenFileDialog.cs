@@ -9,10 +9,10 @@ namespace libmpv.VistaDialog
     {
         private readonly OpenFileDialog dialog = new OpenFileDialog();
 
-        public bool Multiselect { get => dialog.Multiselect; set => dialog.Multiselect = value; }
-        public bool RestoreDirectory { get => dialog.RestoreDirectory; set => dialog.RestoreDirectory = value; }
-        public string Title { get => dialog.Title; set => dialog.Title = value; }
-        public string Filter { get => dialog.Filter; set => dialog.Filter = value; }
+        public bool Multiselect { set => dialog.Multiselect = value; }
+        public bool RestoreDirectory { set => dialog.RestoreDirectory = value; }
+        public string Title { set => dialog.Title = value; }
+        public string Filter { set => dialog.Filter = value; }
         public string FileName
         {
             get => dialog.FileName;

@@ -10,7 +10,6 @@ namespace libthemes.Themes
         {
             ResourceDictionary r = Application.Current.Resources;
             Color hover = Color.FromArgb(0x40, theme.Foreground.R, theme.Foreground.G, theme.Foreground.B);
-            r["AccentColor"] = theme.Accent;
             r["AccentColorBrush"] = Frozen(theme.Accent);
             r["BackgroundColorBrush"] = Frozen(theme.Background);
             r["SolidBackgroundBrush"] = Frozen(theme.Background);

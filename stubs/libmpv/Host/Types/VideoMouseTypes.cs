@@ -10,10 +10,7 @@ namespace libmpv.Host.Types
     {
         None,
         MouseLeft,
-        MouseMiddle,
-        MouseRight,
-        XButton1,
-        XButton2
+        MouseRight
     }
 
     public class MouseStateEventArgs : EventArgs

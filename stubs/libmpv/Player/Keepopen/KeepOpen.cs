@@ -4,7 +4,6 @@ namespace libmpv.Player.Keepopen
     public enum KeepOpen
     {
         No,
-        Yes,
-        Always
+        Yes
     }
 }

@@ -31,7 +31,6 @@ namespace libthemes.Controls.Loaders
             {
                 Data = Geometry.Parse("M 20,2 A 18,18 0 0 1 38,20"),
                 StrokeThickness = 4,
-                Stroke = Brushes.White,
                 RenderTransformOrigin = new Point(0.5, 0.5),
                 RenderTransform = rotate,
                 Width = 40,
@@ -39,7 +38,6 @@ namespace libthemes.Controls.Loaders
             };
             arc.SetResourceReference(Shape.StrokeProperty, "AccentColorBrush");
             Content = arc;
-            Loaded += (s, e) => Update();
             Update();
         }
 
