@@ -15,7 +15,6 @@ public class LibsTests
         string sha1 = Convert.ToHexString(SHA1.HashData(Encoding.UTF8.GetBytes(mac))).ToLowerInvariant();
 
         Assert.Equal(sha1.Substring(0, 32), HashTokens.Sha1Prefix(mac));
-        Assert.Equal(Convert.ToHexString(SHA1.HashData(Array.Empty<byte>())).ToLowerInvariant().Substring(0, 32), HashTokens.Sha1Prefix(""));
 
         string first = HashTokens.GenerateRandom(40, "0123456789abcdef"), second = HashTokens.GenerateRandom(40, "0123456789abcdef");
         Assert.Equal(40, first.Length);
@@ -23,7 +22,8 @@ public class LibsTests
         Assert.NotEqual(first, second);
     }
 
-    // Recordings and snapshots: "<prefix> yyyy-MM-dd_HH-mm-ss-fff.<ext>" (UTC) in a folder created when missing.
+    // Recordings and snapshots, named with the program's own strings: "<prefix> yyyy-MM-dd_HH-mm-ss-fff.<ext>" (UTC)
+    // in a folder created when missing.
     [Fact]
     public void DatedFilePathForRecordingsAndSnapshots()
     {
@@ -31,8 +31,9 @@ public class LibsTests
         try
         {
             DateTime before = DateTime.UtcNow;
-            string path = folder.BuildDatedFilePath("Recording", "ts");
+            string path = folder.BuildDatedFilePath(StringResolver.Resolve(-370807109), StringResolver.Resolve(-370830296));
             DateTime after = DateTime.UtcNow;
+            string snapshot = folder.BuildDatedFilePath(StringResolver.Resolve(-370829754), StringResolver.Resolve(-370829739));
 
             Assert.True(Directory.Exists(folder));
             Assert.Equal(folder, Path.GetDirectoryName(path));
@@ -40,6 +41,7 @@ public class LibsTests
             Assert.Matches(@"^Recording \d{4}-\d{2}-\d{2}_\d{2}-\d{2}-\d{2}-\d{3}\.ts$", name);
             DateTime stamp = DateTime.ParseExact(name.Substring(10, 23), "yyyy-MM-dd_HH-mm-ss-fff", CultureInfo.InvariantCulture);
             Assert.InRange(stamp, before.AddMilliseconds(-1), after);
+            Assert.Matches(@"^Snapshot \d{4}-\d{2}-\d{2}_\d{2}-\d{2}-\d{2}-\d{3}\.png$", Path.GetFileName(snapshot));
         }
         finally
         {

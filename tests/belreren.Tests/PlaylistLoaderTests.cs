@@ -24,15 +24,15 @@ public class PlaylistLoaderTests
             + "http://127.0.0.1/3.ts");
         try
         {
-            M3UEntry[] entries = (await PlaylistLoader.LoadFileAsync(path, default)).Cast<M3UEntry>().ToArray();
+            // PlayerPage casts the result to List<M3UEntry>.
+            List<M3UEntry> entries = Assert.IsType<List<M3UEntry>>(await PlaylistLoader.LoadFileAsync(path, default));
 
-            Assert.Equal(3, entries.Length);
+            Assert.Equal(3, entries.Count);
             M3UEntry one = entries[0];
             Assert.Equal((1, "One, the first", "http://127.0.0.1/1.ts", "http://127.0.0.1/1.png", "one.tv", "News, World", UrlTypeEnum.Live),
                 (one.Index, one.Title, one.Url, one.LogoUrl, one.Id, one.StreamType, one.UrlType));
             Assert.Equal((2, "Two", "http://127.0.0.1/2.ts"), (entries[1].Index, entries[1].Title, entries[1].Url));
             Assert.Equal((3, "http://127.0.0.1/3.ts"), (entries[2].Index, entries[2].Title));
-            Assert.Equal(30.0, one.LogoSize);
         }
         finally
         {

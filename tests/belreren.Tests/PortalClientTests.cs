@@ -1,4 +1,6 @@
 using System.Net;
+using System.Security.Cryptography;
+using System.Text;
 using System.Text.Json;
 using belreren.M3U;
 using belreren.M3U.Models;
@@ -8,7 +10,8 @@ using Xunit;
 namespace belreren.Tests;
 
 // A Stalker (MAG) portal installed under `folder`: xpcom.common.js names the loader, load.php hands out tokens
-// at the handshake and answers every other query only for a token it handed out.
+// at the handshake and answers every other query only for a token it handed out. It serves only the account's
+// user agent, MAC and adid (the first 32 hex digits of the MAC's SHA-1) cookies.
 internal sealed class StalkerPortal : IDisposable
 {
     private readonly string folder;
@@ -22,11 +25,13 @@ internal sealed class StalkerPortal : IDisposable
     }
 
     public LocalServer Server { get; }
-    public string BlockedMac { get; set; }
     public string CutOffMessage { get; set; }
-    public bool FullProfileOnly { get; set; }
+    // The profile forms asked for (0 short, 1 full, 2 full with login and firmware); the first `RefusedForms` of
+    // them are refused, with `BlockMessage` when there is one.
+    public List<int> ProfileForms { get; } = new List<int>();
+    public int RefusedForms { get; set; }
+    public string BlockMessage { get; set; }
     public string Loader => Server.Root + folder + "server/load.php";
-    public int ProfileQueries => Server.Requests.Count(r => r.Contains("action=get_profile"));
 
     public string MacOf(string token)
     {
@@ -42,6 +47,10 @@ internal sealed class StalkerPortal : IDisposable
 
     private (int, string) Answer(HttpListenerRequest request)
     {
+        string adid = Convert.ToHexString(SHA1.HashData(Encoding.UTF8.GetBytes(PortalClientTests.Mac))).ToLowerInvariant().Substring(0, 32);
+        if (request.UserAgent != PortalClientTests.UserAgentSent || request.Cookies["adid"]?.Value != adid
+            || request.Cookies["mac"]?.Value != Uri.EscapeDataString(PortalClientTests.Mac))
+            return (403, "Forbidden");
         string path = request.Url.AbsolutePath;
         if (path == folder + "c/xpcom.common.js")
             return (200, "function common_xpcom(){\n  this.ajax_loader = this.portal_protocol + \"://\" + this.portal_ip + \"/\" + this.portal_path + \"/server/load.php\";\n}");
@@ -64,16 +73,18 @@ internal sealed class StalkerPortal : IDisposable
         string auth = request.Headers["Authorization"] ?? "";
         string tok = auth.StartsWith("Bearer ") ? auth.Substring(7) : null;
         string mac = MacOf(tok);
-        if (mac == null || request.Cookies["mac"]?.Value != Uri.EscapeDataString(mac))
+        if (mac == null)
             return (200, "Authorization failed.");
 
         switch (query)
         {
             case "stb/get_profile":
-                if (mac == BlockedMac)
-                    return Js(new { status = 1, block_msg = "Device " + mac + " is blocked.<br>Call your provider", msg = "" });
-                if (FullProfileOnly && !(q["sn"] != null && (q["metrics"] ?? "").Contains(mac)))
-                    return Js(new { status = 2 });
+                int form = q["sn"] == null ? 0 : q["ver"] == null ? 1 : 2;
+                ProfileForms.Add(form);
+                if (form > 0 && !(q["metrics"] ?? "").Contains(mac))
+                    return (400, "no MAC in the metrics");
+                if (form < RefusedForms)
+                    return Js(BlockMessage == null ? (object)new { status = 2 } : new { status = 1, block_msg = BlockMessage, msg = "" });
                 return Js(new { id = issued, status = 0 });
             case "account_info/get_main_info":
                 return Js(new { end_date = "2031-01-31 23:59", phone = "" });
@@ -85,7 +96,10 @@ internal sealed class StalkerPortal : IDisposable
                 return Js(new[] { new { id = "21", title = "Shows" } });
             case "itv/create_link":
             case "vod/create_link":
+                // A channel's command has a link only as itv, a film's or an episode's only as vod.
                 string cmd = q["cmd"].Replace("ffmpeg ", "");
+                if (cmd.Contains("/ch/") != (q["type"] == "itv"))
+                    return Js(new { cmd = "" });
                 string link = (cmd.StartsWith("/") ? "http://127.0.0.1" : "") + cmd + (cmd.Contains('?') ? "&" : "?") + "play_token=" + tok;
                 return Js(new { cmd = "ffmpeg " + link + (q["series"] == "not_use" ? "" : "&series=" + q["series"]) });
             case "itv/get_short_epg":
@@ -100,7 +114,18 @@ internal sealed class StalkerPortal : IDisposable
 
 public class PortalClientTests
 {
-    private const string Mac = "00:1A:79:12:34:56";
+    internal const string Mac = "00:1A:79:12:34:56", UserAgentSent = "MAG254 stbapp ver: 2 rev: 250 Safari/533.3";
+
+    // As the Library page does before it opens a MAG account, with the account's settings.
+    public PortalClientTests()
+    {
+        PortalClient.HttpProxy("");
+        PortalClient.UserAgent("MAG254 stbapp ver: 2 rev: 250 Safari%2F533.3");
+        PortalClient.DeviceId("D5E6F7A8B9C0");
+        PortalClient.BaseUrl("062014N012345");
+        PortalClient.CookieDomain("Europe/Berlin");
+        PortalClient.EncodedHandle("0.2.18-r23-254");
+    }
 
     [Fact]
     public async Task DiscoversThePortalAndLogsIn()
@@ -132,37 +157,45 @@ public class PortalClientTests
         // No xpcom.common.js in any of the usual folders: the portal.php default.
         Assert.Equal(root + "/portal.php?", await PortalClient.GetStringAsync(root + "/c/", Mac, default));
         Assert.Equal(new[] { "/c/xpcom.common.js", "/client/xpcom.common.js", "/c_/xpcom.common.js", "/stalker_portal/c/xpcom.common.js", "/stalker_portal/c_/xpcom.common.js" }, portal.Server.Requests);
+
+        // A portal at the root, whose loader is built from portal_path.
+        using var atRoot = new StalkerPortal("/");
+        Assert.Equal(atRoot.Loader + "?", await PortalClient.GetStringAsync(atRoot.Server.Root + "/c/", Mac, default));
     }
 
+    // The profile forms in turn: the short one, the full one, the full one with login and firmware, whose refusal
+    // gives the portal's message; a refusal without any text opens no account. A handshake refused with a message.
     [Fact]
-    public async Task RefusedLoginsGiveTheirMessage()
+    public async Task ProfileLadderAndRefusedLogins()
     {
-        using var portal = new StalkerPortal("/stalker_portal/") { BlockedMac = Mac };
-        string address = await PortalClient.GetStringAsync(portal.Loader, Mac, default);
+        using var portal = new StalkerPortal("/stalker_portal/") { RefusedForms = 1 };
+        async Task<PlaylistSnapshot> Open()
+        {
+            portal.ProfileForms.Clear();
+            return await PortalClient.LoadPlaylistAsync(await PortalClient.GetStringAsync(portal.Loader, Mac, default), Mac, default);
+        }
 
-        PlaylistSnapshot blocked = await PortalClient.LoadPlaylistAsync(address, Mac, default);
-        Assert.Equal("Device " + Mac + " is blocked.\r\nCall your provider\r\n", blocked.GetName());
-        Assert.Null(blocked.GetUserInfo());
-        Assert.Equal(3, portal.ProfileQueries);
-
-        portal.CutOffMessage = "Your subscription has ended";
-        PlaylistSnapshot cutOff = await PortalClient.LoadPlaylistAsync(address, Mac, default);
-        Assert.Equal("Your subscription has ended", cutOff.GetName());
-        Assert.True(string.IsNullOrEmpty(cutOff.GetDescription()));
-    }
-
-    [Fact]
-    public async Task ShortProfileRefusedFallsBackToTheFullProfile()
-    {
-        using var portal = new StalkerPortal("/stalker_portal/") { FullProfileOnly = true };
-        string address = await PortalClient.GetStringAsync(portal.Loader, Mac, default);
-
-        PlaylistSnapshot login = await PortalClient.LoadPlaylistAsync(address, Mac, default);
-
+        PlaylistSnapshot login = await Open();
+        Assert.Equal(new[] { 0, 1 }, portal.ProfileForms);
         Assert.Null(login.GetName());
         Assert.NotNull(login.GetUserInfo());
-        Assert.Equal("News", login.GetItems().Cast<MagGenre>().Last().title);
-        Assert.Equal(2, portal.ProfileQueries);
+
+        portal.RefusedForms = 3;
+        portal.BlockMessage = "Device " + Mac + " is blocked.<br>Call your provider";
+        PlaylistSnapshot blocked = await Open();
+        Assert.Equal(new[] { 0, 1, 2 }, portal.ProfileForms);
+        Assert.Equal("Device " + Mac + " is blocked.\r\nCall your provider\r\n", blocked.GetName());
+        Assert.Null(blocked.GetUserInfo());
+
+        portal.BlockMessage = null;
+        PlaylistSnapshot nothing = await Open();
+        Assert.Equal(new[] { 0, 1, 2 }, portal.ProfileForms);
+        Assert.Equal((null, null, 0), (nothing.GetName(), nothing.GetUserInfo(), nothing.GetItems().Count));
+
+        portal.CutOffMessage = "Your subscription has ended";
+        PlaylistSnapshot cutOff = await Open();
+        Assert.Equal("Your subscription has ended", cutOff.GetName());
+        Assert.True(string.IsNullOrEmpty(cutOff.GetDescription()));
     }
 
     [Fact]
@@ -191,5 +224,9 @@ public class PortalClientTests
         Assert.Equal("http://127.0.0.1/media/film_7.mkv?play_token=" + film.Token, film.Link);
         Assert.Equal(Mac, portal.MacOf(film.Token));
         Assert.Null(film.Epg);
+
+        // An episode as PlayerPage plays it: the series' command, the episode's number as series and id.
+        PlayEntry episode = await PortalClient.ResolvePlayEntryAsync(UrlTypeEnum.Series, Mac, "/media/show_5.mkv", "3", "3", film.Token, default);
+        Assert.Equal("http://127.0.0.1/media/show_5.mkv?play_token=" + film.Token + "&series=3", episode.Link);
     }
 }

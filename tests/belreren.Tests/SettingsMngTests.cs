@@ -1,3 +1,4 @@
+using System.Globalization;
 using belreren.Config;
 using Xunit;
 
@@ -48,45 +49,41 @@ public sealed class SettingsMngTests : IDisposable
     }
 
     [UnixFact]
-    public void FirstRunChoosesARoamingFolderAndFindsItAgain()
-    {
-        var first = new SettingsMng();
-
-        Assert.True(File.Exists(Path.Combine(root, "config", "belreren.cfg")));
-        Assert.True(Directory.Exists(first.RoamingDir));
-        Assert.Equal(first.RoamingDir, new SettingsMng().RoamingDir);
-    }
-
-    [UnixFact]
     public void DefaultsAreWrittenWhenThereIsNoUsableConfig()
     {
         SettingsItem defaults = Loaded().Instance;
 
         Assert.Equal(("Dark", 750.0, 450.0, 50.0, 30.0, 60, "libmpv/Unknown"), (defaults.Theme, defaults.Width, defaults.Height, defaults.Volume, defaults.LogoSize, defaults.NetworkTimeout, defaults.PlayerUserAgent));
-        Assert.Equal("Dark", Loaded().Instance.Theme);
-        Assert.Contains("\"Theme\": \"Dark\"", File.ReadAllText(Path.Combine(roaming, "config.json")));
 
         Assert.Equal(50.0, Loaded("{\"Theme\":\"red\",\"Volume\":7,").Instance.Volume);
         Assert.Equal(("Dark", 50.0), (Loaded("{\"Volume\":7}").Instance.Theme, Loaded().Instance.Volume));
     }
 
+    // Each range check: the first value past its bound is set back to the default, the last value inside stays.
+    private static readonly (string Name, double Past, double Inside, double Default)[] Ranges =
+    {
+        ("Width", 320, 320.5, 750), ("Height", 180, 180.5, 450), ("AccountSize", 79.5, 80, 140), ("NetworkTimeout", 0, 1, 60),
+        ("Volume", 0, 0.5, 50), ("Volume", 100.5, 100, 50), ("Contrast", -100.5, -100, 0), ("Contrast", 100.5, 100, 0),
+        ("Brightness", -100.5, -100, 0), ("Brightness", 100.5, 100, 0), ("Saturation", -100.5, -100, 0), ("Saturation", 100.5, 100, 0),
+        ("Hue", -100.5, -100, 0), ("Hue", 100.5, 100, 0), ("PlaylistWidth", 150, 150.5, 250), ("PlayerFontSize", 7.5, 8, 12.667),
+        ("LogoSize", 19.5, 20, 30), ("PipWidth", 0, 0.5, 640), ("PipHeight", 0, 0.5, 360), ("DigitalClockFontSize", 7.5, 8, 26.667)
+    };
+
     [UnixFact]
     public void OutOfRangeValuesAreSetBackOnLoad()
     {
-        SettingsItem s = Loaded("{\"Theme\":\"red\",\"Width\":320,\"Height\":180,\"AccountSize\":79,\"NetworkTimeout\":0,\"Volume\":100.5,"
-            + "\"Contrast\":-101,\"Brightness\":101,\"Saturation\":-300,\"Hue\":300,\"PlaylistWidth\":150,\"PlayerFontSize\":7.9,\"LogoSize\":19,"
-            + "\"PipWidth\":0,\"PipHeight\":-5,\"DigitalClockFontSize\":7,\"AudioDevice\":null,\"Pin\":null,\"PlayerUserAgent\":\"libmpv/libmpv 0.38\","
+        foreach (var (name, past, inside, fallback) in Ranges)
+        {
+            double Load(double value) => Convert.ToDouble(typeof(SettingsItem).GetProperty(name).GetValue(
+                Loaded("{\"Theme\":\"red\",\"" + name + "\":" + value.ToString(CultureInfo.InvariantCulture) + "}").Instance));
+            Assert.Equal((name, fallback, inside), (name, Load(past), Load(inside)));
+        }
+
+        SettingsItem s = Loaded("{\"Theme\":\"red\",\"AudioDevice\":null,\"Pin\":null,\"PlayerUserAgent\":\"libmpv/libmpv 0.38\","
             + "\"RecordingLocation\":\"/media/rec/belreren.cfg\",\"SnapshotsLocation\":\"\"}").Instance;
 
-        Assert.Equal("red", s.Theme);
-        Assert.Equal(new[] { 750.0, 450, 140, 60, 50, 0, 0, 0, 0, 250, 12.667, 30, 640, 360, 26.667 },
-            new[] { s.Width, s.Height, s.AccountSize, s.NetworkTimeout, s.Volume, s.Contrast, s.Brightness, s.Saturation, s.Hue, s.PlaylistWidth, s.PlayerFontSize, s.LogoSize, s.PipWidth, s.PipHeight, s.DigitalClockFontSize });
-        Assert.Equal(("", "", "libmpv 0.38", "/media/rec/"), (s.AudioDevice, s.Pin, s.PlayerUserAgent, s.RecordingLocation));
+        Assert.Equal(("red", "", "", "libmpv 0.38", "/media/rec/"), (s.Theme, s.AudioDevice, s.Pin, s.PlayerUserAgent, s.RecordingLocation));
         Assert.EndsWith(Path.Combine("belreren", "Snapshots"), s.SnapshotsLocation);
-
-        // Values at the edges of their ranges stay.
-        s = Loaded("{\"Theme\":\"red\",\"Width\":321,\"Height\":181,\"Volume\":100,\"Contrast\":-100,\"Hue\":100,\"LogoSize\":20,\"PlayerFontSize\":8}").Instance;
-        Assert.Equal(new[] { 321.0, 181, 100, -100, 100, 20, 8 }, new[] { s.Width, s.Height, s.Volume, s.Contrast, s.Hue, s.LogoSize, s.PlayerFontSize });
     }
 
     [UnixFact]

@@ -10,6 +10,12 @@ public class XtreamApiTests
 {
     private const string User = "anna", Password = "s3cret";
 
+    // The account's user agent as it is typed, and as it must reach the server.
+    private const string AccountUserAgent = @"VLC\/3.0.20 LibVLC%2F3.0.20", UserAgentSent = "VLC/3.0.20 LibVLC/3.0.20";
+
+    // As the Library page does before it opens an Xtream account.
+    public XtreamApiTests() => XtreamApi.SetUserAgent(AccountUserAgent);
+
     private static string B64(string text) => Convert.ToBase64String(Encoding.UTF8.GetBytes(text));
 
     // An Xtream Codes server with one account; with `panelOnly` it is an old panel that has no player_api.php.
@@ -20,7 +26,7 @@ public class XtreamApiTests
         bool panel = path == "/panel_api.php";
         if (!panel && (panelOnly || path != "/player_api.php"))
             return (404, "Not Found");
-        if (q["username"] != User || q["password"] != Password)
+        if (q["username"] != User || q["password"] != Password || request.UserAgent != UserAgentSent)
             return (403, "Forbidden");
         object answer = (panel ? null : q["action"]) switch
         {
@@ -34,9 +40,10 @@ public class XtreamApiTests
             "get_series_categories" => new[] { new { category_id = "3", category_name = "Series of " + q["username"] } },
             "get_short_epg" => new
             {
-                epg_listings = new[]
+                epg_listings = new object[]
                 {
-                    new { title = B64("News at " + q["stream_id"]), description = B64("Météo ☀ " + q["stream_id"]) },
+                    new { title = B64("News at " + q["stream_id"]), description = B64("Météo ☀ " + q["stream_id"]),
+                        start = "2024-03-01 20:00:00", end = "2024-03-01 20:30:00", start_timestamp = "1709323200", stop_timestamp = "1709325000" },
                     new { title = "Not base64!", description = "" }
                 }
             },
@@ -57,7 +64,7 @@ public class XtreamApiTests
         Assert.Equal("Films of anna", Assert.Single(account.GetGroups().Cast<XtreamCategory>()).category_name);
         Assert.Equal("Series of anna", Assert.Single(account.GetTags().Cast<XtreamCategory>()).category_name);
         MagUserInfo user = account.GetUserInfo();
-        Assert.Equal(("anna", "Active", "1893456000", "0", "2"), (user.username, user.status, user.exp_date, user.active_cons, user.max_connections));
+        Assert.Equal(("anna", "s3cret", "Active", "1893456000", "0", "2"), (user.username, user.password, user.status, user.exp_date, user.active_cons, user.max_connections));
         Assert.Equal(("127.0.0.1", server.Port.ToString(), "My TV"), (account.GetUrl(), account.GetLogo(), account.GetEpgUrl()));
     }
 
@@ -78,13 +85,15 @@ public class XtreamApiTests
     }
 
     [Fact]
-    public async Task EpgTextsAreDecodedFromBase64()
+    public async Task EpgTextsAreDecodedFromBase64AndTimesComeThrough()
     {
         using var server = Xtream();
 
         List<XtreamEpgListings> epg = await XtreamApi.LoadEpgAsync(server.Root, User, Password, "42", default);
 
+        // Read where PlayerPage lists them (AddEpgListing).
         Assert.Equal(("News at 42", "Météo ☀ 42"), (epg[0].title, epg[0].description));
+        Assert.Equal(("2024-03-01 20:00:00", "2024-03-01 20:30:00", 1709323200L, 1709325000L), (epg[0].start, epg[0].end, epg[0].start_timestamp, epg[0].stop_timestamp));
         Assert.Equal(("Not base64!", ""), (epg[1].title, epg[1].description));
     }
 
