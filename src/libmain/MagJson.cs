@@ -105,7 +105,7 @@ public sealed partial class PortalClient
 
     public static string CookieDomain() => cookieDomain;
 
-    public static void CookieDomain(string e) => cookieDomain = e.Any() ? e.Replace(@"\", @"/").Replace(@"/", @"\/") : StringResolver.Resolve(-370834019);
+    public static void CookieDomain(string e) => cookieDomain = e.Any() ? e.Replace(@"\", @"/").Replace(@"/", StringResolver.Resolve(-370825910)) : StringResolver.Resolve(-370834019);
 
     public static string PlaylistPath() => playlistPath;
 
