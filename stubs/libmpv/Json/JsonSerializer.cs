@@ -1,5 +1,6 @@
 // Stand-in for libmpv's JSON serializer, handing on to Newtonsoft.Json (public fields, lenient number/string conversion;
-// a member whose value has another shape than its type, such as PHP's [] for an empty object, keeps its default).
+// a member whose value has another shape than its type, such as PHP's [] for an empty object, keeps its default;
+// broken JSON still fails).
 using System.IO;
 using System.Text;
 using Newtonsoft.Json;
@@ -8,7 +9,7 @@ namespace libmpv.Json
 {
     public static class JsonSerializer
     {
-        private static readonly JsonSerializerSettings Settings = new JsonSerializerSettings { DateParseHandling = DateParseHandling.None, Error = (sender, e) => e.ErrorContext.Handled = true };
+        private static readonly JsonSerializerSettings Settings = new JsonSerializerSettings { DateParseHandling = DateParseHandling.None, Error = (sender, e) => e.ErrorContext.Handled = e.ErrorContext.Member != null };
 
         public static T DeserializeObject<T>(string json) => JsonConvert.DeserializeObject<T>(json, Settings);
 
