@@ -604,8 +604,8 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
     if (this.ControlsGrid.Visibility != Visibility.Visible)
     {
       Storyboard resource = this.GetResource<Storyboard>(StringResolver.Resolve(-370835231)).Clone();
-      resource.Begin((FrameworkElement) this.OverlayBorder);
       resource.Completed += new EventHandler(this.HidePlaylistOverlay);
+      resource.Begin((FrameworkElement) this.OverlayBorder);
       ThicknessAnimation animation = new ThicknessAnimation(new Thickness(0.0, 0.0, -40.0, 0.0), this.animationDuration);
       this.OverlayBorder.BeginAnimation(FrameworkElement.MarginProperty, (AnimationTimeline) animation);
       this.ControlsGrid.Visibility = Visibility.Visible;
