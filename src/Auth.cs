@@ -5,7 +5,6 @@ using libmpv.Extensions;
 using libmpv.HttpWeb;
 using belreren.Classes;
 
-// The status that an M3U account's address answers: the HTTP status of a URL, 200 or 404 for a file.
 public static class Auth
 {
     public static int ValidateAccount(Account account)

@@ -456,13 +456,13 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
     System.DateTime now = System.DateTime.Now;
     System.DateTime? nullable = new System.DateTime?();
     System.DateTime minute = now.AddTicks(-(now.Ticks % TimeSpan.TicksPerMinute));
-    System.DateTime end = new System.DateTime(endDate.Year, endDate.Month, endDate.Day, this.RecordingSchedule.EndHour, this.RecordingSchedule.EndMinute, 0);
-    if (this.RecordingSchedule.IsEnd && end > minute)
+    System.DateTime end = this.RecordingSchedule.IsEnd ? new System.DateTime(endDate.Year, endDate.Month, endDate.Day, this.RecordingSchedule.EndHour, this.RecordingSchedule.EndMinute, 0) : minute;
+    if (end > minute)
       nullable = new System.DateTime?(end);
     if (!this.RecordingSchedule.IsStart)
       return;
     System.DateTime start = new System.DateTime(startDate.Year, startDate.Month, startDate.Day, this.RecordingSchedule.StartHour, this.RecordingSchedule.StartMinute, 0);
-    if (start >= minute)
+    if (start >= minute || !nullable.HasValue)
     {
       SchedulerService.ScheduleRecording(start, nullable);
       this.NotificationText.Text = StringResolver.Resolve(-370807719) + start.ToString((IFormatProvider) CultureInfo.InvariantCulture);
@@ -471,8 +471,6 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
     }
     else
     {
-      if (!nullable.HasValue)
-        return;
       SchedulerService.ScheduleRecording(now, nullable);
       this.NotificationText.Visibility = Visibility.Visible;
       this.scheduleTimer.Start();

@@ -98,8 +98,6 @@ public sealed partial class PlaylistLoader
 
         private static readonly Regex attributePattern = new Regex(@"([\w\-]+)\s*=\s*""([^""]*)""", RegexOptions.Compiled);
 
-        // Reads an M3U/M3U8 playlist: "#EXTM3U", then "#EXTINF:-1 tvg-id=.. tvg-logo=.. group-title=..,Title" lines,
-        // each followed by the stream address. Without the header the text is no playlist and gives no entries.
         internal List<M3UEntry> Parse()
         {
             List<M3UEntry> entries = new List<M3UEntry>();
@@ -164,7 +162,6 @@ public sealed partial class PlaylistLoader
             return new M3UEntry(index, title, url, logo, logoSize, id, group, null, 0, UrlTypeEnum.Live);
         }
 
-        // The list's logo size is a setting of the main window; where no window can exist (the tests), the settings' default.
         private static double LogoSize()
         {
             try
@@ -186,7 +183,6 @@ public sealed partial class PlaylistLoader
         public string Password;
         public string Username;
 
-        // player_api.php of the portal the program is connected to ({"user_info":{..},..}).
         internal MagPlayerApi Fetch()
         {
             Uri portal = new Uri(PortalClient.PortalAddress());

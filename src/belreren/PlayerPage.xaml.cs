@@ -263,7 +263,7 @@ namespace Playback
         }
         private void HandleKeyDown(object sender, KeyEventArgs e)
         {
-            if (e.OriginalSource is System.Windows.Controls.Primitives.TextBoxBase || e.OriginalSource is PasswordBox || PageHost.IsVisible || InfoOverlay.IsKeyboardFocusWithin || RecordingSchedule.IsKeyboardFocusWithin)
+            if (e.OriginalSource is System.Windows.Controls.Primitives.TextBoxBase || e.OriginalSource is PasswordBox || PageHost.IsVisible || InfoOverlay.IsKeyboardFocusWithin || RecordingSchedule.IsKeyboardFocusWithin || SettingsPopup.Child.IsKeyboardFocusWithin)
             {
                 return;
             }

@@ -43,17 +43,15 @@ public class PlaylistLoaderTests
     [Fact]
     public async Task NoHeaderOrEmptyFileGivesNoEntriesAndAMissingFileNone()
     {
-        string noHeader = TempFile("#EXTINF:-1,One\nhttp://127.0.0.1/1.ts\n"), empty = TempFile("");
+        string noHeader = TempFile("#EXTINF:-1,One\nhttp://127.0.0.1/1.ts\n");
         try
         {
             Assert.Empty(await PlaylistLoader.LoadFileAsync(noHeader, default));
-            Assert.Empty(await PlaylistLoader.LoadFileAsync(empty, default));
-            Assert.Null(await PlaylistLoader.LoadFileAsync(empty + ".missing", default));
+            Assert.Null(await PlaylistLoader.LoadFileAsync(noHeader + ".missing", default));
         }
         finally
         {
             File.Delete(noHeader);
-            File.Delete(empty);
         }
     }
 

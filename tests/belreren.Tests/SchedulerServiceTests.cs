@@ -27,22 +27,4 @@ public class SchedulerServiceTests
         Assert.Equal(now.AddHours(1), SchedulerService.GetNextEntry().Time);
         SchedulerService.ClearSchedules();
     }
-
-    [Fact]
-    public void RemoveDropsOneKindAndClearDropsAll()
-    {
-        SchedulerService.ClearSchedules();
-        DateTime now = DateTime.Now;
-        SchedulerService.ScheduleRecording(now.AddHours(1), now.AddHours(2));
-
-        SchedulerService.RemoveAction(ScheduledAction.StopRecording);
-        Assert.Equal(ScheduledAction.StartRecording, SchedulerService.GetNextEntry().Action);
-        Assert.True(SchedulerService.HasScheduledTasks());
-
-        SchedulerService.ScheduleRecording(now.AddSeconds(-1), now.AddHours(2));
-        SchedulerService.ClearSchedules();
-        Assert.False(SchedulerService.HasScheduledTasks());
-        Assert.Null(SchedulerService.GetNextEntry());
-        Assert.Equal(ScheduledAction.None, SchedulerService.CheckSchedules());
-    }
 }

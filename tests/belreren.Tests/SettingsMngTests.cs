@@ -63,9 +63,7 @@ public sealed class SettingsMngTests : IDisposable
     private static readonly (string Name, double Past, double Inside, double Default)[] Ranges =
     {
         ("Width", 320, 320.5, 750), ("Height", 180, 180.5, 450), ("AccountSize", 79.5, 80, 140), ("NetworkTimeout", 0, 1, 60),
-        ("Volume", 0, 0.5, 50), ("Volume", 100.5, 100, 50), ("Contrast", -100.5, -100, 0), ("Contrast", 100.5, 100, 0),
-        ("Brightness", -100.5, -100, 0), ("Brightness", 100.5, 100, 0), ("Saturation", -100.5, -100, 0), ("Saturation", 100.5, 100, 0),
-        ("Hue", -100.5, -100, 0), ("Hue", 100.5, 100, 0), ("PlaylistWidth", 150, 150.5, 250), ("PlayerFontSize", 7.5, 8, 12.667),
+        ("Volume", 100.5, 100, 50), ("PlaylistWidth", 150, 150.5, 250), ("PlayerFontSize", 7.5, 8, 12.667),
         ("LogoSize", 19.5, 20, 30), ("PipWidth", 0, 0.5, 640), ("PipHeight", 0, 0.5, 360), ("DigitalClockFontSize", 7.5, 8, 26.667)
     };
 

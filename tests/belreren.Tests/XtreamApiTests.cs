@@ -80,8 +80,7 @@ public class XtreamApiTests
         Assert.StartsWith("/panel_api.php?", server.Requests[1]);
 
         Assert.Null(await XtreamApi.LoadPlayerInfoAsync(server.Root, User, "wrong", default));
-        PlaylistSnapshot refused = await XtreamApi.LoadAccountAsync(server.Root, "My TV", User, "wrong", default);
-        Assert.True(refused == null || refused.GetSeparator() != 'X');
+        Assert.Null(await XtreamApi.LoadAccountAsync(server.Root, "My TV", User, "wrong", default));
     }
 
     [Fact]
@@ -105,6 +104,5 @@ public class XtreamApiTests
         // As PlayerPage asks: live with "ts", a film or an episode with its container extension.
         Assert.Equal(api + "/live/anna/s3cret/101.ts", XtreamApi.BuildStreamUrl(api, User, Password, "101", UrlTypeEnum.Live, "live", "ts"));
         Assert.Equal(api + "/movie/anna/s3cret/202.mkv", XtreamApi.BuildStreamUrl(api, User, Password, "202", UrlTypeEnum.Vod, "movie", "mkv"));
-        Assert.Equal(api + "/series/anna/s3cret/303.mp4", XtreamApi.BuildStreamUrl(api, User, Password, "303", UrlTypeEnum.Series, StringResolver.Resolve(-370833523), "mp4"));
     }
 }

@@ -2,7 +2,6 @@
 using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Input;
 
 namespace libthemes.Controls
 {
@@ -26,12 +25,6 @@ namespace libthemes.Controls
                 if (string.IsNullOrWhiteSpace(Text)) { Value = null; return; }
                 if (double.TryParse(Text, NumberStyles.Float, CultureInfo.CurrentCulture, out double v) && v != Value) Value = v;
             };
-            PreviewKeyDown += (s, e) =>
-            {
-                if (e.Key == Key.Up) { Value = (Value ?? 0) + 1; e.Handled = true; }
-                else if (e.Key == Key.Down) { Value = (Value ?? 0) - 1; e.Handled = true; }
-            };
-            MouseWheel += (s, e) => { Value = (Value ?? 0) + (e.Delta > 0 ? 1 : -1); e.Handled = true; };
         }
 
         private static void OnValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 namespace belreren.M3U.Xtream.Entities
 {
-    // Account state shown by the player: filled from an Xtream "user_info" object or, for a MAG portal, from its account info.
     public class MagUserInfo
     {
         public string username { get; set; }
@@ -13,7 +12,6 @@ namespace belreren.M3U.Xtream.Entities
         public string max_connections { get; set; }
     }
 
-    // One programme of a portal's short EPG (type=itv&action=get_short_epg), also built from Xtream EPG listings.
     public class MagEpgItem
     {
         public string name { get; set; }
@@ -24,7 +22,6 @@ namespace belreren.M3U.Xtream.Entities
         public string t_time_to { get; set; }
     }
 
-    // Pages of the portal's ordered lists ({"total_items":..,"max_page_items":..,"data":[..]}).
     public class MagChannels
     {
         public int? total_items { get; set; }
@@ -46,7 +43,6 @@ namespace belreren.M3U.Xtream.Entities
         public List<MagSeries> data { get; set; }
     }
 
-    // A film of the portal's VOD list.
     public class MagVod
     {
         public string id { get; set; }
@@ -58,7 +54,6 @@ namespace belreren.M3U.Xtream.Entities
         public int accessed { get; set; }
     }
 
-    // Answer of create_link: the playable command ("ffmpeg http://...").
     public class MagStream
     {
         public string cmd { get; set; }

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 namespace belreren.M3U.Xtream.Entities
 {
-    // player_api.php (and panel_api.php) without action: {"user_info":{..},"server_info":{..}}
     public class XtreamPlayerApi
     {
         public MagUserInfo user_info { get; set; }
@@ -15,19 +14,16 @@ namespace belreren.M3U.Xtream.Entities
         public string port { get; set; }
     }
 
-    // panel_api.php answer (only asked for, nothing of it is read).
     public class XtreamPanel
     {
     }
 
-    // One entry of get_live_categories / get_vod_categories / get_series_categories.
     public class XtreamCategory
     {
         public string category_id { get; set; }
         public string category_name { get; set; }
     }
 
-    // One stream of get_live_streams / get_vod_streams.
     public class XtreamChannels
     {
         public string stream_id { get; set; }
@@ -37,7 +33,6 @@ namespace belreren.M3U.Xtream.Entities
         public string container_extension { get; set; }
     }
 
-    // One series of get_series.
     public class XtreamSeries
     {
         public string series_id { get; set; }
@@ -45,7 +40,6 @@ namespace belreren.M3U.Xtream.Entities
         public string cover { get; set; }
     }
 
-    // get_series_info: the episodes by season number.
     public class XtreamSeriesInfo
     {
         public Dictionary<string, List<XtreamEpisode>> episodes { get; set; }
@@ -65,13 +59,11 @@ namespace belreren.M3U.Xtream.Entities
         public string plot { get; set; }
     }
 
-    // get_short_epg / get_simple_data_table: {"epg_listings":[..]}
     public class XtreamEpg
     {
         public List<XtreamEpgListings> epg_listings { get; set; }
     }
 
-    // One programme; title and description arrive base64-encoded.
     public class XtreamEpgListings
     {
         public string title { get; set; }

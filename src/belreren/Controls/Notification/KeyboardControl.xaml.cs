@@ -3,7 +3,6 @@ namespace belreren.Controls.Notification
     using System.Windows;
     using System.Windows.Controls;
 
-    // The help panel that lists the player's keyboard shortcuts.
     public partial class KeyboardControl : UserControl
     {
         public static readonly RoutedEvent CloseClickEvent = EventManager.RegisterRoutedEvent(

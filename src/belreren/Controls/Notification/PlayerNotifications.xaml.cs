@@ -4,7 +4,6 @@ namespace belreren.Controls.Notification
     using System.Windows.Controls;
     using M3U.Xtream.Entities;
 
-    // The player's on-screen notice: the last notification message and the programme now on air.
     public partial class PlayerNotifications : UserControl
     {
         public static readonly DependencyProperty NotificationMessageProperty = DependencyProperty.Register(

@@ -146,7 +146,7 @@ namespace belreren.Pages.Other
         private async void AddAccount(int kind)
         {
             AccountDialogResult result = await ShowDialog(kind, null, false);
-            if (result == null || result.Button != AccountButtonResult.Yes)
+            if (result.Button != AccountButtonResult.Yes)
             {
                 return;
             }
@@ -168,7 +168,7 @@ namespace belreren.Pages.Other
         private async void EditAccount(Account account)
         {
             AccountDialogResult result = await ShowDialog(KindOf(account), account, true);
-            if (result == null || result.Button != AccountButtonResult.Yes)
+            if (result.Button != AccountButtonResult.Yes)
             {
                 return;
             }
@@ -253,7 +253,7 @@ namespace belreren.Pages.Other
                         {
                             error = snapshot.GetName();
                         }
-                        else if (snapshot.GetDescription().IsNullOrEmpty())
+                        else if (snapshot.GetUserInfo() == null)
                         {
                             error = "The portal did not open a session for this MAC address.";
                         }

@@ -1,9 +1,7 @@
-// Stand-in for libthemes' LoadingIndicator: a small spinning arc shown while IsActive is true.
-using System;
+// Stand-in for libthemes' LoadingIndicator: a small arc shown while IsActive is true.
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using System.Windows.Media.Animation;
 using System.Windows.Shapes;
 
 namespace libthemes.Controls.Loaders
@@ -19,7 +17,6 @@ namespace libthemes.Controls.Loaders
             set { SetValue(IsActiveProperty, value); }
         }
 
-        private readonly RotateTransform rotate = new RotateTransform();
         private readonly Path arc;
 
         public LoadingIndicator()
@@ -31,8 +28,6 @@ namespace libthemes.Controls.Loaders
             {
                 Data = Geometry.Parse("M 20,2 A 18,18 0 0 1 38,20"),
                 StrokeThickness = 4,
-                RenderTransformOrigin = new Point(0.5, 0.5),
-                RenderTransform = rotate,
                 Width = 40,
                 Height = 40
             };
@@ -49,10 +44,6 @@ namespace libthemes.Controls.Loaders
         private void Update()
         {
             arc.Visibility = IsActive ? Visibility.Visible : Visibility.Hidden;
-            if (IsActive)
-                rotate.BeginAnimation(RotateTransform.AngleProperty, new DoubleAnimation(0, 360, TimeSpan.FromSeconds(1)) { RepeatBehavior = RepeatBehavior.Forever });
-            else
-                rotate.BeginAnimation(RotateTransform.AngleProperty, null);
         }
     }
 }
