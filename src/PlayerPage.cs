@@ -456,9 +456,12 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
     System.DateTime now = System.DateTime.Now;
     System.DateTime? nullable = new System.DateTime?();
     System.DateTime minute = now.AddTicks(-(now.Ticks % TimeSpan.TicksPerMinute));
-    System.DateTime end = this.RecordingSchedule.IsEnd ? new System.DateTime(endDate.Year, endDate.Month, endDate.Day, this.RecordingSchedule.EndHour, this.RecordingSchedule.EndMinute, 0) : minute;
-    if (end > minute)
-      nullable = new System.DateTime?(end);
+    if (this.RecordingSchedule.IsEnd)
+    {
+      System.DateTime end = new System.DateTime(endDate.Year, endDate.Month, endDate.Day, this.RecordingSchedule.EndHour, this.RecordingSchedule.EndMinute, 0);
+      if (end > minute)
+        nullable = new System.DateTime?(end);
+    }
     if (!this.RecordingSchedule.IsStart)
       return;
     System.DateTime start = new System.DateTime(startDate.Year, startDate.Month, startDate.Day, this.RecordingSchedule.StartHour, this.RecordingSchedule.StartMinute, 0);
