@@ -24,7 +24,10 @@ public static class Auth
         }
         catch (WebException e)
         {
-            return (int)((e.Response as HttpWebResponse)?.StatusCode ?? 0);
+            using (e.Response)
+            {
+                return (int)((e.Response as HttpWebResponse)?.StatusCode ?? 0);
+            }
         }
     }
 }

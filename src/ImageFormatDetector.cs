@@ -9,7 +9,7 @@ public static class ImageFormatDetector
             case 0xFF when b2 == 0xD8 && b3 == 0xFF:
             case 0x47 when b2 == 0x49 && b3 == 0x46:
             case 0x49 when b2 == 0x49 && b3 == 0x2a:
-            case 0x4D when b2 == 0x4D && b3 == 0x2a:
+            case 0x4D when b2 == 0x4D && b3 == 0x00:
                 return true;
         }
 

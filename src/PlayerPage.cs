@@ -225,10 +225,13 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
   private void ShutdownPlayer()
   {
     isLoading = true;
+    epgLoadCts?.Cancel();
     epgLoadCts?.Dispose();
     epgLoadCts = (CancellationTokenSource) null;
+    loadCancellation?.Cancel();
     loadCancellation?.Dispose();
     loadCancellation = (CancellationTokenSource) null;
+    liveLoadCts?.Cancel();
     liveLoadCts?.Dispose();
     liveLoadCts = (CancellationTokenSource) null;
     clockTimer2?.Stop();

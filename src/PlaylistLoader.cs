@@ -18,7 +18,10 @@ public sealed partial class PlaylistLoader
     {
         try
         {
-            return await ParseStreamAsync(FileExtensions.OpenForRead(path), cancel);
+            using (Stream stream = FileExtensions.OpenForRead(path))
+            {
+                return await ParseStreamAsync(stream, cancel);
+            }
         }
         catch
         {

@@ -178,7 +178,7 @@ namespace belreren
             }
             else
             {
-                double inty = (CustomContent.Children.Count == 1 && int.TryParse(CustomContent.Children[0].GetValue(ActualWidthProperty).ToString(), out var result)) ? result + 40 : 40;
+                double inty = (CustomContent.Children.Count == 1 && double.TryParse(CustomContent.Children[0].GetValue(ActualWidthProperty).ToString(), out var result)) ? result + 40 : 40;
                 var marginAnimation = new System.Windows.Media.Animation.ThicknessAnimation(new Thickness(0, 0, inty, 0), TimeSpan.FromMilliseconds(250));
                 RightButtons.BeginAnimation(MarginProperty, marginAnimation);
 

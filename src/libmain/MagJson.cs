@@ -461,7 +461,7 @@ public sealed partial class PortalClient
 
             if (tokenValue.Any())
             {
-                bool needsEpg = !(urlType == UrlTypeEnum.Vod);
+                bool needsEpg = urlType == UrlTypeEnum.Live;
                 string encodedCommand = needsEpg ? EncodeCommand(command, command.Length) : command.Replace(StringResolver.Resolve(-370820465), "+");
                 streamUrl = await ResolveStreamCommandAsync(urlType, mac, encodedCommand, extra, tokenValue, cancellationToken);
                 if (needsEpg)

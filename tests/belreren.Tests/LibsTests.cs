@@ -1,4 +1,5 @@
 using System.Globalization;
+using belreren.Classes;
 using Xunit;
 
 namespace belreren.Tests;
@@ -28,5 +29,23 @@ public class LibsTests
         {
             Directory.Delete(Path.GetDirectoryName(folder), true);
         }
+    }
+
+    // A logo's first bytes decide whether it is decoded: a big-endian TIFF starts "MM", 0, 42.
+    [Fact]
+    public void BigEndianTiffIsAnImage()
+    {
+        Assert.True(ImageFormatDetector.IsImageSignature(0x4D, 0x4D, 0x00));
+    }
+
+    // WPF asks a command with a null parameter before its binding has a value.
+    [Fact]
+    public void ValueTypedCommandTakesANullParameter()
+    {
+        int received = -1;
+        var command = new RelayCommand<int>(value => received = value);
+        Assert.True(command.CanExecute((object)null));
+        command.Execute((object)null);
+        Assert.Equal(0, received);
     }
 }

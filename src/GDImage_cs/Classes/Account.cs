@@ -89,8 +89,15 @@ public sealed class AccountStore
             BitmapFrame result = null;
             if (AppDomain.CurrentDomain.BaseDirectory != null)
             {
-                result = BitmapFrame.Create(new Uri(path));
-                result.Freeze();
+                try
+                {
+                    result = BitmapFrame.Create(new Uri(path));
+                    result.Freeze();
+                }
+                catch
+                {
+                    result = null;
+                }
             }
             return result;
         });
@@ -139,6 +146,7 @@ public sealed class AccountStore
                 }
                 catch
                 {
+                    File.Copy(a, a + ".bak", true);
                 }
             }
         }

@@ -40,7 +40,7 @@ namespace belreren.Classes
                     case MathOperation.Add:
                         return num + num2;
                     case MathOperation.Divide:
-                        if (num2 > 0.0)
+                        if (num2 != 0.0)
                         {
                             return num / num2;
                         }

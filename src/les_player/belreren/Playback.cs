@@ -322,7 +322,7 @@ namespace Playback
 				if (message.Length > 70)
 				{
 					string head = message.UnsafeSubstring(0, 70);
-					int spaceIndex = head.IndexOf(' ');
+					int spaceIndex = head.LastIndexOf(' ');
 					if (spaceIndex != -1)
 					{
 						message = message.UnsafeSubstring(0, spaceIndex) + "\r" + message.UnsafeSubstring(spaceIndex + 1, message.Length - (spaceIndex + 1));

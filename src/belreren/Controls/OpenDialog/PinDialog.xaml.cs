@@ -13,6 +13,7 @@ namespace belreren.Controls.OpenDialog
         private readonly string _pinPassword;
         private static MsgBoxResult? _result;
         private static PlayerPage _localPlayer;
+        private static bool _wasPlaying;
 
         public PinDialog(string password)
         {
@@ -24,7 +25,8 @@ namespace belreren.Controls.OpenDialog
         {
             DispatcherHelper.CheckBeginInvokeOnUI(() => {
                 _localPlayer = lp;
-                if (lp != null && lp.IsPlaying()) {
+                _wasPlaying = lp != null && lp.IsPlaying();
+                if (_wasPlaying) {
                     lp.Pause();
                 }
                 if (lp != null) {
@@ -47,7 +49,7 @@ namespace belreren.Controls.OpenDialog
                 else {
                     MainWindow.RemovePage();
                 }
-                if (_localPlayer != null && !_localPlayer.IsPlaying()) {
+                if (_localPlayer != null && _wasPlaying && !_localPlayer.IsPlaying()) {
                     _localPlayer.Play();
                 }
             });
