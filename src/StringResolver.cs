@@ -376,7 +376,7 @@ internal static class StringResolver
             (-370807696, "ShowPlaylist"),
             (-370807656, "Playlist: On"),
             (-370807637, "Playlist: Off"),
-            (-370807617, "/belreren;component/app/player/views/playerpage.xaml"),
+            (-370807617, "/belreren;component/playback/playerpage.xaml"),
             (-370807568, "ShowNotification"),
             (-370807527, "Player closed."),
             (-370807502, "Open Subtitle"),
