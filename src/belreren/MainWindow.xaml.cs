@@ -171,7 +171,7 @@ namespace belreren
 
                 var filedata = (System.Windows.Media.Animation.Storyboard)FindResource("FadeOut");
                 var data = filedata.Clone();
-                data.Completed += (id, s) => { NotificationArea.Visibility = Visibility.Collapsed; };
+                data.Completed += (s, args) => { NotificationArea.Visibility = Visibility.Collapsed; };
                 data.Begin(NotificationArea);
 
                 _rightsidevisible = false;
@@ -389,7 +389,7 @@ namespace belreren
             var filedata = (System.Windows.Media.Animation.Storyboard)FindResource("FadeOut");
 
             var data = filedata.Clone();
-            data.Completed += (e, s) => { NotificationArea.Visibility = Visibility.Collapsed; };
+            data.Completed += (s, e) => { NotificationArea.Visibility = Visibility.Collapsed; };
             data.Begin(NotificationArea);
 
             _rightsidevisible = false;
@@ -426,7 +426,7 @@ namespace belreren
         {
             var data = (System.Windows.Media.Animation.Storyboard)FindResource("FadeOut");
             var data2 = data.Clone();
-            data2.Completed += (e, s) =>
+            data2.Completed += (s, e) =>
             {
                 if (ActiveContent.Content == page)
                 {
@@ -486,7 +486,7 @@ namespace belreren
                 var hider2 = hider.Clone();
                 var data2 = (System.Windows.Media.Animation.Storyboard)FindResource("BlurHide");
                 data2.Begin();
-                hider2.Completed += (e, s) => FinishedRemove(element);
+                hider2.Completed += (s, e) => FinishedRemove(element);
                 hider2.Begin(element);
             }
         }
