@@ -169,10 +169,10 @@ namespace belreren
             {
                 StartAnimation("RightButtonsShowAnimation", RightButtons);
 
-                var filedata = (System.Windows.Media.Animation.Storyboard)FindResource("FadeOut");
-                var data = filedata.Clone();
-                data.Completed += (s, args) => { NotificationArea.Visibility = Visibility.Collapsed; };
-                data.Begin(NotificationArea);
+                var fadeOut = (System.Windows.Media.Animation.Storyboard)FindResource("FadeOut");
+                var fadeOutCopy = fadeOut.Clone();
+                fadeOutCopy.Completed += (s, args) => { NotificationArea.Visibility = Visibility.Collapsed; };
+                fadeOutCopy.Begin(NotificationArea);
 
                 _rightsidevisible = false;
             }
@@ -386,11 +386,11 @@ namespace belreren
         private void PageCustomizationSetter(PageCustomization custom)
         {
             StartAnimation("RightButtonsShowAnimation", RightButtons);
-            var filedata = (System.Windows.Media.Animation.Storyboard)FindResource("FadeOut");
+            var fadeOut = (System.Windows.Media.Animation.Storyboard)FindResource("FadeOut");
 
-            var data = filedata.Clone();
-            data.Completed += (s, e) => { NotificationArea.Visibility = Visibility.Collapsed; };
-            data.Begin(NotificationArea);
+            var fadeOutCopy = fadeOut.Clone();
+            fadeOutCopy.Completed += (s, e) => { NotificationArea.Visibility = Visibility.Collapsed; };
+            fadeOutCopy.Begin(NotificationArea);
 
             _rightsidevisible = false;
             PageTitle.Text = custom.MainTitle;
@@ -424,9 +424,9 @@ namespace belreren
 
         private void PageSetter(FrameworkElement page)
         {
-            var data = (System.Windows.Media.Animation.Storyboard)FindResource("FadeOut");
-            var data2 = data.Clone();
-            data2.Completed += (s, e) =>
+            var fadeOut = (System.Windows.Media.Animation.Storyboard)FindResource("FadeOut");
+            var fadeOutCopy = fadeOut.Clone();
+            fadeOutCopy.Completed += (s, e) =>
             {
                 if (ActiveContent.Content == page)
                 {
@@ -435,7 +435,7 @@ namespace belreren
                 ActiveContent.Content = page;
                 StartAnimation("FadeIn", ActiveContent);
             };
-            data2.Begin(ActiveContent);
+            fadeOutCopy.Begin(ActiveContent);
         }
 
         private void PageCreator(Page page)
@@ -445,8 +445,8 @@ namespace belreren
             Grid.SetRowSpan(frame, 2);
 
             var hider = FindResource("HiderShow") as System.Windows.Media.Animation.Storyboard;
-            var data = (System.Windows.Media.Animation.Storyboard)FindResource("BlurShow");
-            data?.Begin();
+            var blurShow = (System.Windows.Media.Animation.Storyboard)FindResource("BlurShow");
+            blurShow?.Begin();
             HiderGrid.Visibility = Visibility.Visible;
 
             StartAnimation("HiderShow", HiderGrid);
@@ -457,8 +457,8 @@ namespace belreren
 
         private void PageBlurEffect()
         {
-            var data = (System.Windows.Media.Animation.Storyboard)FindResource("BlurShow");
-            data?.Begin();
+            var blurShow = (System.Windows.Media.Animation.Storyboard)FindResource("BlurShow");
+            blurShow?.Begin();
         }
 
         private void PageRemoverFull()
@@ -479,15 +479,15 @@ namespace belreren
             HiderGrid.Visibility = Visibility.Collapsed;
             StartAnimation("FadeOut", HiderGrid);
 
-            System.Windows.Media.Animation.Storyboard hider;
+            System.Windows.Media.Animation.Storyboard fadeOut;
             var element = ContentOnTop.Children[ContentOnTop.Children.Count - 1] as FrameworkElement;
-            if (element != null && (hider = FindResource("FadeOut") as System.Windows.Media.Animation.Storyboard) != null)
+            if (element != null && (fadeOut = FindResource("FadeOut") as System.Windows.Media.Animation.Storyboard) != null)
             {
-                var hider2 = hider.Clone();
-                var data2 = (System.Windows.Media.Animation.Storyboard)FindResource("BlurHide");
-                data2.Begin();
-                hider2.Completed += (s, e) => FinishedRemove(element);
-                hider2.Begin(element);
+                var fadeOutCopy = fadeOut.Clone();
+                var blurHide = (System.Windows.Media.Animation.Storyboard)FindResource("BlurHide");
+                blurHide.Begin();
+                fadeOutCopy.Completed += (s, e) => FinishedRemove(element);
+                fadeOutCopy.Begin(element);
             }
         }
 
