@@ -38,16 +38,16 @@ namespace belreren
 
             if (ConfigMng.Instance.Theme.FirstOrDefault() != '\0' && char.ToUpperInvariant(ConfigMng.Instance.Theme.FirstOrDefault()) != 'R')
             {
-                var temp = libthemes.Themes.Theme.FromName(ConfigMng.Instance.Theme);
-                if (temp != null)
+                var theme = libthemes.Themes.Theme.FromName(ConfigMng.Instance.Theme);
+                if (theme != null)
                 {
-                    StyleManager.SetAppTheme(temp);
+                    StyleManager.SetAppTheme(theme);
                 }
             }
 
-            var v = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
+            var version = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
             string svn = "SVN";
-            CurrentVersion = string.Format($"{v.Major}.{v.Minor}.{v.Build}.{v.Revision} {svn}");
+            CurrentVersion = string.Format($"{version.Major}.{version.Minor}.{version.Build}.{version.Revision} {svn}");
 
             AppWindow.Title = string.Format(AppWindow.Title, (object) CurrentVersion);
 
@@ -178,8 +178,8 @@ namespace belreren
             }
             else
             {
-                double inty = (CustomContent.Children.Count == 1 && double.TryParse(CustomContent.Children[0].GetValue(ActualWidthProperty).ToString(), out var result)) ? result + 40 : 40;
-                var marginAnimation = new System.Windows.Media.Animation.ThicknessAnimation(new Thickness(0, 0, inty, 0), TimeSpan.FromMilliseconds(250));
+                double rightMargin = (CustomContent.Children.Count == 1 && double.TryParse(CustomContent.Children[0].GetValue(ActualWidthProperty).ToString(), out var result)) ? result + 40 : 40;
+                var marginAnimation = new System.Windows.Media.Animation.ThicknessAnimation(new Thickness(0, 0, rightMargin, 0), TimeSpan.FromMilliseconds(250));
                 RightButtons.BeginAnimation(MarginProperty, marginAnimation);
 
                 NotificationArea.Visibility = Visibility.Visible;
@@ -503,50 +503,50 @@ namespace belreren
         {
             Task.Run(async () =>
             {
-                string s;
-                Theme t;
+                string themeName;
+                Theme theme;
                 switch (char.ToUpperInvariant(ConfigMng.Instance.Theme.FirstOrDefault()))
                 {
                     case 'W':
-                        s = "red";
-                        t = ThemesStyle.Red;
+                        themeName = "red";
+                        theme = ThemesStyle.Red;
                         break;
 
                     case 'R':
-                        s = "orange";
-                        t = ThemesStyle.Orange;
+                        themeName = "orange";
+                        theme = ThemesStyle.Orange;
                         break;
 
                     case 'O':
-                        s = "pink";
-                        t = ThemesStyle.Pink;
+                        themeName = "pink";
+                        theme = ThemesStyle.Pink;
 
                         break;
 
                     case 'P':
-                        s = "green";
-                        t = ThemesStyle.Green;
+                        themeName = "green";
+                        theme = ThemesStyle.Green;
 
                         break;
 
                     case 'G':
-                        s = "teal";
-                        t = ThemesStyle.Teal;
+                        themeName = "teal";
+                        theme = ThemesStyle.Teal;
                         break;
 
                     case 'T':
-                        s = "blue";
-                        t = ThemesStyle.Blue;
+                        themeName = "blue";
+                        theme = ThemesStyle.Blue;
                         break;
 
                     case 'B':
-                        s = "light";
-                        t = ThemesStyle.Light;
+                        themeName = "light";
+                        theme = ThemesStyle.Light;
                         break;
 
                     default:
-                        s = "white";
-                        t = ThemesStyle.White;
+                        themeName = "white";
+                        theme = ThemesStyle.White;
                         break;
                 }
 
@@ -556,16 +556,16 @@ namespace belreren
                 {
                     if (ActiveContent.Content is SettingsPage settings)
                     {
-                        settings.ThemeSelectedItem = s;
+                        settings.ThemeSelectedItem = themeName;
                     }
                     else
                     {
-                        ConfigMng.Instance.Theme = s;
-                        var pw = new PleaseWait() { CancelButton = { Visibility = Visibility.Hidden } };
-                        AddPage(pw);
-                        StyleManager.SetAppTheme(t);
+                        ConfigMng.Instance.Theme = themeName;
+                        var pleaseWait = new PleaseWait() { CancelButton = { Visibility = Visibility.Hidden } };
+                        AddPage(pleaseWait);
+                        StyleManager.SetAppTheme(theme);
                         await Task.Delay(500);
-                        pw.IsArcsActive = false;
+                        pleaseWait.IsArcsActive = false;
                         RemovePage();
                     }
 
