@@ -49,7 +49,7 @@ namespace belreren
             string svn = "SVN";
             CurrentVersion = string.Format($"{version.Major}.{version.Minor}.{version.Build}.{version.Revision} {svn}");
 
-            AppWindow.Title = string.Format(AppWindow.Title, (object) CurrentVersion);
+            AppWindow.Title = string.Format(AppWindow.Title, CurrentVersion);
 
             Rect workingArea = SystemParameters.WorkArea;
             AppWindow.Left = ((workingArea.Width - AppWindow.Width) / 2) + workingArea.Left;

@@ -149,7 +149,7 @@ public partial class AddPlaylistAccountDialog
         if (!string.IsNullOrEmpty(errorMsg))
             DispatcherHelper.InvokeOnUI(async () =>
                 {
-                    await MessageBox.MessageBox.Show((Playback.PlayerPage)null, errorMsg, StringResolver.Resolve(-370825674));
+                    await MessageBox.MessageBox.Show(null, errorMsg, StringResolver.Resolve(-370825674));
                     MainWindow.SetBlurEffect();
                 }
                 , DispatcherPriority.Send);

@@ -52,7 +52,7 @@ namespace belreren.Classes
 
         public void Execute(object parameter)
         {
-            _execute(parameter == null ? default : (T)((object)parameter));
+            _execute(parameter == null ? default : (T)parameter);
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -64,7 +64,7 @@ namespace belreren.Classes
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public bool CanExecute(object parameter)
         {
-            return this._canExecute != null && _canExecute(parameter == null ? default : (T)((object)parameter));
+            return this._canExecute != null && _canExecute(parameter == null ? default : (T)parameter);
         }
     }
 }

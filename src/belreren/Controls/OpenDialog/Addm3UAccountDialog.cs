@@ -152,7 +152,7 @@ namespace belreren.Controls.OpenDialog
             {
                 DispatcherHelper.InvokeOnUI(async () =>
                 {
-                    await MessageBox.MessageBox.Show((PlayerPage)null, message, StringResolver.Resolve(-370825674));
+                    await MessageBox.MessageBox.Show(null, message, StringResolver.Resolve(-370825674));
                     MainWindow.SetBlurEffect();
                 }, DispatcherPriority.Send);
             }
