@@ -45,11 +45,11 @@ public partial class AddPlaylistAccountDialog
             if (PosterPath.Any())
                 Task.Run(async () =>
                 {
-                    var dt = await AccountStore.LoadImageAsync(PosterPath);
-                    if (dt != null)
+                    var image = await AccountStore.LoadImageAsync(PosterPath);
+                    if (image != null)
                         DispatcherHelper.InvokeOnUI(() =>
                         {
-                            PosterImage.Source = dt;
+                            PosterImage.Source = image;
                             PosterImage.Visibility = Visibility.Visible;
                             ViewboxPoster.Visibility = Visibility.Collapsed;
                         });
@@ -202,11 +202,11 @@ public partial class AddPlaylistAccountDialog
             PosterPath = openFileDialog.FileName;
             Task.Run(async () =>
             {
-                var dt = await AccountStore.LoadImageAsync(PosterPath);
-                if (dt != null)
+                var image = await AccountStore.LoadImageAsync(PosterPath);
+                if (image != null)
                     DispatcherHelper.InvokeOnUI(() =>
                     {
-                        PosterImage.Source = dt;
+                        PosterImage.Source = image;
                         PosterImage.Visibility = Visibility.Visible;
                         ViewboxPoster.Visibility = Visibility.Collapsed;
                     });

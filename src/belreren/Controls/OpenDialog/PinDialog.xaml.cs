@@ -21,16 +21,16 @@ namespace belreren.Controls.OpenDialog
             _pinPassword = password;
         }
 
-        public static async Task<MsgBoxResult> Show(string password, PlayerPage lp)
+        public static async Task<MsgBoxResult> Show(string password, PlayerPage player)
         {
             DispatcherHelper.CheckBeginInvokeOnUI(() => {
-                _localPlayer = lp;
-                _wasPlaying = lp != null && lp.IsPlaying();
+                _localPlayer = player;
+                _wasPlaying = player != null && player.IsPlaying();
                 if (_wasPlaying) {
-                    lp.Pause();
+                    player.Pause();
                 }
-                if (lp != null) {
-                    lp.ShowPage(new PinDialog(password));
+                if (player != null) {
+                    player.ShowPage(new PinDialog(password));
                 }
                 else {
                     MainWindow.AddPage(new PinDialog(password));
@@ -53,15 +53,15 @@ namespace belreren.Controls.OpenDialog
                     _localPlayer.Play();
                 }
             });
-            var tmp = _result;
+            var result = _result;
             _result = null;
-            return tmp ?? MsgBoxResult.Cancel;
+            return result ?? MsgBoxResult.Cancel;
         }
 
         private void Unlock_OnClick(object sender, RoutedEventArgs e)
         {
-            var tmpPass = PinBox.Password;
-            if (tmpPass.Any() && tmpPass == _pinPassword) {
+            var pin = PinBox.Password;
+            if (pin.Any() && pin == _pinPassword) {
                 _result = MsgBoxResult.Yes;
             }
             else {
