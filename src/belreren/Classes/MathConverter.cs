@@ -33,22 +33,22 @@ namespace belreren.Classes
             }
             try
             {
-                double num = ToDouble(value);
-                double num2 = ToDouble(parameter);
+                double left = ToDouble(value);
+                double right = ToDouble(parameter);
                 switch (operation)
                 {
                     case MathOperation.Add:
-                        return num + num2;
+                        return left + right;
                     case MathOperation.Divide:
-                        if (num2 != 0.0)
+                        if (right != 0.0)
                         {
-                            return num / num2;
+                            return left / right;
                         }
                         return Binding.DoNothing;
                     case MathOperation.Multiply:
-                        return num * num2;
+                        return left * right;
                     case MathOperation.Subtract:
-                        return num - num2;
+                        return left - right;
                     default:
                         return Binding.DoNothing;
                 }
