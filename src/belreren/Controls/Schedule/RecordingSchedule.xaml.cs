@@ -65,7 +65,7 @@ namespace belreren.Controls.Schedule
             remove => RemoveHandler(OkRecClickEvent, value);
         }
 
-        void OkCancelButtonOnClick(object sender, RoutedEventArgs e)
+        void OkButtonOnClick(object sender, RoutedEventArgs e)
         {
             if (NumUpDownStartHour.Value != null)
                 StartHour = (int) NumUpDownStartHour.Value;
