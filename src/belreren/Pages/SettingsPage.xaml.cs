@@ -33,9 +33,9 @@ namespace belreren.Pages
 
         private void ThemeBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (ThemeBox.SelectedItem is string s && s != MainWindow.ConfigMng.Instance.Theme)
+            if (ThemeBox.SelectedItem is string themeName && themeName != MainWindow.ConfigMng.Instance.Theme)
             {
-                ThemeSelectedItem = s;
+                ThemeSelectedItem = themeName;
             }
         }
     }
