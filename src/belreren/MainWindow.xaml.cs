@@ -46,8 +46,7 @@ namespace belreren
             }
 
             var version = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
-            string svn = "SVN";
-            CurrentVersion = string.Format($"{version.Major}.{version.Minor}.{version.Build}.{version.Revision} {svn}");
+            CurrentVersion = string.Format($"{version.Major}.{version.Minor}.{version.Build}.{version.Revision} SVN");
 
             AppWindow.Title = string.Format(AppWindow.Title, CurrentVersion);
 
