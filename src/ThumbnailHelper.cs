@@ -18,9 +18,9 @@ internal static partial class ImageExtensions
     }
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
-    public static async Task<ImageSource> LoadImageAsync(this string url, string fallbackUrl, CancellationToken cancellationToken)
+    public static async Task<ImageSource> LoadImageAsync(this string url, string userAgent, CancellationToken cancellationToken)
     {
-        return url.IsHttp() ? await Task.Run(() => GetImageFromHttp(url, fallbackUrl), cancellationToken) : DefaultImage;
+        return url.IsHttp() ? await Task.Run(() => GetImageFromHttp(url, userAgent), cancellationToken) : DefaultImage;
     }
 
     private static ImageSource GetImageFromHttp(string url, string userAgent)
