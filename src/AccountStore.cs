@@ -60,7 +60,7 @@ public sealed class AccountStore
     {
         return await Task.Run(delegate
         {
-            bool result3 = false;
+            bool result = false;
             account.AccountType = AccType.M3U;
             account.IsUrlValid = false;
             account.Address = dialogResult.AccTextBoxResultOne;
@@ -77,8 +77,8 @@ public sealed class AccountStore
                 return false;
             }
             accounts.Add(account);
-            result3 = true;
-            return result3;
+            result = true;
+            return result;
         });
     }
 
@@ -127,7 +127,7 @@ public sealed class AccountStore
         });
     }
 
-    private static List<Account> LoadAccounts(string a)
+    private static List<Account> LoadAccounts(string filePath)
     {
         string path = MainWindow.ConfigMng.RoamingDir;
         if (!Directory.Exists(path))
@@ -136,9 +136,9 @@ public sealed class AccountStore
             return null;
         }
         List<Account> list = null;
-        if (File.Exists(a))
+        if (File.Exists(filePath))
         {
-            using (Stream stream = FileExtensions.OpenForRead(a))
+            using (Stream stream = FileExtensions.OpenForRead(filePath))
             {
                 try
                 {
@@ -146,26 +146,26 @@ public sealed class AccountStore
                 }
                 catch
                 {
-                    File.Copy(a, a + ".bak", true);
+                    File.Copy(filePath, filePath + ".bak", true);
                 }
             }
         }
         return list;
     }
 
-    public static void SaveAccounts(List<Account> a)
+    public static void SaveAccounts(List<Account> accountList)
     {
         string path = MainWindow.ConfigMng.RoamingDir;
         if (!Directory.Exists(path))
         {
             Directory.CreateDirectory(path);
         }
-        string path2 = path + StringResolver.Resolve(-370824424);
-        using (Stream stream = FileExtensions.OpenForWrite(path2))
+        string filePath = path + StringResolver.Resolve(-370824424);
+        using (Stream stream = FileExtensions.OpenForWrite(filePath))
         {
             try
             {
-                JsonSerializer.SerializeObject(stream, a);
+                JsonSerializer.SerializeObject(stream, accountList);
             }
             catch
             {
