@@ -21,10 +21,10 @@ public sealed class UpdateChecker
         {
             try
             {
-                string updatestr = UpdateChecker.DownloadString2(StringResolver.Resolve(-370824360));
+                string updatestr = UpdateChecker.DownloadString(StringResolver.Resolve(-370824360));
                 if (!(updatestr.FirstOrDefault() == '{'))
                 {
-                    updatestr = UpdateChecker.DownloadString2(StringResolver.Resolve(-370824299));
+                    updatestr = UpdateChecker.DownloadString(StringResolver.Resolve(-370824299));
                 }
                 Dictionary<string, object> fields = JsonSerializer.DeserializeObject<Dictionary<string, object>>(updatestr);
                 if (fields != null && fields.ContainsKey(StringResolver.Resolve(-370824220)))
@@ -36,8 +36,8 @@ public sealed class UpdateChecker
                     DateTime lastreleasetime;
                     if (DateTime.TryParse((string)fields[StringResolver.Resolve(-370824220)], out lastreleasetime))
                     {
-                        DateTime reald = UpdateChecker.GetBuildDate();
-                        if (reald < lastreleasetime)
+                        DateTime buildDate = UpdateChecker.GetBuildDate();
+                        if (buildDate < lastreleasetime)
                         {
                             await DispatcherHelper.InvokeSynchronouslyOnUI<Task>(async delegate
                             {
@@ -65,7 +65,7 @@ public sealed class UpdateChecker
         });
     }
 
-    public static string DownloadString2(string u)
+    public static string DownloadString(string url)
     {
         string result;
         try
@@ -78,7 +78,7 @@ public sealed class UpdateChecker
                 wc.AllowAutoRedirect = true;
                 wc.IgnoreCertificate = false;
                 wc.AutomaticDecompression = true;
-                jsonData = wc.DownloadString(new Uri(u));
+                jsonData = wc.DownloadString(new Uri(url));
                 if (jsonData.IsNullOrEmpty())
                 {
                     jsonData = null;
