@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using libmpv.Extensions;
 using libmpv.HttpWeb;
 using libmpv.Json;
-using Playback;
 using belreren;
 using belreren.Controls.MessageBox;
 using belreren.Helpers;
@@ -43,7 +42,7 @@ public sealed class UpdateChecker
                             {
                                 string version = (string)fields[StringResolver.Resolve(-370824676)];
                                 MainWindow.Log.WriteLog(StringResolver.Resolve(-370824661) + version);
-                                MsgBoxResult msgres = await MessageBox.Show((PlayerPage)null, StringResolver.Resolve(-370824652) + version + StringResolver.Resolve(-370824610), StringResolver.Resolve(-370824564), new MsgBoxButtons?(MsgBoxButtons.YesNoCancel));
+                                MsgBoxResult msgres = await MessageBox.Show(null, StringResolver.Resolve(-370824652) + version + StringResolver.Resolve(-370824610), StringResolver.Resolve(-370824564), MsgBoxButtons.YesNoCancel);
                                 if (msgres == MsgBoxResult.Yes)
                                 {
                                     MainWindow.ConfigMng.SaveConfig();
