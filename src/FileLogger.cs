@@ -10,7 +10,7 @@ public sealed class FileLogger
         LogPath = filePath;
     }
 
-    public void WriteLog(string Messages)
+    public void WriteLog(string message)
     {
         if (!MainWindow.ConfigMng.Instance.IsLogging)
         {
@@ -18,9 +18,9 @@ public sealed class FileLogger
         }
         try
         {
-            bool b = false;
-            DateTime n = DateTime.Now;
-            string fPath = LogPath + StringResolver.Resolve(-370820407) + n.ToString(StringResolver.Resolve(-370820412)) + StringResolver.Resolve(-370820395);
+            bool appending = false;
+            DateTime now = DateTime.Now;
+            string fPath = LogPath + StringResolver.Resolve(-370820407) + now.ToString(StringResolver.Resolve(-370820412)) + StringResolver.Resolve(-370820395);
             FileStream fs;
             if (!File.Exists(fPath))
             {
@@ -28,20 +28,20 @@ public sealed class FileLogger
             }
             else
             {
-                b = true;
+                appending = true;
                 fs = new FileStream(fPath, FileMode.Append);
             }
-            using (StreamWriter s = new StreamWriter(fs))
+            using (StreamWriter writer = new StreamWriter(fs))
             {
-                if (!b)
+                if (!appending)
                 {
-                    s.Write(StringResolver.Resolve(-370820384));
-                    s.WriteLine(n.ToString(StringResolver.Resolve(-370820363)));
-                    s.WriteLine(StringResolver.Resolve(-370821882));
+                    writer.Write(StringResolver.Resolve(-370820384));
+                    writer.WriteLine(now.ToString(StringResolver.Resolve(-370820363)));
+                    writer.WriteLine(StringResolver.Resolve(-370821882));
                 }
-                s.WriteLine(StringResolver.Resolve(-370821826), n.ToString(StringResolver.Resolve(-370821812)));
-                s.WriteLine(Messages);
-                s.WriteLine(StringResolver.Resolve(-370821797));
+                writer.WriteLine(StringResolver.Resolve(-370821826), now.ToString(StringResolver.Resolve(-370821812)));
+                writer.WriteLine(message);
+                writer.WriteLine(StringResolver.Resolve(-370821797));
             }
         }
         catch { }
