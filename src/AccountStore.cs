@@ -84,7 +84,7 @@ public sealed class AccountStore
 
     public static async Task<ImageSource> LoadImageAsync(string path)
     {
-        BitmapFrame frame = await Task.Run(delegate
+        return await Task.Run(delegate
         {
             BitmapFrame result = null;
             if (AppDomain.CurrentDomain.BaseDirectory != null)
@@ -101,7 +101,6 @@ public sealed class AccountStore
             }
             return result;
         });
-        return frame;
     }
 
     public static async Task<bool> ValidateAccountAsync(Account account)
