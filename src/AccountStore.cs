@@ -53,10 +53,10 @@ public sealed class AccountStore
 
     public static async Task<bool> ConfirmAccountDialogAsync(Account account, AccountDialogResult dialogResult)
     {
-        return await RunAccountDialogAsync(account, dialogResult);
+        return await AddM3UAccountAsync(account, dialogResult);
     }
 
-    public static async Task<bool> RunAccountDialogAsync(Account account, AccountDialogResult dialogResult)
+    public static async Task<bool> AddM3UAccountAsync(Account account, AccountDialogResult dialogResult)
     {
         return await Task.Run(delegate
         {
