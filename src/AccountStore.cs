@@ -24,7 +24,7 @@ public sealed class AccountStore
         accounts = value;
     }
 
-    public static async Task RefreshInBackground()
+    public static async Task LoadAccountsAsync()
     {
         await Task.Run(delegate
         {
@@ -40,7 +40,7 @@ public sealed class AccountStore
         });
     }
 
-    public static async Task ProcessAccountAsync(Account account)
+    public static async Task AddAccountAsync(Account account)
     {
         await Task.Run(delegate
         {
@@ -63,8 +63,8 @@ public sealed class AccountStore
             bool result = false;
             account.AccountType = AccType.M3U;
             account.IsUrlValid = false;
-            account.Address = dialogResult.AccTextBoxResultOne;
-            account.Name = dialogResult.AccTextBoxResultTwo;
+            account.Address = dialogResult.Address;
+            account.Name = dialogResult.Name;
             for (int i = 0; i < accounts.Count; i++)
             {
                 if (accounts[i].Address == account.Address)
@@ -103,7 +103,7 @@ public sealed class AccountStore
         });
     }
 
-    public static async Task<bool> ValidateAccountAsync(Account account)
+    public static async Task<bool> RemoveAccountAsync(Account account)
     {
         return await Task.Run(delegate
         {

@@ -14,8 +14,8 @@ namespace belreren.Controls.OpenDialog
 
         public Account Account { get; }
 
-        public string AccTextBoxResultOne => Account?.Address;
+        public string Address => Account?.Address;
 
-        public string AccTextBoxResultTwo => Account?.Name;
+        public string Name => Account?.Name;
     }
 }

@@ -31,7 +31,7 @@ namespace belreren.Pages.Other
                 if (refresh)
                 {
                     refresh = false;
-                    await AccountStore.RefreshInBackground();
+                    await AccountStore.LoadAccountsAsync();
                 }
                 Restore();
             };
@@ -160,7 +160,7 @@ namespace belreren.Pages.Other
             }
             else
             {
-                await AccountStore.ProcessAccountAsync(result.Account);
+                await AccountStore.AddAccountAsync(result.Account);
             }
             Save();
         }
@@ -183,7 +183,7 @@ namespace belreren.Pages.Other
 
         private async void RemoveAccount(Account account)
         {
-            if (await AccountStore.ValidateAccountAsync(account))
+            if (await AccountStore.RemoveAccountAsync(account))
             {
                 Save();
             }
