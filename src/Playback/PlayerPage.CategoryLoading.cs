@@ -314,7 +314,7 @@ namespace Playback
 
 			public CancelContext2 Context;
 
-			internal void OnCancelClick(object e, RoutedEventArgs s)
+			internal void OnCancelClick(object sender, RoutedEventArgs e)
 			{
 				if (Context.Page.loadCancellation != null && !Context.Page.loadCancellation.IsCancellationRequested)
 				{
@@ -486,7 +486,7 @@ namespace Playback
 
 			public PleaseWait WaitPage;
 
-			internal void OnCancelClick(object e, RoutedEventArgs s)
+			internal void OnCancelClick(object sender, RoutedEventArgs e)
 			{
 				if (Request.Page.loadCancellation != null && !Request.Page.loadCancellation.IsCancellationRequested)
 				{
