@@ -37,17 +37,16 @@ namespace Playback
             private TaskAwaiter PendingAwaiter;
             private AudioDeviceOptions AudioSettings;
             private System.Collections.Generic.List<AudioDeviceEntry> AudioDevices;
-            private AudioDeviceMenuContext Transition;
-            private string Label;
-            private string Tag;
-            private double StartOpacity;
-            private double EndOpacity;
-            private int Elapsed;
+            private AudioDeviceMenuContext DeviceMenu;
+            private string ConfigPath;
+            private string ScriptsPath;
+            private double PlaylistWidth;
+            private double PlaylistOffset;
+            private int RepeatSetting;
             private DateTime StartedAt;
-            private Storyboard ShowStoryboard;
-            private Storyboard HideStoryboard;
-            private int Step;
-            private int Phase;
+            private Storyboard ClockStoryboard;
+            private Storyboard ClockStoryboardCopy;
+            private int ClockAlignment;
 
             void IAsyncStateMachine.MoveNext()
             {
@@ -100,46 +99,46 @@ namespace Playback
                                 this.Page.Player.OsdColor = "#FF9BCABB";
                                 this.Page.Player.OsdBorderSize = 2L;
                                 this.Page.Player.OsdBorderColor = "#FF9BCACB";
-                                this.Label = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "mpv_user.conf");
-                                this.Page.Player.LoadConfig(this.Label);
-                                this.Tag = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "addin\\mpv");
-                                this.Page.Player.LoadScripts(this.Tag);
+                                this.ConfigPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "mpv_user.conf");
+                                this.Page.Player.LoadConfig(this.ConfigPath);
+                                this.ScriptsPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "addin\\mpv");
+                                this.Page.Player.LoadScripts(this.ScriptsPath);
                                 this.Page.VideoView.Player = this.Page.Player;
-                                this.Label = null;
-                                this.Tag = null;
+                                this.ConfigPath = null;
+                                this.ScriptsPath = null;
                             }
                             this.AudioDevices = this.Page.Player.AudioDeviceList();
                             this.Page.MuteMenuItem.IsEnabled = false;
                             if (this.AudioDevices != null && this.AudioDevices.Count > 0)
                             {
-                                this.Transition = new AudioDeviceMenuContext();
-                                this.Transition.Owner = this.AudioSettings;
+                                this.DeviceMenu = new AudioDeviceMenuContext();
+                                this.DeviceMenu.Owner = this.AudioSettings;
                                 if (ConfigMng.Instance.AudioDevice.IsNullOrEmpty())
                                 {
-                                    this.Transition.SelectedName = this.Page.Player.AudioDevice.TrimFast();
-                                    if (this.Transition.SelectedName.IsNullOrEmpty())
+                                    this.DeviceMenu.SelectedName = this.Page.Player.AudioDevice.TrimFast();
+                                    if (this.DeviceMenu.SelectedName.IsNullOrEmpty())
                                     {
-                                        this.Transition.SelectedName = "Default";
+                                        this.DeviceMenu.SelectedName = "Default";
                                     }
-                                    ConfigMng.Instance.AudioDevice = this.Transition.SelectedName;
+                                    ConfigMng.Instance.AudioDevice = this.DeviceMenu.SelectedName;
                                 }
                                 else
                                 {
-                                    this.Transition.SelectedName = ConfigMng.Instance.AudioDevice.TrimFast();
-                                    this.Page.Player.AudioDevice = this.Transition.SelectedName;
+                                    this.DeviceMenu.SelectedName = ConfigMng.Instance.AudioDevice.TrimFast();
+                                    this.Page.Player.AudioDevice = this.DeviceMenu.SelectedName;
                                 }
-                                this.AudioDevices.ForEachEnumerable(new Action<AudioDeviceEntry>(this.Transition.AddAudioDeviceItem), default(CancellationToken));
+                                this.AudioDevices.ForEachEnumerable(new Action<AudioDeviceEntry>(this.DeviceMenu.AddAudioDeviceItem), default(CancellationToken));
                                 this.Page.MuteMenuItem.IsEnabled = true;
-                                this.Transition = null;
+                                this.DeviceMenu = null;
                             }
-                            this.StartOpacity = ConfigMng.Instance.PlaylistWidth;
-                            this.Page.ControlsGrid.Width = this.StartOpacity;
-                            this.EndOpacity = this.StartOpacity - (this.StartOpacity * 2.0);
-                            this.Page.ControlsGrid.Margin = new Thickness(0.0, 0.0, this.EndOpacity, 0.0);
+                            this.PlaylistWidth = ConfigMng.Instance.PlaylistWidth;
+                            this.Page.ControlsGrid.Width = this.PlaylistWidth;
+                            this.PlaylistOffset = this.PlaylistWidth - (this.PlaylistWidth * 2.0);
+                            this.Page.ControlsGrid.Margin = new Thickness(0.0, 0.0, this.PlaylistOffset, 0.0);
                             try
                             {
-                                this.Elapsed = ConfigMng.Instance.RepeatMode;
-                                switch (this.Elapsed)
+                                this.RepeatSetting = ConfigMng.Instance.RepeatMode;
+                                switch (this.RepeatSetting)
                                 {
                                     case 0:
                                     {
@@ -189,16 +188,15 @@ namespace Playback
                                 this.Page.DigitalClock.Hours = this.StartedAt.Hour;
                                 this.Page.DigitalClock.Minutes = this.StartedAt.Minute;
                                 this.Page.DigitalClock.Seconds = this.StartedAt.Second;
-                                this.ShowStoryboard = this.Page.GetResource<Storyboard>("ClockStoryboard");
-                                this.HideStoryboard = this.ShowStoryboard.Clone();
-                                this.HideStoryboard.Begin(this.Page.DigitalClock);
+                                this.ClockStoryboard = this.Page.GetResource<Storyboard>("ClockStoryboard");
+                                this.ClockStoryboardCopy = this.ClockStoryboard.Clone();
+                                this.ClockStoryboardCopy.Begin(this.Page.DigitalClock);
                                 this.Page.clockTimer2.Start();
-                                this.ShowStoryboard = null;
-                                this.HideStoryboard = null;
+                                this.ClockStoryboard = null;
+                                this.ClockStoryboardCopy = null;
                             }
-                            this.Step = ConfigMng.Instance.DigitalClockAlignment;
-                            this.Phase = this.Step;
-                            switch (this.Phase)
+                            this.ClockAlignment = ConfigMng.Instance.DigitalClockAlignment;
+                            switch (this.ClockAlignment)
                             {
                                 case 0:
                                 {
@@ -229,9 +227,9 @@ namespace Playback
                                     break;
                                 }
                             }
-                            if (this.Page.DigitalClock.ContextMenu != null && this.Step >= 0 && this.Step < 4)
+                            if (this.Page.DigitalClock.ContextMenu != null && this.ClockAlignment >= 0 && this.ClockAlignment < 4)
                             {
-                                ((MenuItem)this.Page.DigitalClock.ContextMenu.Items[this.Step]).IsChecked = true;
+                                ((MenuItem)this.Page.DigitalClock.ContextMenu.Items[this.ClockAlignment]).IsChecked = true;
                             }
                             this.Page.VideoView.Visibility = Visibility.Visible;
                             this.Page.ControlsGrid.Visibility = Visibility.Collapsed;
