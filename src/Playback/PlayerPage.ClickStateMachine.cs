@@ -35,7 +35,7 @@ namespace Playback
             public object Context;
             public RoutedEventArgs RoutedArgs;
             private TaskAwaiter PendingAwaiter;
-            private AudioDeviceOptions AudioSettings;
+            private PlayerSetupContext SetupContext;
             private System.Collections.Generic.List<AudioDeviceEntry> AudioDevices;
             private AudioDeviceMenuContext DeviceMenu;
             private string ConfigPath;
@@ -63,12 +63,12 @@ namespace Playback
                     }
                     else
                     {
-                        this.AudioSettings = new AudioDeviceOptions();
-                        this.AudioSettings.owner = this.Page;
-                        this.AudioSettings.sender = this.Context;
+                        this.SetupContext = new PlayerSetupContext();
+                        this.SetupContext.owner = this.Page;
+                        this.SetupContext.sender = this.Context;
                         if (!File.Exists(this.Page.playerPath))
                         {
-                            awaiter = DispatcherHelper.InvokeSynchronouslyOnUI<Task>(new Func<Task>(this.AudioSettings.ShowExitPromptAsync), DispatcherPriority.Send).GetAwaiter();
+                            awaiter = DispatcherHelper.InvokeSynchronouslyOnUI<Task>(new Func<Task>(this.SetupContext.ShowPlayerMissingAsync), DispatcherPriority.Send).GetAwaiter();
                             if (!awaiter.IsCompleted)
                             {
                                 this.State = (num = 0);
@@ -112,7 +112,7 @@ namespace Playback
                             if (this.AudioDevices != null && this.AudioDevices.Count > 0)
                             {
                                 this.DeviceMenu = new AudioDeviceMenuContext();
-                                this.DeviceMenu.Owner = this.AudioSettings;
+                                this.DeviceMenu.Owner = this.SetupContext;
                                 if (ConfigMng.Instance.AudioDevice.IsNullOrEmpty())
                                 {
                                     this.DeviceMenu.SelectedName = this.Page.Player.AudioDevice.TrimFast();
@@ -164,24 +164,24 @@ namespace Playback
                             {
                             }
                             this.Page.lastMousePosition = new Point(0.0, 0.0);
-                            this.Page.VideoView.VideoMouseDown += this.AudioSettings.OnMouseDown;
-                            this.Page.VideoView.VideoMouseUp += this.AudioSettings.OnRightButtonMouse;
+                            this.Page.VideoView.VideoMouseDown += this.SetupContext.OnMouseDown;
+                            this.Page.VideoView.VideoMouseUp += this.SetupContext.OnRightButtonMouse;
                             this.Page.lastActivity = DateTime.UtcNow;
-                            this.Page.VideoView.VideoMouseMove += this.AudioSettings.OnMouseMoveTrack;
-                            this.Page.VideoView.VideoMouseLeave += this.AudioSettings.ResetIdleTimer;
+                            this.Page.VideoView.VideoMouseMove += this.SetupContext.OnMouseMoveTrack;
+                            this.Page.VideoView.VideoMouseLeave += this.SetupContext.ResetIdleTimer;
                             this.Page.hideControlsTimer = new DispatcherTimer(DispatcherPriority.Background)
                             {
                                 Interval = TimeSpan.FromMilliseconds(500.0),
                                 IsEnabled = true
                             };
-                            this.Page.hideControlsTimer.Tick += this.AudioSettings.OnIdleCheck;
+                            this.Page.hideControlsTimer.Tick += this.SetupContext.OnIdleCheck;
                             this.Page.hideControlsTimer.Start();
                             this.Page.clockTimer2 = new DispatcherTimer(DispatcherPriority.Background)
                             {
                                 Interval = TimeSpan.FromSeconds(1.0),
                                 IsEnabled = false
                             };
-                            this.Page.clockTimer2.Tick += this.AudioSettings.UpdateClock;
+                            this.Page.clockTimer2.Tick += this.SetupContext.UpdateClock;
                             if (ConfigMng.Instance.IsDigitalClock)
                             {
                                 this.StartedAt = DateTime.Now;
@@ -242,7 +242,7 @@ namespace Playback
                             this.Page.MovieGrid.PreviewKeyDown += this.Page.HandleKeyDown;
                             this.Page.SeriesGrid.PreviewKeyDown += this.Page.HandleKeyDown;
                             this.Page.VideoView.VideoPreviewKeyDown += this.Page.HandleKeyDown;
-                            this.Page.VideoView.VideoDragDrop += this.AudioSettings.OnFilesDropped;
+                            this.Page.VideoView.VideoDragDrop += this.SetupContext.OnFilesDropped;
                             MouseWheelEventHandler value;
                             if ((value = AspectRatioCache.MouseWheelHandler) == null)
                             {
@@ -277,13 +277,13 @@ namespace Playback
                 catch (Exception exception)
                 {
                     this.State = -2;
-                    this.AudioSettings = null;
+                    this.SetupContext = null;
                     this.AudioDevices = null;
                     this.Builder.SetException(exception);
                     return;
                 }
                 this.State = -2;
-                this.AudioSettings = null;
+                this.SetupContext = null;
                 this.AudioDevices = null;
                 this.Builder.SetResult();
             }

@@ -134,7 +134,7 @@ namespace Playback
         {
             public string SelectedName;
 
-            public AudioDeviceOptions Owner;
+            public PlayerSetupContext Owner;
 
             internal void AddAudioDeviceItem(AudioDeviceEntry e)
             {

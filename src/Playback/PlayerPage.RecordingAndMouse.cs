@@ -155,13 +155,13 @@ namespace Playback
 			}
 		}
 
-		private sealed class AudioDeviceOptions
+		private sealed class PlayerSetupContext
 		{
 			public PlayerPage owner;
 
 			public object sender;
 
-			internal async Task ShowExitPromptAsync()
+			internal async Task ShowPlayerMissingAsync()
 			{
 				await belreren.Controls.MessageBox.MessageBox.Show(owner, StringResolver.Resolve(-370828614) + owner.playerPath + StringResolver.Resolve(-370827918), StringResolver.Resolve(-370825674));
 			}
@@ -179,7 +179,7 @@ namespace Playback
 				}
 				if (owner.TogglePlaylist && MainWindow.ConfigMng.Instance.AutohidePlaylist)
 				{
-					DispatcherHelper.CheckBeginInvokeOnUI(new Action(OnDoubleClickDeferred));
+					DispatcherHelper.CheckBeginInvokeOnUI(new Action(ClosePlaylistDeferred));
 				}
 				if (owner.switchState != 1)
 				{
@@ -188,7 +188,7 @@ namespace Playback
 				}
 			}
 
-			internal void OnDoubleClickDeferred()
+			internal void ClosePlaylistDeferred()
 			{
 				owner.ClosePlaylist(this.sender, new RoutedEventArgs());
 			}
