@@ -22,7 +22,7 @@ namespace Playback
 	{
 		private async void PlayByIdAsync(string source, string title)
 		{
-			PlaybackContext context = new PlaybackContext();
+			LiveLoadContext context = new LiveLoadContext();
 			context.owner = this;
 			context.url = source.IsNullOrEmpty() ? StringResolver.Resolve(-370830071) : source;
 			if (!await BeginCategoryLoadAsync(context.url, title))
@@ -38,7 +38,7 @@ namespace Playback
 
 		private async void PlayVodByIdAsync(string source, string title)
 		{
-			CancelContext context = new CancelContext();
+			VodLoadContext context = new VodLoadContext();
 			context.Page = this;
 			context.Label = source;
 			if (context.Label.IsNullOrEmpty())
@@ -223,11 +223,11 @@ namespace Playback
 			}
 		}
 
-		private sealed class DelayedRefresher
+		private sealed class VodListRefresher
 		{
 			public PlaylistSnapshot Source;
 
-			public CancelContext Context;
+			public VodLoadContext Context;
 
 			internal async Task RunDelayedAsync()
 			{
@@ -514,11 +514,11 @@ namespace Playback
 			}
 		}
 
-		private sealed partial class ChannelRefresher
+		private sealed partial class SeriesListRefresher
 		{
 			public PlaylistSnapshot Source;
 
-			public RefreshContext2 Context;
+			public SeriesLoadContext Context;
 
 			internal async Task RefreshAsync()
 			{

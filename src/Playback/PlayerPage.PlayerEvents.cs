@@ -156,11 +156,11 @@ namespace Playback
             }
         }
 
-        private sealed class RefreshContext
+        private sealed class LiveListRefresher
         {
             public PlaylistSnapshot Source;
 
-            public PlaybackContext Owner;
+            public LiveLoadContext Owner;
 
             internal async Task RefreshAsync()
             {
@@ -261,7 +261,7 @@ namespace Playback
 
         private async void PlaySeriesEpisodeAsync(string name, string filter, string notice, int mode)
         {
-            RefreshContext2 context = new RefreshContext2();
+            SeriesLoadContext context = new SeriesLoadContext();
             context.Page = this;
             context.Mode = mode;
             context.Category = filter;
@@ -298,7 +298,7 @@ namespace Playback
             await Task.Run(() => context.RunLoadAsync(), loadCancellation.Token);
         }
 
-        private sealed class RefreshContext2
+        private sealed class SeriesLoadContext
         {
             public PlayerPage Page;
 
@@ -335,7 +335,7 @@ namespace Playback
 
             internal async Task RunLoadAsync()
             {
-                ChannelRefresher refresher = new ChannelRefresher();
+                SeriesListRefresher refresher = new SeriesListRefresher();
                 refresher.Context = this;
                 if (Page.seriesMode == 'X')
                 {
@@ -426,7 +426,7 @@ namespace Playback
             }
         }
 
-        private sealed partial class CancelContext
+        private sealed partial class VodLoadContext
         {
             public PlayerPage Page;
 
@@ -457,7 +457,7 @@ namespace Playback
 
             internal async Task RunLoadAsync()
             {
-                DelayedRefresher refresher = new DelayedRefresher();
+                VodListRefresher refresher = new VodListRefresher();
                 refresher.Context = this;
                 if (Page.seriesMode == 'X')
                 {

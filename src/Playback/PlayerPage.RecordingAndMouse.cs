@@ -278,7 +278,7 @@ namespace Playback
 			}
 		}
 
-		private sealed class PlaybackContext
+		private sealed class LiveLoadContext
 		{
 			public PlayerPage owner;
 
@@ -307,7 +307,7 @@ namespace Playback
 
 			internal async Task RefreshAsync()
 			{
-				RefreshContext context = new RefreshContext();
+				LiveListRefresher context = new LiveListRefresher();
 				context.Owner = this;
 				string query = string.Concat(new string[]
 				{
