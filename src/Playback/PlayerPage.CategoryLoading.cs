@@ -20,12 +20,12 @@ namespace Playback
 {
 	public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponentConnector
 	{
-		private async void PlayByIdAsync(string source, string title)
+		private async void PlayByIdAsync(string categoryId, string title)
 		{
 			LiveLoadContext context = new LiveLoadContext();
 			context.owner = this;
-			context.url = source.IsNullOrEmpty() ? StringResolver.Resolve(-370830071) : source;
-			if (!await BeginCategoryLoadAsync(context.url, title))
+			context.categoryId = categoryId.IsNullOrEmpty() ? StringResolver.Resolve(-370830071) : categoryId;
+			if (!await BeginCategoryLoadAsync(context.categoryId, title))
 			{
 				return;
 			}
@@ -36,16 +36,16 @@ namespace Playback
 			await Task.Run(context.RefreshAsync, loadCancellation.Token);
 		}
 
-		private async void PlayVodByIdAsync(string source, string title)
+		private async void PlayVodByIdAsync(string categoryId, string title)
 		{
 			VodLoadContext context = new VodLoadContext();
 			context.Page = this;
-			context.Label = source;
-			if (context.Label.IsNullOrEmpty())
+			context.CategoryId = categoryId;
+			if (context.CategoryId.IsNullOrEmpty())
 			{
-				context.Label = StringResolver.Resolve(-370830071);
+				context.CategoryId = StringResolver.Resolve(-370830071);
 			}
-			if (!await BeginCategoryLoadAsync(context.Label, title))
+			if (!await BeginCategoryLoadAsync(context.CategoryId, title))
 			{
 				return;
 			}
@@ -56,7 +56,7 @@ namespace Playback
 			await Task.Run(context.RunLoadAsync, loadCancellation.Token);
 		}
 
-		private async Task<bool> BeginCategoryLoadAsync(string label, string title)
+		private async Task<bool> BeginCategoryLoadAsync(string categoryId, string title)
 		{
 			if (liveLoadCts != null && !liveLoadCts.IsCancellationRequested)
 			{
@@ -68,7 +68,7 @@ namespace Playback
 				ClearFilter();
 			}
 			string pin = ConfigMng.Instance.Pin;
-			if (pin.Any() && (label == StringResolver.Resolve(-370830071) || title.IndexOfAnyArrayInsensitive(new string[4]
+			if (pin.Any() && (categoryId == StringResolver.Resolve(-370830071) || title.IndexOfAnyArrayInsensitive(new string[4]
 			{
 				StringResolver.Resolve(-370829910),
 				StringResolver.Resolve(-370829916),

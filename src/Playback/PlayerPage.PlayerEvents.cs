@@ -259,14 +259,14 @@ namespace Playback
             }
         }
 
-        private async void PlaySeriesEpisodeAsync(string name, string filter, string notice, int mode)
+        private async void PlaySeriesEpisodeAsync(string seriesId, string category, string title, int mode)
         {
             SeriesLoadContext context = new SeriesLoadContext();
             context.Page = this;
             context.Mode = mode;
-            context.Category = filter;
-            context.Title = notice;
-            context.SeriesId = name;
+            context.Category = category;
+            context.Title = title;
+            context.SeriesId = seriesId;
             if (liveLoadCts != null && !liveLoadCts.IsCancellationRequested)
             {
                 liveLoadCts.Cancel();
@@ -432,7 +432,7 @@ namespace Playback
 
             public PleaseWait WaitPage;
 
-            public string Label;
+            public string CategoryId;
 
             internal void OnCancelClick(object sender, RoutedEventArgs e)
             {
@@ -462,11 +462,11 @@ namespace Playback
                 if (Page.seriesMode == 'X')
                 {
                     string query = string.Concat(Page.GetStreamScheme(), StringResolver.Resolve(-370828545), Page.GetStreamHost(), StringResolver.Resolve(-370821240), Page.GetStreamPort());
-                    refresher.Source = await XtreamApi.LoadFilteredChannelsAsync(query, Page.GetUsername(), Page.GetPassword(), (Label == StringResolver.Resolve(-370830071)) ? null : Label, Page.loadCancellation.Token);
+                    refresher.Source = await XtreamApi.LoadFilteredChannelsAsync(query, Page.GetUsername(), Page.GetPassword(), (CategoryId == StringResolver.Resolve(-370830071)) ? null : CategoryId, Page.loadCancellation.Token);
                 }
                 else
                 {
-                    refresher.Source = await PortalClient.LoadVodPlaylistAsync(Label, Page.GetMacAddress(), Page.GetServerAddress(), Page.loadCancellation.Token);
+                    refresher.Source = await PortalClient.LoadVodPlaylistAsync(CategoryId, Page.GetMacAddress(), Page.GetServerAddress(), Page.loadCancellation.Token);
                 }
 
                 await DispatcherHelper.InvokeSynchronouslyOnUI<Task>(refresher.RunDelayedAsync, DispatcherPriority.Send);

@@ -284,7 +284,7 @@ namespace Playback
 
 			public PleaseWait waitPage;
 
-			public string url;
+			public string categoryId;
 
 			internal void OnCancelClick(object sender, RoutedEventArgs e)
 			{
@@ -317,7 +317,7 @@ namespace Playback
 					StringResolver.Resolve(-370821240),
 					owner.GetStreamPort()
 				});
-				if (url == StringResolver.Resolve(-370830071))
+				if (categoryId == StringResolver.Resolve(-370830071))
 				{
 					if (owner.seriesMode == 'X')
 					{
@@ -325,16 +325,16 @@ namespace Playback
 					}
 					else
 					{
-						context.Source = await PortalClient.BuildPlaylistAsync(url, owner.GetMacAddress(), owner.GetServerAddress(), owner.loadCancellation.Token);
+						context.Source = await PortalClient.BuildPlaylistAsync(categoryId, owner.GetMacAddress(), owner.GetServerAddress(), owner.loadCancellation.Token);
 					}
 				}
 				else if (owner.seriesMode == 'X')
 				{
-					context.Source = await XtreamApi.LoadChannelsAsync(query, owner.GetUsername(), owner.GetPassword(), url, owner.loadCancellation.Token);
+					context.Source = await XtreamApi.LoadChannelsAsync(query, owner.GetUsername(), owner.GetPassword(), categoryId, owner.loadCancellation.Token);
 				}
 				else
 				{
-					context.Source = await PortalClient.LoadPortalPlaylistAsync(url, owner.GetMacAddress(), owner.GetServerAddress(), owner.loadCancellation.Token);
+					context.Source = await PortalClient.LoadPortalPlaylistAsync(categoryId, owner.GetMacAddress(), owner.GetServerAddress(), owner.loadCancellation.Token);
 				}
 				await DispatcherHelper.InvokeSynchronouslyOnUI<Task>(new Func<Task>(context.RefreshAsync), DispatcherPriority.Send);
 				if (owner.loadCancellation != null && !owner.loadCancellation.IsCancellationRequested)
