@@ -102,24 +102,24 @@ namespace Playback
 
 		private sealed class CategoryLoadScope
 		{
-			public double Ratio;
+			public double LogoSize;
 
 			public CategoryHostContext Context;
 
-			internal async Task AddEntryAsync(XtreamCategory category, int categoryId)
+			internal async Task AddEntryAsync(XtreamCategory category, int index)
 			{
 				CategoryUiContext context = new CategoryUiContext();
 				context.Owner = this;
-				context.CategoryId = categoryId;
+				context.Index = index;
 				context.Category = category;
 				await DispatcherHelper.RunAsyncOnUI(context.Apply, DispatcherPriority.Send);
 			}
 
-			internal async Task AddEntryAsync(MagGenre genre, int genreId)
+			internal async Task AddEntryAsync(MagGenre genre, int index)
 			{
 				GenreContext context = new GenreContext();
 				context.Owner = this;
-				context.Index = genreId;
+				context.Index = index;
 				context.Genre = genre;
 				await DispatcherHelper.RunAsyncOnUI(context.Apply, DispatcherPriority.Send);
 			}
@@ -127,7 +127,7 @@ namespace Playback
 
 		private sealed class CategoryUiContext
 		{
-			public int CategoryId;
+			public int Index;
 
 			public XtreamCategory Category;
 
@@ -135,7 +135,7 @@ namespace Playback
 
 			internal void Apply()
 			{
-				Owner.Context.Page.liveItems.Add(new M3UEntry(CategoryId, Category.category_name, null, null, Owner.Ratio, Category.category_id.ToString(), null, null, 0, belreren.M3U.UrlTypeEnum.Live));
+				Owner.Context.Page.liveItems.Add(new M3UEntry(Index, Category.category_name, null, null, Owner.LogoSize, Category.category_id.ToString(), null, null, 0, belreren.M3U.UrlTypeEnum.Live));
 			}
 		}
 
@@ -448,7 +448,7 @@ namespace Playback
 
 			internal void Apply()
 			{
-				Owner.Context.Page.liveItems.Add(new M3UEntry(Index, Genre.title, null, null, Owner.Ratio, Genre.id, null, null, 0, belreren.M3U.UrlTypeEnum.Live));
+				Owner.Context.Page.liveItems.Add(new M3UEntry(Index, Genre.title, null, null, Owner.LogoSize, Genre.id, null, null, 0, belreren.M3U.UrlTypeEnum.Live));
 			}
 		}
 

@@ -126,7 +126,7 @@ namespace Playback
 
             internal void AddCategoryEntry()
             {
-                Owner.Filter.Page.vodItems.Add(new M3UEntry(Index, Category.category_name, null, null, Owner.Delay, Category.category_id.ToString(), null, null, 0, UrlTypeEnum.Vod));
+                Owner.Loader.Page.vodItems.Add(new M3UEntry(Index, Category.category_name, null, null, Owner.LogoSize, Category.category_id.ToString(), null, null, 0, UrlTypeEnum.Vod));
             }
         }
 
@@ -380,7 +380,7 @@ namespace Playback
             {
                 CategoryLoadScope scope = new CategoryLoadScope();
                 scope.Context = this;
-                scope.Ratio = MainWindow.ConfigMng.Instance.LogoSize;
+                scope.LogoSize = MainWindow.ConfigMng.Instance.LogoSize;
                 if (Page.seriesMode == 'X')
                 {
                     await Categories.ForEachAsync<XtreamCategory>(scope.AddEntryAsync, 1);
@@ -410,7 +410,7 @@ namespace Playback
 
             internal void AddMagCategoryEntry()
             {
-                Owner.Filter.Page.vodItems.Add(new M3UEntry(Index, Category.title, null, null, Owner.Delay, Category.id.ToString(), null, null, 0, UrlTypeEnum.Vod));
+                Owner.Loader.Page.vodItems.Add(new M3UEntry(Index, Category.title, null, null, Owner.LogoSize, Category.id.ToString(), null, null, 0, UrlTypeEnum.Vod));
             }
         }
 

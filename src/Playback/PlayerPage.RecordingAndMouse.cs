@@ -103,9 +103,9 @@ namespace Playback
 
 		private sealed class CategoryListOwner
 		{
-			public double Delay;
+			public double LogoSize;
 
-			public CategoryLoadContext Filter;
+			public CategoryLoadContext Loader;
 
 			internal async Task LoadXtreamCategoryAsync(XtreamCategory category, int index)
 			{
@@ -135,8 +135,8 @@ namespace Playback
 			internal async Task LoadCategoriesAsync()
 			{
 				CategoryListOwner owner = new CategoryListOwner();
-				owner.Filter = this;
-				owner.Delay = MainWindow.ConfigMng.Instance.LogoSize;
+				owner.Loader = this;
+				owner.LogoSize = MainWindow.ConfigMng.Instance.LogoSize;
 				if (Page.seriesMode == 'X')
 				{
 					await Categories.ForEachAsync<XtreamCategory>(owner.LoadXtreamCategoryAsync);
