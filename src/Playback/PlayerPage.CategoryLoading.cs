@@ -398,7 +398,7 @@ namespace Playback
 			}
 		}
 
-		private async void OnPageEventAsync(object sender, EventArgs e)
+		private async void OnTracksChangedAsync(object sender, EventArgs e)
 		{
 			LoadStateAsync();
 			await DispatcherHelper.RunAsyncOnUI(LoadTrackLists);
@@ -409,7 +409,7 @@ namespace Playback
 			DispatcherHelper.CheckInvokeOnUI(ClearTrackMenus);
 		}
 
-		private async Task LoadSourceAsync(belreren.M3U.UrlTypeEnum urlType, CancellationToken token)
+		private async Task LoadLogosAsync(belreren.M3U.UrlTypeEnum urlType, CancellationToken token)
 		{
 			LogoLoader loader = new LogoLoader();
 			loader.Owner = this;
@@ -419,13 +419,13 @@ namespace Playback
 				switch (urlType)
 				{
 				case belreren.M3U.UrlTypeEnum.Live:
-					await DispatcherHelper.RunAsyncOnUI(loader.RefreshFirstListAsync, DispatcherPriority.Background);
+					await DispatcherHelper.RunAsyncOnUI(loader.LoadLiveLogosAsync, DispatcherPriority.Background);
 					break;
 				case belreren.M3U.UrlTypeEnum.Vod:
-					await DispatcherHelper.RunAsyncOnUI(loader.RefreshSecondListAsync, DispatcherPriority.Background);
+					await DispatcherHelper.RunAsyncOnUI(loader.LoadVodLogosAsync, DispatcherPriority.Background);
 					break;
 				case belreren.M3U.UrlTypeEnum.Series:
-					await DispatcherHelper.RunAsyncOnUI(loader.RefreshThirdListAsync, DispatcherPriority.Background);
+					await DispatcherHelper.RunAsyncOnUI(loader.LoadSeriesLogosAsync, DispatcherPriority.Background);
 					break;
 				default:
 					liveLoadCts?.Dispose();

@@ -52,51 +52,51 @@ namespace Playback
 
 			public CancellationToken Token;
 
-			internal async void RefreshFirstListAsync()
+			internal async void LoadLiveLogosAsync()
 			{
 				if (this.Owner.liveItems != null && this.Owner.liveItems.Count > 0)
 				{
-					await this.Owner.liveItems.ParallelForEachAsync(this.LoadFirstLogoAsync, 2, this.Token).ConfigureAwait(false);
+					await this.Owner.liveItems.ParallelForEachAsync(this.LoadLiveLogoAsync, 2, this.Token).ConfigureAwait(false);
 				}
 				this.Owner.liveLoadCts?.Dispose();
 				this.Owner.liveLoadCts = null;
 			}
 
-			internal async Task LoadFirstLogoAsync(M3UEntry entry, CancellationToken token)
+			internal async Task LoadLiveLogoAsync(M3UEntry entry, CancellationToken token)
 			{
 				M3UEntry pendingEntry = entry;
 				ImageSource logo = await ImageExtensions.LoadImageAsync(entry.LogoUrl, this.Owner.userAgent, token);
 				pendingEntry.Logo = logo;
 			}
 
-			internal async void RefreshSecondListAsync()
+			internal async void LoadVodLogosAsync()
 			{
 				if (this.Owner.vodItems != null && this.Owner.vodItems.Count > 0)
 				{
-					await this.Owner.vodItems.ParallelForEachAsync(this.LoadSecondLogoAsync, 2, this.Token).ConfigureAwait(false);
+					await this.Owner.vodItems.ParallelForEachAsync(this.LoadVodLogoAsync, 2, this.Token).ConfigureAwait(false);
 				}
 				this.Owner.liveLoadCts?.Dispose();
 				this.Owner.liveLoadCts = null;
 			}
 
-			internal async Task LoadSecondLogoAsync(M3UEntry entry, CancellationToken token)
+			internal async Task LoadVodLogoAsync(M3UEntry entry, CancellationToken token)
 			{
 				M3UEntry pendingEntry = entry;
 				ImageSource logo = await ImageExtensions.LoadImageAsync(entry.LogoUrl, this.Owner.userAgent, token);
 				pendingEntry.Logo = logo;
 			}
 
-			internal async void RefreshThirdListAsync()
+			internal async void LoadSeriesLogosAsync()
 			{
 				if (this.Owner.seriesItems != null && this.Owner.seriesItems.Count > 0)
 				{
-					await this.Owner.seriesItems.ParallelForEachAsync(this.LoadThirdLogoAsync, 2, this.Token).ConfigureAwait(false);
+					await this.Owner.seriesItems.ParallelForEachAsync(this.LoadSeriesLogoAsync, 2, this.Token).ConfigureAwait(false);
 				}
 				this.Owner.liveLoadCts?.Dispose();
 				this.Owner.liveLoadCts = null;
 			}
 
-			internal async Task LoadThirdLogoAsync(M3UEntry entry, CancellationToken token)
+			internal async Task LoadSeriesLogoAsync(M3UEntry entry, CancellationToken token)
 			{
 				M3UEntry pendingEntry = entry;
 				ImageSource logo = await ImageExtensions.LoadImageAsync(entry.LogoUrl, this.Owner.userAgent, token);

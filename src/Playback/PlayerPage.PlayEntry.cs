@@ -42,7 +42,7 @@ namespace Playback
 				this.Player.MediaError += new EventHandler<MpvErrorEventArgs>(this.OnPlayerErrorAsync);
 				this.Player.MediaFinished += new EventHandler(this.OnPlaybackEndedAsync);
 				this.Player.MediaUnloaded += new EventHandler(this.OnSourceChangedAsync);
-				this.Player.MediaTracksChanged += new EventHandler(this.OnPageEventAsync);
+				this.Player.MediaTracksChanged += new EventHandler(this.OnTracksChangedAsync);
 				this.SetVodLoaded(true);
 			}
 			this.LogoImage.Visibility = Visibility.Hidden;

@@ -67,13 +67,13 @@ namespace Playback
                     if (GetSelectedEntry() != null)
                     {
                         await Task.Delay(500);
-                        await DispatcherHelper.RunAsyncOnUI(context.OnPlaybackLoaded);
+                        await DispatcherHelper.RunAsyncOnUI(context.ReplaySelectedEntry);
                     }
 
                     break;
                 case RepeatMode.All:
                     await Task.Delay(500);
-                    await DispatcherHelper.RunAsyncOnUI(context.OnPlaybackEnded);
+                    await DispatcherHelper.RunAsyncOnUI(context.PlayNextEntry);
                     break;
             }
         }
@@ -356,7 +356,7 @@ namespace Playback
 
                 if (Page.GetLiveLoaded() && Page.liveLoadCts != null && !Page.liveLoadCts.IsCancellationRequested)
                 {
-                    await Page.LoadSourceAsync(UrlTypeEnum.Series, Page.liveLoadCts.Token);
+                    await Page.LoadLogosAsync(UrlTypeEnum.Series, Page.liveLoadCts.Token);
                 }
                 else if (Page.liveLoadCts != null)
                 {
@@ -478,7 +478,7 @@ namespace Playback
 
                 if (Page.GetLiveLoaded() && Page.liveLoadCts != null && !Page.liveLoadCts.IsCancellationRequested)
                 {
-                    await Page.LoadSourceAsync(UrlTypeEnum.Vod, Page.liveLoadCts.Token);
+                    await Page.LoadLogosAsync(UrlTypeEnum.Vod, Page.liveLoadCts.Token);
                 }
                 else if (Page.liveLoadCts != null)
                 {

@@ -344,7 +344,7 @@ namespace Playback
 				}
 				if (owner.GetLiveLoaded() && owner.liveLoadCts != null && !owner.liveLoadCts.IsCancellationRequested)
 				{
-					await owner.LoadSourceAsync(UrlTypeEnum.Live, owner.liveLoadCts.Token);
+					await owner.LoadLogosAsync(UrlTypeEnum.Live, owner.liveLoadCts.Token);
 				}
 				else if (owner.liveLoadCts != null)
 				{
@@ -420,14 +420,14 @@ namespace Playback
 				owner.ResetPlaybackState();
 			}
 
-			internal void OnPlaybackLoaded()
+			internal void ReplaySelectedEntry()
 			{
 				owner.InfoMenuItem.IsEnabled = false;
 				owner.PlayEntryAsync(owner.GetSelectedEntry());
 				owner.NotificationMessage = StringResolver.Resolve(-370830022);
 			}
 
-			internal void OnPlaybackEnded()
+			internal void PlayNextEntry()
 			{
 				owner.InfoMenuItem.IsEnabled = false;
 				owner.MoveToNextItem(true);
