@@ -95,8 +95,8 @@ namespace Playback
                 activeStoryboard.Begin(RefreshIconPath);
             }
 
-            string loadedText = await PortalClient.ValidateTokenAsync(GetMacAddress(), CancellationToken.None);
-            SetServerAddress(loadedText);
+            string token = await PortalClient.ValidateTokenAsync(GetMacAddress(), CancellationToken.None);
+            SetServerAddress(token);
             waitPage.IsArcsActive = false;
             DismissTopPage();
         }
@@ -339,8 +339,8 @@ namespace Playback
                 refresher.Context = this;
                 if (Page.seriesMode == 'X')
                 {
-                    string query = string.Concat(Page.GetStreamScheme(), StringResolver.Resolve(-370828545), Page.GetStreamHost(), StringResolver.Resolve(-370821240), Page.GetStreamPort());
-                    refresher.Source = await XtreamApi.LoadPlaylistByKindAsync(query, Page.GetUsername(), Page.GetPassword(), Category, Mode, Page.loadCancellation.Token);
+                    string serverUrl = string.Concat(Page.GetStreamScheme(), StringResolver.Resolve(-370828545), Page.GetStreamHost(), StringResolver.Resolve(-370821240), Page.GetStreamPort());
+                    refresher.Source = await XtreamApi.LoadPlaylistByKindAsync(serverUrl, Page.GetUsername(), Page.GetPassword(), Category, Mode, Page.loadCancellation.Token);
                 }
                 else
                 {
@@ -461,8 +461,8 @@ namespace Playback
                 refresher.Context = this;
                 if (Page.seriesMode == 'X')
                 {
-                    string query = string.Concat(Page.GetStreamScheme(), StringResolver.Resolve(-370828545), Page.GetStreamHost(), StringResolver.Resolve(-370821240), Page.GetStreamPort());
-                    refresher.Source = await XtreamApi.LoadFilteredChannelsAsync(query, Page.GetUsername(), Page.GetPassword(), (CategoryId == StringResolver.Resolve(-370830071)) ? null : CategoryId, Page.loadCancellation.Token);
+                    string serverUrl = string.Concat(Page.GetStreamScheme(), StringResolver.Resolve(-370828545), Page.GetStreamHost(), StringResolver.Resolve(-370821240), Page.GetStreamPort());
+                    refresher.Source = await XtreamApi.LoadFilteredChannelsAsync(serverUrl, Page.GetUsername(), Page.GetPassword(), (CategoryId == StringResolver.Resolve(-370830071)) ? null : CategoryId, Page.loadCancellation.Token);
                 }
                 else
                 {

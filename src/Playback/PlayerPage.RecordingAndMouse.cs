@@ -309,7 +309,7 @@ namespace Playback
 			{
 				LiveListRefresher context = new LiveListRefresher();
 				context.Owner = this;
-				string query = string.Concat(new string[]
+				string serverUrl = string.Concat(new string[]
 				{
 					owner.GetStreamScheme(),
 					StringResolver.Resolve(-370828545),
@@ -321,7 +321,7 @@ namespace Playback
 				{
 					if (owner.seriesMode == 'X')
 					{
-						context.Source = await XtreamApi.LoadChannelsAsync(query, owner.GetUsername(), owner.GetPassword(), null, owner.loadCancellation.Token);
+						context.Source = await XtreamApi.LoadChannelsAsync(serverUrl, owner.GetUsername(), owner.GetPassword(), null, owner.loadCancellation.Token);
 					}
 					else
 					{
@@ -330,7 +330,7 @@ namespace Playback
 				}
 				else if (owner.seriesMode == 'X')
 				{
-					context.Source = await XtreamApi.LoadChannelsAsync(query, owner.GetUsername(), owner.GetPassword(), categoryId, owner.loadCancellation.Token);
+					context.Source = await XtreamApi.LoadChannelsAsync(serverUrl, owner.GetUsername(), owner.GetPassword(), categoryId, owner.loadCancellation.Token);
 				}
 				else
 				{
