@@ -203,9 +203,9 @@ namespace Playback
 
 			public PlayerPage Page;
 
-			internal bool Matches(string e)
+			internal bool Matches(string extension)
 			{
-				return e == Expected;
+				return extension == Expected;
 			}
 		}
 
@@ -217,9 +217,9 @@ namespace Playback
 
 			public string Extension;
 
-			internal bool HasExtension(string e)
+			internal bool HasExtension(string extension)
 			{
-				return e == Extension;
+				return extension == Extension;
 			}
 		}
 
@@ -253,11 +253,11 @@ namespace Playback
 
 			public PlayerPage Page;
 
-			internal void UpdateMenuCheck(object e)
+			internal void UpdateMenuCheck(object item)
 			{
-				if (e is MenuItem)
+				if (item is MenuItem)
 				{
-					MenuItem menuItem = e as MenuItem;
+					MenuItem menuItem = item as MenuItem;
 					menuItem.IsChecked = ((string)menuItem.Header == TrackName);
 				}
 			}
@@ -274,9 +274,9 @@ namespace Playback
 
 			public PlayerPage Page;
 
-			internal void CheckMenuItem(object e)
+			internal void CheckMenuItem(object item)
 			{
-				if (e is MenuItem menuItem)
+				if (item is MenuItem menuItem)
 				{
 					menuItem.IsChecked = ((string)menuItem.Header == TrackName);
 				}
@@ -294,9 +294,9 @@ namespace Playback
 
 			public PlayerPage Page;
 
-			internal void SetMenuItemChecked(object e)
+			internal void SetMenuItemChecked(object item)
 			{
-				if (e is MenuItem menuItem)
+				if (item is MenuItem menuItem)
 				{
 					menuItem.IsChecked = (menuItem.Uid == DeviceId);
 				}

@@ -289,7 +289,7 @@ namespace Playback
             }
 
             [DebuggerHidden]
-            void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine e)
+            void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine stateMachine)
             {
             }
         }
@@ -300,9 +300,9 @@ namespace Playback
             public static Func<object, bool> PredicateCache;
             public static MouseWheelEventHandler MouseWheelHandler;
 
-            internal bool IsCheckedItem(object e)
+            internal bool IsCheckedItem(object item)
             {
-                return e is MenuItem menuItem && menuItem.IsChecked;
+                return item is MenuItem menuItem && menuItem.IsChecked;
             }
 
             internal void OnPreviewMouseWheel(object sender, MouseWheelEventArgs e)

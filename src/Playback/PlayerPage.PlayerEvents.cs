@@ -136,16 +136,16 @@ namespace Playback
 
             public PlayerSetupContext Owner;
 
-            internal void AddAudioDeviceItem(AudioDeviceEntry e)
+            internal void AddAudioDeviceItem(AudioDeviceEntry device)
             {
-                if (e.name.Any())
+                if (device.name.Any())
                 {
                     MenuItem menuItem = new MenuItem
                     {
-                        Header = e.description,
-                        Uid = e.name.TrimFast()
+                        Header = device.description,
+                        Uid = device.name.TrimFast()
                     };
-                    if (SelectedName.EqualsFast(e.name))
+                    if (SelectedName.EqualsFast(device.name))
                     {
                         menuItem.IsChecked = true;
                     }
@@ -186,15 +186,15 @@ namespace Playback
 
             public PlayerPage Owner;
 
-            internal void AddOptionItem(KeyValuePair<string, string> e)
+            internal void AddOptionItem(KeyValuePair<string, string> item)
             {
-                if (e.Key.Any())
+                if (item.Key.Any())
                 {
                     MenuItem menuItem = new MenuItem
                     {
-                        Header = e.Key
+                        Header = item.Key
                     };
-                    if (SelectedValue == e.Value)
+                    if (SelectedValue == item.Value)
                     {
                         menuItem.IsChecked = true;
                     }
