@@ -220,7 +220,7 @@ namespace Playback
 							}
 						}
 						this.Player.UserAgent = userAgent;
-						this.Player.NetworkTimeout = (long)ConfigMng.Instance.NetworkTimeout;
+						this.Player.NetworkTimeout = ConfigMng.Instance.NetworkTimeout;
 						string httpProxy = ConfigMng.Instance.HttpProxy.SafeTrim();
 						if (httpProxy.IsHttp())
 						{
