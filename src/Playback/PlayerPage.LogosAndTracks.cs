@@ -64,9 +64,7 @@ namespace Playback
 
 			internal async Task LoadLiveLogoAsync(M3UEntry entry, CancellationToken token)
 			{
-				M3UEntry pendingEntry = entry;
-				ImageSource logo = await ImageExtensions.LoadImageAsync(entry.LogoUrl, this.Owner.userAgent, token);
-				pendingEntry.Logo = logo;
+				entry.Logo = await ImageExtensions.LoadImageAsync(entry.LogoUrl, this.Owner.userAgent, token);
 			}
 
 			internal async void LoadVodLogosAsync()
@@ -81,9 +79,7 @@ namespace Playback
 
 			internal async Task LoadVodLogoAsync(M3UEntry entry, CancellationToken token)
 			{
-				M3UEntry pendingEntry = entry;
-				ImageSource logo = await ImageExtensions.LoadImageAsync(entry.LogoUrl, this.Owner.userAgent, token);
-				pendingEntry.Logo = logo;
+				entry.Logo = await ImageExtensions.LoadImageAsync(entry.LogoUrl, this.Owner.userAgent, token);
 			}
 
 			internal async void LoadSeriesLogosAsync()
@@ -98,9 +94,7 @@ namespace Playback
 
 			internal async Task LoadSeriesLogoAsync(M3UEntry entry, CancellationToken token)
 			{
-				M3UEntry pendingEntry = entry;
-				ImageSource logo = await ImageExtensions.LoadImageAsync(entry.LogoUrl, this.Owner.userAgent, token);
-				pendingEntry.Logo = logo;
+				entry.Logo = await ImageExtensions.LoadImageAsync(entry.LogoUrl, this.Owner.userAgent, token);
 			}
 		}
 

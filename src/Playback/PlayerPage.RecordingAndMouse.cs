@@ -92,10 +92,9 @@ namespace Playback
 			this.TogglePlaylist = false;
 			if (this.BottomBar.Opacity > 0.0)
 			{
-				Storyboard storyboard = this.GetResource<Storyboard>(StringResolver.Resolve(-370828587));
-				Storyboard storyboard2 = storyboard.Clone();
+				Storyboard storyboard = this.GetResource<Storyboard>(StringResolver.Resolve(-370828587)).Clone();
 				this.OverlayBorder.Visibility = Visibility.Visible;
-				storyboard2.Begin(this.OverlayBorder);
+				storyboard.Begin(this.OverlayBorder);
 				ThicknessAnimation thicknessAnimation = new ThicknessAnimation(new Thickness(0.0, 0.0, 0.0, 0.0), this.animationDuration);
 				this.OverlayBorder.BeginAnimation(FrameworkElement.MarginProperty, thicknessAnimation);
 			}
@@ -228,29 +227,25 @@ namespace Playback
 				{
 					if (owner.BottomBar.Opacity != 0.0)
 					{
-						Storyboard storyboard = owner.GetResource<Storyboard>(StringResolver.Resolve(-370835231));
-						Storyboard storyboard2 = storyboard.Clone();
-						storyboard2.Completed += OnCursorHideCompleted;
-						storyboard2.Begin(owner.ChannelsGrid);
-						storyboard2.Begin(owner.BottomBar);
-						storyboard2.Begin(owner.OverlayBorder);
-						double num = -40.0;
-						ThicknessAnimation thicknessAnimation = new ThicknessAnimation(new Thickness(0.0, 0.0, num, 0.0), owner.animationDuration);
+						Storyboard storyboard = owner.GetResource<Storyboard>(StringResolver.Resolve(-370835231)).Clone();
+						storyboard.Completed += OnCursorHideCompleted;
+						storyboard.Begin(owner.ChannelsGrid);
+						storyboard.Begin(owner.BottomBar);
+						storyboard.Begin(owner.OverlayBorder);
+						ThicknessAnimation thicknessAnimation = new ThicknessAnimation(new Thickness(0.0, 0.0, -40.0, 0.0), owner.animationDuration);
 						owner.OverlayBorder.BeginAnimation(FrameworkElement.MarginProperty, thicknessAnimation);
 					}
 				}
 				else if (owner.BottomBar.Opacity != 1.0)
 				{
-					Storyboard storyboard = owner.GetResource<Storyboard>(StringResolver.Resolve(-370835332));
-					Storyboard storyboard2 = storyboard.Clone();
-					storyboard2.Begin(owner.ChannelsGrid);
-					storyboard2.Begin(owner.BottomBar);
+					Storyboard storyboard = owner.GetResource<Storyboard>(StringResolver.Resolve(-370835332)).Clone();
+					storyboard.Begin(owner.ChannelsGrid);
+					storyboard.Begin(owner.BottomBar);
 					if (owner.ControlsGrid.Visibility != Visibility.Visible)
 					{
-						Storyboard storyboard3 = owner.GetResource<Storyboard>(StringResolver.Resolve(-370828587));
-						Storyboard storyboard4 = storyboard3.Clone();
+						Storyboard overlayStoryboard = owner.GetResource<Storyboard>(StringResolver.Resolve(-370828587)).Clone();
 						owner.OverlayBorder.Visibility = Visibility.Visible;
-						storyboard4.Begin(owner.OverlayBorder);
+						overlayStoryboard.Begin(owner.OverlayBorder);
 						ThicknessAnimation thicknessAnimation = new ThicknessAnimation(new Thickness(0.0), owner.animationDuration);
 						owner.OverlayBorder.BeginAnimation(FrameworkElement.MarginProperty, thicknessAnimation);
 					}
