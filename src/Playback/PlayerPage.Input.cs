@@ -18,11 +18,11 @@ namespace Playback
 {
     public sealed partial class PlayerPage : INotifyPropertyChanged
     {
-        private void OnSpeedMenuClick(object e, RoutedEventArgs s)
+        private void OnSpeedMenuClick(object sender, RoutedEventArgs e)
         {
             var handler = new AudioTrackMenuHandler();
             handler.Page = this;
-            var item = (MenuItem) e;
+            var item = (MenuItem) sender;
             if (item == null || item.IsChecked)
             {
                 return;
@@ -32,11 +32,11 @@ namespace Playback
             AsyncEnumerableExtensions.ForEachEnumerable(RemoveMenuItem.Items, handler.UpdateMenuCheck, CancellationToken.None);
             DispatcherHelper.CheckBeginInvokeOnUI(handler.ApplyVideoTrack);
         }
-        private void OnSubtitleMenuClick(object e, RoutedEventArgs s)
+        private void OnSubtitleMenuClick(object sender, RoutedEventArgs e)
         {
             var state = new SubtitleMenuState();
             state.Page = this;
-            var item = (MenuItem) e;
+            var item = (MenuItem) sender;
             if (item == null || item.IsChecked)
             {
                 return;
@@ -46,11 +46,11 @@ namespace Playback
             AsyncEnumerableExtensions.ForEachEnumerable(ScheduleMenuItem.Items, state.CheckMenuItem, CancellationToken.None);
             DispatcherHelper.CheckBeginInvokeOnUI(state.SelectTrack);
         }
-        private void OnAudioDeviceMenuClick(object e, RoutedEventArgs s)
+        private void OnAudioDeviceMenuClick(object sender, RoutedEventArgs e)
         {
             var selector = new AudioDeviceSelector();
             selector.Page = this;
-            var item = (MenuItem) e;
+            var item = (MenuItem) sender;
             if (item == null || item.IsChecked)
             {
                 return;
@@ -61,11 +61,11 @@ namespace Playback
             belreren.MainWindow.ConfigMng.Instance.AudioDevice = selector.DeviceId;
             DispatcherHelper.CheckBeginInvokeOnUI(selector.ApplyAudioDevice);
         }
-        private void OnAspectMenuClick(object e, RoutedEventArgs s)
+        private void OnAspectMenuClick(object sender, RoutedEventArgs e)
         {
             var state = new AspectMenuState();
             state.Owner = this;
-            var item = (MenuItem) e;
+            var item = (MenuItem) sender;
             if (item == null || item.IsChecked)
             {
                 return;
@@ -89,12 +89,12 @@ namespace Playback
             FilterText = libmpv.Extensions.StringExtensions.Empty;
         }
 
-        private void HideGuideChannelPanel(object e, RoutedEventArgs s)
+        private void HideGuideChannelPanel(object sender, RoutedEventArgs e)
         {
             var gk = this.GetResource<Storyboard>(StringResolver.Resolve(-370828689));
             gk.Begin(GuideChannelView);
         }
-        private void ToggleEpgPanel(object e, RoutedEventArgs s)
+        private void ToggleEpgPanel(object sender, RoutedEventArgs e)
         {
             if (EpgListItems != null && GuideChannelView.Visibility != Visibility.Visible && EpgListItems.Count > 0)
             {
@@ -104,7 +104,7 @@ namespace Playback
             }
             else if (GuideChannelView.Visibility == Visibility.Visible)
             {
-                HideGuideChannelPanel(e, new RoutedEventArgs());
+                HideGuideChannelPanel(sender, new RoutedEventArgs());
             }
         }
         private static string TrimAfterFirstSpace(string e)
@@ -118,11 +118,11 @@ namespace Playback
 
             return libmpv.Extensions.StringExtensions.SafeTrim(e);
         }
-        private void OnLiveRowClick(object e, System.Windows.Input.MouseButtonEventArgs s)
+        private void OnLiveRowClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             try
             {
-                if (e is DataGrid dg1 && dg1.SelectedItems.Count == 1)
+                if (sender is DataGrid dg1 && dg1.SelectedItems.Count == 1)
                 {
                     if (LiveSourceCollectionView.CurrentItem is M3UEntry entry)
                     {
@@ -141,11 +141,11 @@ namespace Playback
             {
             }
         }
-        private void OnVodRowClick(object e, System.Windows.Input.MouseButtonEventArgs s)
+        private void OnVodRowClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             try
             {
-                if (e is DataGrid dg2 && dg2.SelectedItems.Count == 1)
+                if (sender is DataGrid dg2 && dg2.SelectedItems.Count == 1)
                 {
                     if (VodSourceCollectionView.CurrentItem is M3UEntry entry)
                     {
@@ -164,11 +164,11 @@ namespace Playback
             {
             }
         }
-        private void OnSeriesRowClick(object e, System.Windows.Input.MouseButtonEventArgs s)
+        private void OnSeriesRowClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             try
             {
-                if (e is DataGrid dg3 && dg3.SelectedItems.Count == 1)
+                if (sender is DataGrid dg3 && dg3.SelectedItems.Count == 1)
                 {
                     if (SeriesSourceCollectionView.CurrentItem is M3UEntry entry)
                     {
@@ -203,7 +203,7 @@ namespace Playback
             {
             }
         }
-        private void OnSeekBarPressed(object e, System.Windows.Input.MouseButtonEventArgs s)
+        private void OnSeekBarPressed(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             positionTimer.Stop();
 
@@ -223,7 +223,7 @@ namespace Playback
             Player.Pause();
             holdTimer.Start();
         }
-        private void OnSeekBarReleased(object e, System.Windows.Input.MouseButtonEventArgs s)
+        private void OnSeekBarReleased(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             Player.Position = PositionPlayer;
             holdTimer?.Stop();
@@ -232,13 +232,13 @@ namespace Playback
         }
 
 
-        private void OnMuteToggled(object e, RoutedEventArgs s)
+        private void OnMuteToggled(object sender, RoutedEventArgs e)
         {
             ToggleIsMuted = !Player.IsMuted;
             Player.IsMuted = ToggleIsMuted;
             NotificationMessage = ToggleIsMuted ? StringResolver.Resolve(-370830415) : StringResolver.Resolve(-370830430);
         }
-        private void OnPlayPauseClick(object e, RoutedEventArgs s)
+        private void OnPlayPauseClick(object sender, RoutedEventArgs e)
         {
             if (Player.IsPlaying)
             {
@@ -503,15 +503,15 @@ namespace Playback
             }
         }
 
-        private void OnNextClick(object e, RoutedEventArgs s)
+        private void OnNextClick(object sender, RoutedEventArgs e)
         {
             MoveToNextItem(true);
         }
-        private void OnPreviousClick(object e, RoutedEventArgs s)
+        private void OnPreviousClick(object sender, RoutedEventArgs e)
         {
             MoveToPreviousItem(true);
         }
-        private void OnPageUnloaded(object e, RoutedEventArgs s)
+        private void OnPageUnloaded(object sender, RoutedEventArgs e)
         {
             SetSearchFilter(RepeatMode.Off);
             SetSelectedEntry(null);
@@ -552,41 +552,41 @@ namespace Playback
             SetSelectedEntry(null);
             EpgListItems?.Clear();
         }
-        private void OnFullscreenClick(object e, RoutedEventArgs s)
+        private void OnFullscreenClick(object sender, RoutedEventArgs e)
         {
             ToggleFullscreenMode();
         }
-        private void UpdateFullscreenUi(object e, RoutedEventArgs s)
+        private void UpdateFullscreenUi(object sender, RoutedEventArgs e)
         {
             switchState = (int)belreren.MainWindow.SwitchState(belreren.MainWindow.ViewState.PiP);
             OverlayGrid.Visibility = switchState == 0 ? Visibility.Visible : Visibility.Collapsed;
             var playStr = switchState != 0 ? StringResolver.Resolve(-370830811) : StringResolver.Resolve(-370830805);
             NotificationMessage = StringResolver.Resolve(-370830800) + playStr;
         }
-        private void OnFullscreenDoubleClick(object e, System.Windows.Input.MouseButtonEventArgs s)
+        private void OnFullscreenDoubleClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             ShutdownPlayer();
         }
-        private void OnControlsShown(object e, RoutedEventArgs s)
+        private void OnControlsShown(object sender, RoutedEventArgs e)
         {
             ShutdownPlayer();
         }
-        private void OnPositionTimerStarted(object e, EventArgs s)
+        private void OnPositionTimerStarted(object sender, EventArgs e)
         {
             positionTimer?.Start();
             DispatcherHelper.CheckBeginInvokeOnUI(EnableToggleIsPlaying);
         }
-        private void OnPositionTimerStopped(object e, EventArgs s)
+        private void OnPositionTimerStopped(object sender, EventArgs e)
         {
             positionTimer?.Stop();
             DispatcherHelper.CheckBeginInvokeOnUI(DisableToggleIsPlaying);
         }
-        private void HideKeyboardPanel(object e, RoutedEventArgs s)
+        private void HideKeyboardPanel(object sender, RoutedEventArgs e)
         {
             var gk = this.GetResource<Storyboard>(StringResolver.Resolve(-370828689));
             gk.Begin(KeyboardControl);
         }
-        private void ToggleKeyboardPanel(object e, RoutedEventArgs s)
+        private void ToggleKeyboardPanel(object sender, RoutedEventArgs e)
         {
             if (KeyboardControl.Visibility != Visibility.Visible)
             {
@@ -595,10 +595,10 @@ namespace Playback
             }
             else if (KeyboardControl.Visibility == Visibility.Visible)
             {
-                HideKeyboardPanel(e, new RoutedEventArgs());
+                HideKeyboardPanel(sender, new RoutedEventArgs());
             }
         }
-        private void RemoveLiveItem(object e, RoutedEventArgs s)
+        private void RemoveLiveItem(object sender, RoutedEventArgs e)
         {
             var entry = LiveSourceCollectionView.CurrentItem as M3UEntry;
             if (entry != null)
@@ -606,11 +606,11 @@ namespace Playback
                 liveItems.Remove(entry);
             }
         }
-        private void ClearLiveItems(object e, RoutedEventArgs s)
+        private void ClearLiveItems(object sender, RoutedEventArgs e)
         {
             liveItems.Clear();
         }
-        private void RemoveVodItem(object e, RoutedEventArgs s)
+        private void RemoveVodItem(object sender, RoutedEventArgs e)
         {
             var entry = VodSourceCollectionView.CurrentItem as M3UEntry;
             if (entry != null)
@@ -618,11 +618,11 @@ namespace Playback
                 vodItems.Remove(entry);
             }
         }
-        private void ClearVodItems(object e, RoutedEventArgs s)
+        private void ClearVodItems(object sender, RoutedEventArgs e)
         {
             vodItems.Clear();
         }
-        private void RemoveSeriesItem(object e, RoutedEventArgs s)
+        private void RemoveSeriesItem(object sender, RoutedEventArgs e)
         {
             var entry = SeriesSourceCollectionView.CurrentItem as M3UEntry;
             if (entry != null)
@@ -630,11 +630,11 @@ namespace Playback
                 seriesItems.Remove(entry);
             }
         }
-        private void ClearSeriesItems(object e, RoutedEventArgs s)
+        private void ClearSeriesItems(object sender, RoutedEventArgs e)
         {
             seriesItems.Clear();
         }
-        private void OpenPlaylistFile(object e, RoutedEventArgs s)
+        private void OpenPlaylistFile(object sender, RoutedEventArgs e)
         {
             var by = new VistaOpenFileDialog
             {
@@ -685,11 +685,11 @@ namespace Playback
                 PlayEntryAsync(new M3UEntry(0, cek, handler.Context.FileName, null, logoSize, null, null, null, 0, UrlTypeEnum.Live));
             }
         }
-        private void OnFullscreenToggled(object e, EventArgs s)
+        private void OnFullscreenToggled(object sender, EventArgs e)
         {
             DispatcherHelper.CheckInvokeOnUI(UpdatePlaybackProgress);
         }
-        private void OnControlsHidden(object e, EventArgs s)
+        private void OnControlsHidden(object sender, EventArgs e)
         {
             DispatcherHelper.CheckInvokeOnUI(ShowMediaInfo);
         }
