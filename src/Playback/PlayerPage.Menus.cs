@@ -28,7 +28,7 @@ namespace Playback;
 
 public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponentConnector
 {
-  private void PasteFromClipboard(object e, RoutedEventArgs s)
+  private void PasteFromClipboard(object sender, RoutedEventArgs e)
   {
     if (Clipboard.ContainsText(TextDataFormat.Text))
     {
@@ -85,7 +85,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
     RootPage.Focus();
   }
 
-  private void CopyCurrentUrl(object e, RoutedEventArgs s)
+  private void CopyCurrentUrl(object sender, RoutedEventArgs e)
   {
     if (!Player.CurrentUrl.Any())
       return;
@@ -93,9 +93,9 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
     NotificationMessage = StringResolver.Resolve(-370830683);
   }
 
-  private void SetAspectRatioFromMenu(object e, RoutedEventArgs s)
+  private void SetAspectRatioFromMenu(object sender, RoutedEventArgs e)
   {
-    if (!(e is MenuItem menuItem))
+    if (!(sender is MenuItem menuItem))
       return;
     aspectRatio = menuItem.Header.ToString();
     if (aspectRatio.IsNullOrEmpty())
@@ -106,7 +106,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
     MainWindow.Log.WriteLog(StringResolver.Resolve(-370830616) + aspectRatio + StringResolver.Resolve(-370820473));
   }
 
-  private void CycleAspectRatio(object e, RoutedEventArgs s)
+  private void CycleAspectRatio(object sender, RoutedEventArgs e)
   {
     int num = this.AspectMenu.Items.IndexOfEnumerable<object>(AspectRatioCache.PredicateCache ?? (AspectRatioCache.PredicateCache = new Func<object, bool>(AspectRatioCache.Instance.IsCheckedItem)));
     if (num != -1 && num < this.AspectMenu.Items.Count - 3)
@@ -136,9 +136,9 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
     }
   }
 
-  private void SetClockAlignment(object e, RoutedEventArgs s)
+  private void SetClockAlignment(object sender, RoutedEventArgs e)
   {
-    if (!(e is MenuItem menuItem))
+    if (!(sender is MenuItem menuItem))
       return;
     int intInvariant = FastNumber.ParseInt(menuItem.Uid);
     switch (intInvariant)
@@ -291,13 +291,13 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
     LibraryPage.Restore();
   }
 
-  private void FocusPageOnClick(object e, MouseButtonEventArgs s)
+  private void FocusPageOnClick(object sender, MouseButtonEventArgs e)
   {
     FocusManager.SetIsFocusScope((DependencyObject) this, true);
     FocusManager.SetFocusedElement((DependencyObject) this, (IInputElement) this);
   }
 
-  private void ToggleInfoOverlay(object e, RoutedEventArgs s)
+  private void ToggleInfoOverlay(object sender, RoutedEventArgs e)
   {
     if (this.Player.IsMediaLoaded && !this.clockTimer.IsEnabled)
     {
@@ -313,7 +313,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
     }
   }
 
-  private void TakeSnapshot(object e, RoutedEventArgs s)
+  private void TakeSnapshot(object sender, RoutedEventArgs e)
   {
     if (this.GetLiveBusy() || !this.Player.IsPlaying)
       return;
@@ -338,7 +338,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
     }
   }
 
-  private void OpenSubtitleFile(object e, RoutedEventArgs s)
+  private void OpenSubtitleFile(object sender, RoutedEventArgs e)
   {
     if (this.Player == null || !this.Player.IsMediaLoaded)
       return;
@@ -358,7 +358,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
     this.NotificationMessage = StringResolver.Resolve(-370829971) + fileName.SafeFileName();
   }
 
-  private void CheckScheduledRecordings(object e, EventArgs s)
+  private void CheckScheduledRecordings(object sender, EventArgs e)
   {
     if (!SchedulerService.HasScheduledTasks())
     {
@@ -383,7 +383,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
     }
   }
 
-  private void CycleRepeatMode(object e, RoutedEventArgs s)
+  private void CycleRepeatMode(object sender, RoutedEventArgs e)
   {
     try
     {
@@ -417,7 +417,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
     }
   }
 
-  private void ToggleRecording(object e, RoutedEventArgs s)
+  private void ToggleRecording(object sender, RoutedEventArgs e)
   {
     if (this.Player.IsPlaying && !this.Player.IsRecording)
       this.PrepareRecordingSchedule((object) null, new RoutedEventArgs());
@@ -429,7 +429,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
     }
   }
 
-  private void CancelScheduledRecording(object e, RoutedEventArgs s)
+  private void CancelScheduledRecording(object sender, RoutedEventArgs e)
   {
     Storyboard resource = this.GetResource<Storyboard>(StringResolver.Resolve(-370828689));
     resource.Clone().Begin((FrameworkElement) this.RecordingSchedule);
@@ -444,7 +444,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
     SchedulerService.RemoveAction(ScheduledAction.StopRecording);
   }
 
-  private void ApplyRecordingSchedule(object e, RoutedEventArgs s)
+  private void ApplyRecordingSchedule(object sender, RoutedEventArgs e)
   {
     Storyboard resource = this.GetResource<Storyboard>(StringResolver.Resolve(-370828689));
     resource.Clone().Begin((FrameworkElement) this.RecordingSchedule);
@@ -483,7 +483,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
     }
   }
 
-  private void PrepareRecordingSchedule(object e, RoutedEventArgs s)
+  private void PrepareRecordingSchedule(object sender, RoutedEventArgs e)
   {
     if (!this.Player.IsPlaying || this.Player.IsRecording)
       return;
@@ -496,7 +496,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
     resource.Clone().Begin((FrameworkElement) this.RecordingSchedule);
   }
 
-  private void ShowInfoOverlay(object e, RoutedEventArgs s)
+  private void ShowInfoOverlay(object sender, RoutedEventArgs e)
   {
     if (!this.Player.IsMediaLoaded)
       return;
@@ -504,22 +504,22 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
     resource.Clone().Begin((FrameworkElement) this.InfoOverlay);
   }
 
-  private void HideInfoOverlay(object e, RoutedEventArgs s)
+  private void HideInfoOverlay(object sender, RoutedEventArgs e)
   {
     Storyboard resource = this.GetResource<Storyboard>(StringResolver.Resolve(-370828689));
     resource.Clone().Begin((FrameworkElement) this.InfoOverlay);
   }
 
-  private void LoadDownloadedSubtitle(object e, DownloadedSubEventArgs s)
+  private void LoadDownloadedSubtitle(object sender, DownloadedSubEventArgs e)
   {
-    if (!this.Player.IsMediaLoaded || !s.FilePath.Any())
+    if (!this.Player.IsMediaLoaded || !e.FilePath.Any())
       return;
     this.Player.RemoveSubtitle();
-    this.Player.AddSubtitle(s.FilePath);
-    this.NotificationMessage = StringResolver.Resolve(-370829971) + s.FilePath.SafeFileName();
+    this.Player.AddSubtitle(e.FilePath);
+    this.NotificationMessage = StringResolver.Resolve(-370829971) + e.FilePath.SafeFileName();
   }
 
-  private void StopRecording(object e, RoutedEventArgs s)
+  private void StopRecording(object sender, RoutedEventArgs e)
   {
     this.RecordMenuItem.IsChecked = false;
     this.LoadingIndicator.IsActive = false;
@@ -542,61 +542,61 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
     SchedulerService.ClearSchedules();
   }
 
-  private void ToggleSettingsPopup(object e, RoutedEventArgs s) => this.SettingsPopup.IsOpen = !this.SettingsPopup.IsOpen;
+  private void ToggleSettingsPopup(object sender, RoutedEventArgs e) => this.SettingsPopup.IsOpen = !this.SettingsPopup.IsOpen;
 
-  private void OnContrastChanged(object e, RoutedPropertyChangedEventArgs<double> s)
+  private void OnContrastChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
   {
-    this.Player.Contrast = (long) s.NewValue;
-    ConfigMng.Instance.Contrast = s.NewValue;
+    this.Player.Contrast = (long) e.NewValue;
+    ConfigMng.Instance.Contrast = e.NewValue;
   }
 
-  private void OnBrightnessChanged(object e, RoutedPropertyChangedEventArgs<double> s)
+  private void OnBrightnessChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
   {
-    this.Player.Brightness = (long) s.NewValue;
-    ConfigMng.Instance.Brightness = s.NewValue;
+    this.Player.Brightness = (long) e.NewValue;
+    ConfigMng.Instance.Brightness = e.NewValue;
   }
 
-  private void OnSaturationChanged(object e, RoutedPropertyChangedEventArgs<double> s)
+  private void OnSaturationChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
   {
-    this.Player.Saturation = (long) s.NewValue;
-    ConfigMng.Instance.Saturation = s.NewValue;
+    this.Player.Saturation = (long) e.NewValue;
+    ConfigMng.Instance.Saturation = e.NewValue;
   }
 
-  private void OnHueChanged(object e, RoutedPropertyChangedEventArgs<double> s)
+  private void OnHueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
   {
-    this.Player.Hue = (long) s.NewValue;
-    ConfigMng.Instance.Hue = s.NewValue;
+    this.Player.Hue = (long) e.NewValue;
+    ConfigMng.Instance.Hue = e.NewValue;
   }
 
-  private void ResetContrast(object e, RoutedEventArgs s)
+  private void ResetContrast(object sender, RoutedEventArgs e)
   {
     this.Player.Contrast = 0;
     this.BrightnessSlider.Value = 0.0;
     ConfigMng.Instance.Contrast = 0.0;
   }
 
-  private void ResetBrightness(object e, RoutedEventArgs s)
+  private void ResetBrightness(object sender, RoutedEventArgs e)
   {
     this.Player.Brightness = 0;
     this.BrightnessSlider2.Value = 0.0;
     ConfigMng.Instance.Brightness = 0.0;
   }
 
-  private void ResetSaturation(object e, RoutedEventArgs s)
+  private void ResetSaturation(object sender, RoutedEventArgs e)
   {
     this.Player.Saturation = 0;
     this.SaturationSlider.Value = 0.0;
     ConfigMng.Instance.Saturation = 0.0;
   }
 
-  private void ResetHue(object e, RoutedEventArgs s)
+  private void ResetHue(object sender, RoutedEventArgs e)
   {
     this.Player.Hue = 0;
     this.HueSlider.Value = 0.0;
     ConfigMng.Instance.Hue = 0.0;
   }
 
-  private void OnPlaylistMouseDown(object e, MouseButtonEventArgs s)
+  private void OnPlaylistMouseDown(object sender, MouseButtonEventArgs e)
   {
     if (this.ControlsGrid.Visibility == Visibility.Visible)
       return;
@@ -623,9 +623,9 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
       this.ClosePlaylist((object) null, new RoutedEventArgs());
   }
 
-  private void OnPlaylistButtonClick(object e, RoutedEventArgs s) => this.SlidePlaylist();
+  private void OnPlaylistButtonClick(object sender, RoutedEventArgs e) => this.SlidePlaylist();
 
-  private void ToggleDigitalClock(object e, RoutedEventArgs s)
+  private void ToggleDigitalClock(object sender, RoutedEventArgs e)
   {
     ConfigMng.Instance.IsDigitalClock = !ConfigMng.Instance.IsDigitalClock;
     if (ConfigMng.Instance.IsDigitalClock)
@@ -653,7 +653,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
     }
   }
 
-  private void ClosePlaylist(object e, RoutedEventArgs s)
+  private void ClosePlaylist(object sender, RoutedEventArgs e)
   {
     try
     {
