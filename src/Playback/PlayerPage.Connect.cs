@@ -641,7 +641,7 @@ namespace Playback {
                 Player.ShowInfo();
             }
             else {
-                clockTimer.Stop();
+                mediaInfoTimer.Stop();
                 Player.ShowText(libmpv.Extensions.StringExtensions.Empty, StringResolver.Resolve(-370830386));
             }
         }

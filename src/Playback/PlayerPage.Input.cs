@@ -523,9 +523,9 @@ namespace Playback
                     StopRecording(null, new RoutedEventArgs());
                 }
 
-                if (clockTimer.IsEnabled)
+                if (mediaInfoTimer.IsEnabled)
                 {
-                    clockTimer.Stop();
+                    mediaInfoTimer.Stop();
                     Player.ShowText(libmpv.Extensions.StringExtensions.Empty, StringResolver.Resolve(-370830386));
                 }
 
@@ -685,11 +685,11 @@ namespace Playback
                 PlayEntryAsync(new M3UEntry(0, cek, handler.Context.FileName, null, logoSize, null, null, null, 0, UrlTypeEnum.Live));
             }
         }
-        private void OnFullscreenToggled(object sender, EventArgs e)
+        private void OnPositionTimerTick(object sender, EventArgs e)
         {
             DispatcherHelper.CheckInvokeOnUI(UpdatePlaybackProgress);
         }
-        private void OnControlsHidden(object sender, EventArgs e)
+        private void OnMediaInfoTimerTick(object sender, EventArgs e)
         {
             DispatcherHelper.CheckInvokeOnUI(ShowMediaInfo);
         }

@@ -187,9 +187,9 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
 
   private void ResetPlaybackState()
   {
-    if (clockTimer is {IsEnabled: true})
+    if (mediaInfoTimer is {IsEnabled: true})
     {
-      clockTimer.Stop();
+      mediaInfoTimer.Stop();
       Player.ShowText(StringExtensions.Empty, StringResolver.Resolve(-370830386));
     }
     InfoMenuItem.IsEnabled = false;
@@ -238,7 +238,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
     holdTimer?.Stop();
     positionTimer?.Stop();
     hideControlsTimer?.Stop();
-    clockTimer?.Stop();
+    mediaInfoTimer?.Stop();
     SetSearchFilter(RepeatMode.Off);
     SetSelectedEntry((M3UEntry) null);
     ConfigMng.SaveConfig();
@@ -299,16 +299,16 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
 
   private void ToggleInfoOverlay(object sender, RoutedEventArgs e)
   {
-    if (this.Player.IsMediaLoaded && !this.clockTimer.IsEnabled)
+    if (this.Player.IsMediaLoaded && !this.mediaInfoTimer.IsEnabled)
     {
-      this.clockTimer.Start();
+      this.mediaInfoTimer.Start();
       this.Player.ShowInfo();
     }
     else
     {
-      if (!this.clockTimer.IsEnabled)
+      if (!this.mediaInfoTimer.IsEnabled)
         return;
-      this.clockTimer.Stop();
+      this.mediaInfoTimer.Stop();
       this.Player.ShowText(StringExtensions.Empty, StringResolver.Resolve(-370830386));
     }
   }

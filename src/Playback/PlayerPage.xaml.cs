@@ -40,7 +40,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
 
 	private DispatcherTimer positionTimer;
 
-	private DispatcherTimer clockTimer;
+	private DispatcherTimer mediaInfoTimer;
 
 	private DispatcherTimer clockTimer2;
 
@@ -833,19 +833,19 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
 				Interval = TimeSpan.FromMilliseconds(500.0),
 				IsEnabled = false
 			};
-			positionTimer.Tick += OnFullscreenToggled;
+			positionTimer.Tick += OnPositionTimerTick;
 			scheduleTimer = new DispatcherTimer(DispatcherPriority.Background)
 			{
 				Interval = TimeSpan.FromSeconds(2.0),
 				IsEnabled = false
 			};
 			scheduleTimer.Tick += CheckScheduledRecordings;
-			clockTimer = new DispatcherTimer(DispatcherPriority.Background)
+			mediaInfoTimer = new DispatcherTimer(DispatcherPriority.Background)
 			{
 				Interval = TimeSpan.FromSeconds(1.0),
 				IsEnabled = false
 			};
-			clockTimer.Tick += OnControlsHidden;
+			mediaInfoTimer.Tick += OnMediaInfoTimerTick;
 		}
 		else
 		{
