@@ -315,9 +315,9 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
 
   private void TakeSnapshot(object sender, RoutedEventArgs e)
   {
-    if (this.GetLiveBusy() || !this.Player.IsPlaying)
+    if (this.GetSnapshotBusy() || !this.Player.IsPlaying)
       return;
-    this.SetLiveBusy(true);
+    this.SetSnapshotBusy(true);
     try
     {
       try
@@ -334,7 +334,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
     }
     finally
     {
-      this.SetLiveBusy(false);
+      this.SetSnapshotBusy(false);
     }
   }
 

@@ -90,7 +90,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
 
 	private bool isLoading;
 
-	private readonly object liveLock = new object();
+	private readonly object snapshotLock = new object();
 
 	private readonly object vodLock = new object();
 
@@ -163,7 +163,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	private bool vodLoaded;
 
-	private bool liveBusy;
+	private bool snapshotBusy;
 
 	private bool vodBusy;
 
@@ -974,19 +974,19 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
 		vodLoaded = value;
 	}
 
-	private bool GetLiveBusy()
+	private bool GetSnapshotBusy()
 	{
-		lock (liveLock)
+		lock (snapshotLock)
 		{
-			return liveBusy;
+			return snapshotBusy;
 		}
 	}
 
-	private void SetLiveBusy(bool value)
+	private void SetSnapshotBusy(bool value)
 	{
-		lock (liveLock)
+		lock (snapshotLock)
 		{
-			liveBusy = value;
+			snapshotBusy = value;
 		}
 	}
 
