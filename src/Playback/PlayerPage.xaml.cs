@@ -92,7 +92,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
 
 	private readonly object snapshotLock = new object();
 
-	private readonly object vodLock = new object();
+	private readonly object playEntryLock = new object();
 
 	private readonly object seriesLock = new object();
 
@@ -149,7 +149,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
 	private readonly IRelayCommand clearSearchCommand;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	private RepeatMode searchFilter;
+	private RepeatMode repeatMode;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	private MagUserInfo userInfo;
@@ -158,16 +158,16 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
 	private M3UEntry selectedEntry;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	private bool liveLoaded;
+	private bool showLogos;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	private bool vodLoaded;
+	private bool playerEventsHooked;
 
 	private bool snapshotBusy;
 
 	private bool vodBusy;
 
-	private bool seriesBusy;
+	private bool playEntryBusy;
 
 	private ListCollectionView liveCollectionView;
 
@@ -926,12 +926,12 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
 
 	private RepeatMode GetSearchFilter()
 	{
-		return searchFilter;
+		return repeatMode;
 	}
 
 	private void SetSearchFilter(RepeatMode value)
 	{
-		searchFilter = value;
+		repeatMode = value;
 	}
 
 	private MagUserInfo GetUserInfo()
@@ -956,22 +956,22 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
 
 	private bool GetLiveLoaded()
 	{
-		return liveLoaded;
+		return showLogos;
 	}
 
 	private void SetLiveLoaded(bool value)
 	{
-		liveLoaded = value;
+		showLogos = value;
 	}
 
 	private bool GetVodLoaded()
 	{
-		return vodLoaded;
+		return playerEventsHooked;
 	}
 
 	private void SetVodLoaded(bool value)
 	{
-		vodLoaded = value;
+		playerEventsHooked = value;
 	}
 
 	private bool GetSnapshotBusy()
@@ -1008,17 +1008,17 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
 
 	private bool GetSeriesBusy()
 	{
-		lock (vodLock)
+		lock (playEntryLock)
 		{
-			return seriesBusy;
+			return playEntryBusy;
 		}
 	}
 
 	private void SetSeriesBusy(bool value)
 	{
-		lock (vodLock)
+		lock (playEntryLock)
 		{
-			seriesBusy = value;
+			playEntryBusy = value;
 		}
 	}
 
