@@ -12,7 +12,7 @@ namespace Playback {
             VolumeSlider.Visibility = width < 480d ? System.Windows.Visibility.Collapsed : System.Windows.Visibility.Visible;
         }
         ~PlayerPage() {
-            if (!isLoading) {
+            if (!isShutDown) {
                 ShutdownPlayer();
             }
         }
@@ -71,10 +71,10 @@ namespace Playback {
         [System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
         [System.Diagnostics.DebuggerNonUserCode]
         public void InitializeComponent() {
-            if (isPageTransitioning) {
+            if (contentLoaded) {
                 return;
             }
-            isPageTransitioning = true;
+            contentLoaded = true;
             System.Uri resourceLocator = new System.Uri(StringResolver.Resolve(-370807617), System.UriKind.Relative);
             System.Windows.Application.LoadComponent(this, resourceLocator);
         }
@@ -459,7 +459,7 @@ namespace Playback {
                 PageHost = (System.Windows.Controls.Grid)target;
                 break;
             default:
-                isPageTransitioning = true;
+                contentLoaded = true;
                 break;
             }
         }

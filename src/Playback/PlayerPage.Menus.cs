@@ -224,7 +224,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
 
   private void ShutdownPlayer()
   {
-    isLoading = true;
+    isShutDown = true;
     epgLoadCts?.Cancel();
     epgLoadCts?.Dispose();
     epgLoadCts = (CancellationTokenSource) null;

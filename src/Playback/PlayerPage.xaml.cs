@@ -88,7 +88,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
 
 	private int switchState;
 
-	private bool isLoading;
+	private bool isShutDown;
 
 	private readonly object snapshotLock = new object();
 
@@ -328,7 +328,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
 
 	internal Grid PageHost;
 
-	private bool isPageTransitioning;
+	private bool contentLoaded;
 
 	public IRelayCommand SearchBoxClearCommand => clearSearchCommand;
 
