@@ -676,7 +676,7 @@ namespace Playback {
             Player.Position = PositionPlayer;
         }
 
-        private void RestartPlayback() {
+        private void EndScheduledRecording() {
             belreren.MainWindow.Log.WriteLog(StringResolver.Resolve(-370807245));
             StopRecording(null, new System.Windows.RoutedEventArgs());
         }

@@ -363,7 +363,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
     if (!SchedulerService.HasScheduledTasks())
     {
       this.scheduleTimer.Stop();
-      DispatcherHelper.CheckInvokeOnUI(new Action(this.RestartPlayback));
+      DispatcherHelper.CheckInvokeOnUI(new Action(this.EndScheduledRecording));
     }
     else
     {
