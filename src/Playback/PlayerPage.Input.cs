@@ -122,7 +122,7 @@ namespace Playback
         {
             try
             {
-                if (sender is DataGrid dg1 && dg1.SelectedItems.Count == 1)
+                if (sender is DataGrid grid && grid.SelectedItems.Count == 1)
                 {
                     if (LiveSourceCollectionView.CurrentItem is M3UEntry entry)
                     {
@@ -145,7 +145,7 @@ namespace Playback
         {
             try
             {
-                if (sender is DataGrid dg2 && dg2.SelectedItems.Count == 1)
+                if (sender is DataGrid grid && grid.SelectedItems.Count == 1)
                 {
                     if (VodSourceCollectionView.CurrentItem is M3UEntry entry)
                     {
@@ -168,7 +168,7 @@ namespace Playback
         {
             try
             {
-                if (sender is DataGrid dg3 && dg3.SelectedItems.Count == 1)
+                if (sender is DataGrid grid && grid.SelectedItems.Count == 1)
                 {
                     if (SeriesSourceCollectionView.CurrentItem is M3UEntry entry)
                     {
@@ -636,7 +636,7 @@ namespace Playback
         }
         private void OpenPlaylistFile(object sender, RoutedEventArgs e)
         {
-            var by = new VistaOpenFileDialog
+            var dialog = new VistaOpenFileDialog
             {
                 Multiselect = false,
                 Title = StringResolver.Resolve(-370827264),
@@ -644,14 +644,14 @@ namespace Playback
                 Filter = LookupStrings.FourthName
             };
 
-            if (by.ShowDialog(belreren.MainWindow.Instance).Value == false)
+            if (dialog.ShowDialog(belreren.MainWindow.Instance).Value == false)
             {
                 return;
             }
 
             var context = new CancelContext2();
             context.Page = this;
-            context.FileName = by.FileName;
+            context.FileName = dialog.FileName;
             context.Extension = libmpv.Extensions.StringExtensions.FastToUpper(libmpv.Extensions.StringExtensions.SafeExtension(context.FileName));
             var handler = new CancelHandler();
             handler.Context = context;
@@ -679,10 +679,10 @@ namespace Playback
             else if (AsyncEnumerableExtensions.AnyEnumerable<string>(LookupStrings.AllNames, handler.Context.HasExtension))
             {
                 var logoSize = belreren.MainWindow.ConfigMng.Instance.LogoSize;
-                var cek = libmpv.Extensions.StringExtensions.SafeFileName(handler.Context.FileName);
+                var title = libmpv.Extensions.StringExtensions.SafeFileName(handler.Context.FileName);
                 liveItems.Clear();
-                liveItems.Add(new M3UEntry(0, cek, handler.Context.FileName, null, logoSize, null, null, null, 0, UrlTypeEnum.Live));
-                PlayEntryAsync(new M3UEntry(0, cek, handler.Context.FileName, null, logoSize, null, null, null, 0, UrlTypeEnum.Live));
+                liveItems.Add(new M3UEntry(0, title, handler.Context.FileName, null, logoSize, null, null, null, 0, UrlTypeEnum.Live));
+                PlayEntryAsync(new M3UEntry(0, title, handler.Context.FileName, null, logoSize, null, null, null, 0, UrlTypeEnum.Live));
             }
         }
         private void OnPositionTimerTick(object sender, EventArgs e)

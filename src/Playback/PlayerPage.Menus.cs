@@ -47,8 +47,8 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
         selection.TrackName = selection.Context.Label.FastIndexOfStringInsensitive(StringResolver.Resolve(-370830698)) == -1 ? selection.Context.Label.SafeExtension() : StringResolver.Resolve(-370829509);
         EntryAdder adder = new EntryAdder();
         adder.owner = selection;
-        string upperInvariant = adder.owner.TrackName.FastToUpper();
-        if (upperInvariant == StringResolver.Resolve(-370830758))
+        string extension = adder.owner.TrackName.FastToUpper();
+        if (extension == StringResolver.Resolve(-370830758))
         {
           liveItems.Clear();
           loadCancellation = new CancellationTokenSource();
@@ -57,7 +57,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
           ShowPage((Page) adder.waitPage);
           Task.Run(new Func<Task>(adder.AddEntriesAsync), loadCancellation.Token);
         }
-        else if (upperInvariant == StringResolver.Resolve(-370830751) || upperInvariant == StringResolver.Resolve(-370830724) || upperInvariant == StringResolver.Resolve(-370830729) || upperInvariant == StringResolver.Resolve(-370830718))
+        else if (extension == StringResolver.Resolve(-370830751) || extension == StringResolver.Resolve(-370830724) || extension == StringResolver.Resolve(-370830729) || extension == StringResolver.Resolve(-370830718))
         {
           if (Player.IsMediaLoaded)
           {
@@ -140,8 +140,8 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
   {
     if (!(sender is MenuItem menuItem))
       return;
-    int intInvariant = FastNumber.ParseInt(menuItem.Uid);
-    switch (intInvariant)
+    int position = FastNumber.ParseInt(menuItem.Uid);
+    switch (position)
     {
       case 0:
         DigitalClock.HorizontalAlignment = HorizontalAlignment.Right;
@@ -165,12 +165,12 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
         break;
     }
     int alignment = ConfigMng.Instance.DigitalClockAlignment;
-    if (DigitalClock.ContextMenu != null && alignment < 4 && intInvariant < 4)
+    if (DigitalClock.ContextMenu != null && alignment < 4 && position < 4)
     {
       ((MenuItem) DigitalClock.ContextMenu.Items[alignment]).IsChecked = false;
-      ((MenuItem) DigitalClock.ContextMenu.Items[intInvariant]).IsChecked = true;
+      ((MenuItem) DigitalClock.ContextMenu.Items[position]).IsChecked = true;
     }
-    ConfigMng.Instance.DigitalClockAlignment = intInvariant;
+    ConfigMng.Instance.DigitalClockAlignment = position;
   }
 
   private void CheckAspectMenuItem(string e)
