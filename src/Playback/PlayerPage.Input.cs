@@ -107,16 +107,16 @@ namespace Playback
                 HideGuideChannelPanel(sender, new RoutedEventArgs());
             }
         }
-        private static string TrimAfterFirstSpace(string e)
+        private static string TrimAfterFirstSpace(string text)
         {
-            var index = e.IndexOf(' ');
+            var index = text.IndexOf(' ');
             if (index != -1)
             {
-                var tail = libmpv.Extensions.StringExtensions.UnsafeSubstring(e, index, e.Length - index);
+                var tail = libmpv.Extensions.StringExtensions.UnsafeSubstring(text, index, text.Length - index);
                 return libmpv.Extensions.StringExtensions.SafeTrim(tail);
             }
 
-            return libmpv.Extensions.StringExtensions.SafeTrim(e);
+            return libmpv.Extensions.StringExtensions.SafeTrim(text);
         }
         private void OnLiveRowClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
@@ -379,7 +379,7 @@ namespace Playback
                 }
             }
         }
-        private void MoveToNextItem(bool e)
+        private void MoveToNextItem(bool play)
         {
             M3UEntry entry;
             if (LiveTab.IsSelected)
@@ -399,7 +399,7 @@ namespace Playback
                     if (entry != null)
                     {
                         ChannelGrid.ScrollIntoView(entry);
-                        if (e)
+                        if (play)
                         {
                             PlayEntryAsync(entry);
                         }
@@ -423,7 +423,7 @@ namespace Playback
                     if (entry != null)
                     {
                         MovieGrid.ScrollIntoView(entry);
-                        if (e)
+                        if (play)
                         {
                             PlayEntryAsync(entry);
                         }
@@ -445,7 +445,7 @@ namespace Playback
                 if (entry != null)
                 {
                     SeriesGrid.ScrollIntoView(entry);
-                    if (e)
+                    if (play)
                     {
                         PlayEntryAsync(entry);
                     }
@@ -453,7 +453,7 @@ namespace Playback
             }
 
         }
-        private void MoveToPreviousItem(bool e)
+        private void MoveToPreviousItem(bool play)
         {
             M3UEntry entry;
             if (LiveTab.IsSelected)
@@ -465,7 +465,7 @@ namespace Playback
                     if (entry != null)
                     {
                         ChannelGrid.ScrollIntoView(entry);
-                        if (e)
+                        if (play)
                         {
                             PlayEntryAsync(entry);
                         }
@@ -481,7 +481,7 @@ namespace Playback
                     if (entry != null)
                     {
                         MovieGrid.ScrollIntoView(entry);
-                        if (e)
+                        if (play)
                         {
                             PlayEntryAsync(entry);
                         }
@@ -495,7 +495,7 @@ namespace Playback
                 if (entry != null)
                 {
                     SeriesGrid.ScrollIntoView(entry);
-                    if (e)
+                    if (play)
                     {
                         PlayEntryAsync(entry);
                     }

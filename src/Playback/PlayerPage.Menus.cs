@@ -173,14 +173,14 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
     ConfigMng.Instance.DigitalClockAlignment = position;
   }
 
-  private void CheckAspectMenuItem(string e)
+  private void CheckAspectMenuItem(string header)
   {
     for (int index = 0; index < this.AspectMenu.Items.Count; ++index)
     {
       if (this.AspectMenu.Items[index] is MenuItem menuItem)
       {
         string str = menuItem.Header.ToString();
-        menuItem.IsChecked = str == e;
+        menuItem.IsChecked = str == header;
       }
     }
   }
