@@ -821,13 +821,12 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
 		playerPath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, StringResolver.Resolve(-370830977));
 		if (File.Exists(playerPath))
 		{
-			PlayerPage obj = this;
 			MpvPlayer mpvPlayer = new MpvPlayer(playerPath);
 			mpvPlayer.Loop = false;
 			mpvPlayer.Volume = (int)ConfigMng.Instance.Volume;
 			mpvPlayer.AutoPlay = true;
 			mpvPlayer.KeepOpen = libmpv.Player.Keepopen.KeepOpen.Yes;
-			obj.Player = mpvPlayer;
+			Player = mpvPlayer;
 			positionTimer = new DispatcherTimer(DispatcherPriority.Background)
 			{
 				Interval = TimeSpan.FromMilliseconds(500.0),
@@ -849,8 +848,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
 		}
 		else
 		{
-			MpvPlayerException n = new MpvPlayerException(StringResolver.Resolve(-370830973));
-			throw n;
+			throw new MpvPlayerException(StringResolver.Resolve(-370830973));
 		}
 	}
 
@@ -1119,8 +1117,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
 			{
 				PageDismisser dismisser = new PageDismisser();
 				dismisser.Page = this;
-				UIElement uIElement = PageHost.Children[PageHost.Children.Count - 1];
-				dismisser.Target = uIElement as FrameworkElement;
+				dismisser.Target = PageHost.Children[PageHost.Children.Count - 1] as FrameworkElement;
 				if (dismisser.Target != null)
 				{
 					Storyboard storyboard = GetResource<Storyboard>(StringResolver.Resolve(-370835231));
