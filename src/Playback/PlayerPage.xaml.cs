@@ -1071,9 +1071,9 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
 		Task.Run(s.LoadCategoriesAsync);
 	}
 
-	private T GetResource<T>(string k)
+	private T GetResource<T>(string key)
 	{
-		return (T)FindResource(k);
+		return (T)FindResource(key);
 	}
 
 	[AsyncStateMachine(typeof(ClickStateMachine))]
@@ -1149,9 +1149,9 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
 	private void OnDrop(object sender, DragEventArgs e)
 	{
 		e.Handled = true;
-		if (Player != null && e.Data.GetDataPresent(DataFormats.FileDrop) && e.Data.GetData(DataFormats.FileDrop) is string[] s)
+		if (Player != null && e.Data.GetDataPresent(DataFormats.FileDrop) && e.Data.GetData(DataFormats.FileDrop) is string[] files)
 		{
-			LoadDroppedFiles(s);
+			LoadDroppedFiles(files);
 		}
 	}
 
