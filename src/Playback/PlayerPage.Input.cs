@@ -91,16 +91,16 @@ namespace Playback
 
         private void HideGuideChannelPanel(object sender, RoutedEventArgs e)
         {
-            var gk = this.GetResource<Storyboard>(StringResolver.Resolve(-370828689));
-            gk.Begin(GuideChannelView);
+            var storyboard = this.GetResource<Storyboard>(StringResolver.Resolve(-370828689));
+            storyboard.Begin(GuideChannelView);
         }
         private void ToggleEpgPanel(object sender, RoutedEventArgs e)
         {
             if (EpgListItems != null && GuideChannelView.Visibility != Visibility.Visible && EpgListItems.Count > 0)
             {
                 GuideChannelView.EpgChannelName = StringResolver.Resolve(-370830453) + Player.MediaTitle;
-                var ic = this.GetResource<Storyboard>(StringResolver.Resolve(-370830440));
-                ic.Begin(GuideChannelView);
+                var storyboard = this.GetResource<Storyboard>(StringResolver.Resolve(-370830440));
+                storyboard.Begin(GuideChannelView);
             }
             else if (GuideChannelView.Visibility == Visibility.Visible)
             {
@@ -583,15 +583,15 @@ namespace Playback
         }
         private void HideKeyboardPanel(object sender, RoutedEventArgs e)
         {
-            var gk = this.GetResource<Storyboard>(StringResolver.Resolve(-370828689));
-            gk.Begin(KeyboardControl);
+            var storyboard = this.GetResource<Storyboard>(StringResolver.Resolve(-370828689));
+            storyboard.Begin(KeyboardControl);
         }
         private void ToggleKeyboardPanel(object sender, RoutedEventArgs e)
         {
             if (KeyboardControl.Visibility != Visibility.Visible)
             {
-                var ic = this.GetResource<Storyboard>(StringResolver.Resolve(-370830440));
-                ic.Begin(KeyboardControl);
+                var storyboard = this.GetResource<Storyboard>(StringResolver.Resolve(-370830440));
+                storyboard.Begin(KeyboardControl);
             }
             else if (KeyboardControl.Visibility == Visibility.Visible)
             {

@@ -108,11 +108,11 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
 
   private void CycleAspectRatio(object sender, RoutedEventArgs e)
   {
-    int num = this.AspectMenu.Items.IndexOfEnumerable<object>(AspectRatioCache.PredicateCache ?? (AspectRatioCache.PredicateCache = new Func<object, bool>(AspectRatioCache.Instance.IsCheckedItem)));
-    if (num != -1 && num < this.AspectMenu.Items.Count - 3)
+    int checkedIndex = this.AspectMenu.Items.IndexOfEnumerable<object>(AspectRatioCache.PredicateCache ?? (AspectRatioCache.PredicateCache = new Func<object, bool>(AspectRatioCache.Instance.IsCheckedItem)));
+    if (checkedIndex != -1 && checkedIndex < this.AspectMenu.Items.Count - 3)
     {
-      ((MenuItem) this.AspectMenu.Items[num]).IsChecked = false;
-      if (!(this.AspectMenu.Items[num + 1] is MenuItem menuItem1))
+      ((MenuItem) this.AspectMenu.Items[checkedIndex]).IsChecked = false;
+      if (!(this.AspectMenu.Items[checkedIndex + 1] is MenuItem menuItem1))
         return;
       this.aspectRatio = menuItem1.Header.ToString();
       if (this.aspectRatio.IsNullOrEmpty())

@@ -669,7 +669,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
 		SetLiveLoaded(ConfigMng.Instance.IsLogo);
 		if (account != null)
 		{
-			string text = account.Address.SafeTrim();
+			string address = account.Address.SafeTrim();
 			SetMacAddress(account.Mac.SafeTrim());
 			SetServerAddress(source.GetDescription().SafeTrim());
 			if (source.GetEpgUrl().Any())
@@ -682,18 +682,18 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
 			}
 			else
 			{
-				Uri uri = new Uri(text);
+				Uri uri = new Uri(address);
 				SetUsername(account.Username.SafeTrim());
 				SetPassword(account.Password.SafeTrim());
 				SetStreamScheme(uri.Scheme);
 				SetStreamHost(uri.Host);
 				SetStreamPort(uri.Port.ToString());
 			}
-			string text2 = account.UserAgent.SafeTrim();
-			if (text2.Any())
+			string agent = account.UserAgent.SafeTrim();
+			if (agent.Any())
 			{
 				forceUserAgent = account.ForceUserAgent;
-				userAgent = text2.Replace(StringResolver.Resolve(-370825927), StringResolver.Resolve(-370825934)).Replace(StringResolver.Resolve(-370825910), StringResolver.Resolve(-370825934));
+				userAgent = agent.Replace(StringResolver.Resolve(-370825927), StringResolver.Resolve(-370825934)).Replace(StringResolver.Resolve(-370825910), StringResolver.Resolve(-370825934));
 			}
 			else
 			{
