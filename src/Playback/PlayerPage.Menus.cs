@@ -54,7 +54,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
           loadCancellation = new CancellationTokenSource();
           adder.waitPage = new PleaseWait();
           adder.waitPage.CancelClick += new RoutedEventHandler(adder.OnCancelRequested);
-          ShowPage((Page) adder.waitPage);
+          ShowPage(adder.waitPage);
           Task.Run(new Func<Task>(adder.AddEntriesAsync), loadCancellation.Token);
         }
         else if (extension == StringResolver.Resolve(-370830751) || extension == StringResolver.Resolve(-370830724) || extension == StringResolver.Resolve(-370830729) || extension == StringResolver.Resolve(-370830718))
@@ -69,7 +69,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
                 Visibility = Visibility.Collapsed
               }
             };
-            ShowPage((Page) loading.WaitPage);
+            ShowPage(loading.WaitPage);
             Task.Run(new Action(loading.Run));
           }
         }
@@ -89,7 +89,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
   {
     if (!Player.CurrentUrl.Any())
       return;
-    Clipboard.SetData(DataFormats.Text, (object) Player.CurrentUrl);
+    Clipboard.SetData(DataFormats.Text, Player.CurrentUrl);
     NotificationMessage = StringResolver.Resolve(-370830683);
   }
 
@@ -196,7 +196,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
     IsBuffering = false;
     EpgNotification = null;
     this.LogoImage.Visibility = Visibility.Collapsed;
-    this.LogoImage.Source = (ImageSource) null;
+    this.LogoImage.Source = null;
     if (positionTimer is {IsEnabled: true})
     {
       positionTimer.Stop();
@@ -227,20 +227,20 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
     isShutDown = true;
     epgLoadCts?.Cancel();
     epgLoadCts?.Dispose();
-    epgLoadCts = (CancellationTokenSource) null;
+    epgLoadCts = null;
     loadCancellation?.Cancel();
     loadCancellation?.Dispose();
-    loadCancellation = (CancellationTokenSource) null;
+    loadCancellation = null;
     liveLoadCts?.Cancel();
     liveLoadCts?.Dispose();
-    liveLoadCts = (CancellationTokenSource) null;
+    liveLoadCts = null;
     clockTimer2?.Stop();
     holdTimer?.Stop();
     positionTimer?.Stop();
     hideControlsTimer?.Stop();
     mediaInfoTimer?.Stop();
     SetSearchFilter(RepeatMode.Off);
-    SetSelectedEntry((M3UEntry) null);
+    SetSelectedEntry(null);
     ConfigMng.SaveConfig();
     MainWindow.Log.WriteLog(StringResolver.Resolve(-370807527));
     try
