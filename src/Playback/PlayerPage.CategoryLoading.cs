@@ -20,7 +20,7 @@ namespace Playback
 {
 	public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponentConnector
 	{
-		private async void PlayByIdAsync(string categoryId, string title)
+		private async void LoadLiveCategoryAsync(string categoryId, string title)
 		{
 			LiveLoadContext context = new LiveLoadContext();
 			context.owner = this;
@@ -36,7 +36,7 @@ namespace Playback
 			await Task.Run(context.RefreshAsync, loadCancellation.Token);
 		}
 
-		private async void PlayVodByIdAsync(string categoryId, string title)
+		private async void LoadVodCategoryAsync(string categoryId, string title)
 		{
 			VodLoadContext context = new VodLoadContext();
 			context.Page = this;
@@ -209,7 +209,7 @@ namespace Playback
 			}
 		}
 
-		private sealed class CancelContext2
+		private sealed class OpenedFileContext
 		{
 			public PlayerPage Page;
 
@@ -234,7 +234,7 @@ namespace Playback
 				await Task.Delay(5);
 				if (Source?.GetItems() != null && Source.GetItems().Count > 0)
 				{
-					Context.Page.VodColumn.Visibility = (Context.Page.GetLiveLoaded() ? Visibility.Visible : Visibility.Collapsed);
+					Context.Page.VodColumn.Visibility = (Context.Page.GetShowLogos() ? Visibility.Visible : Visibility.Collapsed);
 					Context.Page.vodItems.Clear();
 					Context.Page.vodItems.ReplaceRange((List<M3UEntry>)Source.GetItems(), Context.Page.loadCancellation.Token);
 				}
@@ -247,7 +247,7 @@ namespace Playback
 			}
 		}
 
-		private sealed class AudioTrackMenuHandler
+		private sealed class VideoTrackMenuHandler
 		{
 			public string TrackName;
 
@@ -268,7 +268,7 @@ namespace Playback
 			}
 		}
 
-		private sealed class SubtitleMenuState
+		private sealed class AudioTrackMenuState
 		{
 			public string TrackName;
 
@@ -308,11 +308,11 @@ namespace Playback
 			}
 		}
 
-		private sealed class CancelHandler
+		private sealed class OpenedFileLoader
 		{
 			public PleaseWait WaitView;
 
-			public CancelContext2 Context;
+			public OpenedFileContext Context;
 
 			internal void OnCancelClick(object sender, RoutedEventArgs e)
 			{
@@ -352,7 +352,7 @@ namespace Playback
 		{
 			public System.Collections.IList Entries;
 
-			public CancelHandler Handler;
+			public OpenedFileLoader Handler;
 
 			internal void ApplyEntries()
 			{
@@ -525,7 +525,7 @@ namespace Playback
 				await Task.Delay(5);
 				if (Source?.GetItems() != null && Source.GetItems().Count > 0)
 				{
-					Context.Page.SeriesColumn.Visibility = (Context.Page.GetLiveLoaded() ? Visibility.Visible : Visibility.Collapsed);
+					Context.Page.SeriesColumn.Visibility = (Context.Page.GetShowLogos() ? Visibility.Visible : Visibility.Collapsed);
 					Context.Page.seriesItems.Clear();
 					Context.Page.seriesItems.ReplaceRange((List<M3UEntry>)Source.GetItems(), Context.Page.loadCancellation.Token);
 				}

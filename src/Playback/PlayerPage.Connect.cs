@@ -112,7 +112,7 @@ namespace Playback {
                 break;
             case 7:
                 VideoView = (libmpv.Host.VideoView)target;
-                VideoView.Loaded += new System.Windows.RoutedEventHandler(OnRefreshClickAsync);
+                VideoView.Loaded += new System.Windows.RoutedEventHandler(OnVideoViewLoaded);
                 VideoView.PreviewKeyDown += new System.Windows.Input.KeyEventHandler(HandleKeyDown);
                 break;
             case 8:
@@ -259,7 +259,7 @@ namespace Playback {
                 break;
             case 53:
                 RefreshButton = (System.Windows.Controls.Button)target;
-                RefreshButton.Click += new System.Windows.RoutedEventHandler(RunAsyncAction);
+                RefreshButton.Click += new System.Windows.RoutedEventHandler(OnRenewTokenClick);
                 break;
             case 54:
                 RefreshIconPath = (System.Windows.Shapes.Path)target;
@@ -532,7 +532,7 @@ namespace Playback {
             if (trackList != null && trackList.Count > 0) {
                 System.Collections.Generic.Dictionary<string, string> videoTracks, audioTracks, subtitleTracks;
                 if (trackList.TryGetValue(StringResolver.Resolve(-370806985), out videoTracks) && videoTracks != null && videoTracks.Count > 1) {
-                    PlayerPage.AudioTrackContext videoContext = new PlayerPage.AudioTrackContext();
+                    PlayerPage.VideoTrackMenuContext videoContext = new PlayerPage.VideoTrackMenuContext();
                     videoContext.owner = this;
                     videoContext.currentValue = Player.VideoTrack;
                     libmpv.Extensions.AsyncEnumerableExtensions.ForEachEnumerable<System.Collections.Generic.KeyValuePair<string, string>>(videoTracks, new System.Action<System.Collections.Generic.KeyValuePair<string, string>>(videoContext.AddMenuItem), default(System.Threading.CancellationToken));
@@ -561,7 +561,7 @@ namespace Playback {
                 for (int i = 0; i < count; i++) {
                     item = RemoveMenuItem.Items[i] as System.Windows.Controls.MenuItem;
                     if (item != null) {
-                        item.Click -= new System.Windows.RoutedEventHandler(OnSpeedMenuClick);
+                        item.Click -= new System.Windows.RoutedEventHandler(OnVideoTrackMenuClick);
                     }
                 }
                 RemoveMenuItem.Items.Clear();
@@ -572,7 +572,7 @@ namespace Playback {
                 for (int i = 0; i < count; i++) {
                     item = ScheduleMenuItem.Items[i] as System.Windows.Controls.MenuItem;
                     if (item != null) {
-                        item.Click -= new System.Windows.RoutedEventHandler(OnSubtitleMenuClick);
+                        item.Click -= new System.Windows.RoutedEventHandler(OnAudioTrackMenuClick);
                     }
                 }
                 ScheduleMenuItem.Items.Clear();
@@ -583,7 +583,7 @@ namespace Playback {
                 for (int i = 0; i < count; i++) {
                     item = MoveUpMenuItem.Items[i] as System.Windows.Controls.MenuItem;
                     if (item != null) {
-                        item.Click -= new System.Windows.RoutedEventHandler(OnAspectMenuClick);
+                        item.Click -= new System.Windows.RoutedEventHandler(OnSubtitleTrackMenuClick);
                     }
                 }
                 MoveUpMenuItem.Items.Clear();
@@ -603,12 +603,12 @@ namespace Playback {
             Player.Stop();
             ResetPlaybackState();
         }
-        private void ApplyPlaylistFilter() {
+        private void ReplaySelectedEntry() {
             InfoMenuItem.IsEnabled = false;
             PlayEntryAsync(GetSelectedEntry());
             NotificationMessage = StringResolver.Resolve(-370830022);
         }
-        private void SetMuteAndNotify() {
+        private void PlayNextEntry() {
             InfoMenuItem.IsEnabled = false;
             MoveToNextItem(true);
             NotificationMessage = StringResolver.Resolve(-370830004);

@@ -18,9 +18,9 @@ namespace Playback
 {
     public sealed partial class PlayerPage : INotifyPropertyChanged
     {
-        private void OnSpeedMenuClick(object sender, RoutedEventArgs e)
+        private void OnVideoTrackMenuClick(object sender, RoutedEventArgs e)
         {
-            var handler = new AudioTrackMenuHandler();
+            var handler = new VideoTrackMenuHandler();
             handler.Page = this;
             var item = (MenuItem) sender;
             if (item == null || item.IsChecked)
@@ -32,9 +32,9 @@ namespace Playback
             AsyncEnumerableExtensions.ForEachEnumerable(RemoveMenuItem.Items, handler.UpdateMenuCheck, CancellationToken.None);
             DispatcherHelper.CheckBeginInvokeOnUI(handler.ApplyVideoTrack);
         }
-        private void OnSubtitleMenuClick(object sender, RoutedEventArgs e)
+        private void OnAudioTrackMenuClick(object sender, RoutedEventArgs e)
         {
-            var state = new SubtitleMenuState();
+            var state = new AudioTrackMenuState();
             state.Page = this;
             var item = (MenuItem) sender;
             if (item == null || item.IsChecked)
@@ -61,9 +61,9 @@ namespace Playback
             belreren.MainWindow.ConfigMng.Instance.AudioDevice = selector.DeviceId;
             DispatcherHelper.CheckBeginInvokeOnUI(selector.ApplyAudioDevice);
         }
-        private void OnAspectMenuClick(object sender, RoutedEventArgs e)
+        private void OnSubtitleTrackMenuClick(object sender, RoutedEventArgs e)
         {
-            var state = new AspectMenuState();
+            var state = new SubtitleTrackMenuState();
             state.Owner = this;
             var item = (MenuItem) sender;
             if (item == null || item.IsChecked)
@@ -128,7 +128,7 @@ namespace Playback
                     {
                         if (string.IsNullOrEmpty(entry.Url))
                         {
-                            PlayByIdAsync(entry.Id, entry.Title);
+                            LoadLiveCategoryAsync(entry.Id, entry.Title);
                         }
                         else
                         {
@@ -151,7 +151,7 @@ namespace Playback
                     {
                         if (string.IsNullOrEmpty(entry.Url))
                         {
-                            PlayVodByIdAsync(entry.Id, entry.Title);
+                            LoadVodCategoryAsync(entry.Id, entry.Title);
                         }
                         else
                         {
@@ -176,7 +176,7 @@ namespace Playback
                         {
                             if (string.IsNullOrEmpty(entry.Url) && pageNumber < 3)
                             {
-                                PlaySeriesEpisodeAsync(entry.Id, entry.Id, entry.Title, pageNumber);
+                                LoadSeriesListAsync(entry.Id, entry.Id, entry.Title, pageNumber);
                                 pageNumber += 1;
                             }
                             else
@@ -188,7 +188,7 @@ namespace Playback
                         {
                             if ((string.IsNullOrEmpty(entry.Url) || pageNumber < 4))
                             {
-                                PlaySeriesEpisodeAsync(entry.Id, entry.StreamType, entry.Title, pageNumber);
+                                LoadSeriesListAsync(entry.Id, entry.StreamType, entry.Title, pageNumber);
                                 pageNumber += 1;
                             }
                             else
@@ -320,7 +320,7 @@ namespace Playback
                         {
                             if (string.IsNullOrEmpty(entry.Url))
                             {
-                                PlayByIdAsync(entry.Id, entry.Title);
+                                LoadLiveCategoryAsync(entry.Id, entry.Title);
                             }
                             else
                             {
@@ -341,7 +341,7 @@ namespace Playback
                         {
                             if (string.IsNullOrEmpty(entry.Url))
                             {
-                                PlayVodByIdAsync(entry.Id, entry.Title);
+                                LoadVodCategoryAsync(entry.Id, entry.Title);
                             }
                             else
                             {
@@ -360,14 +360,14 @@ namespace Playback
                     {
                         if ((seriesMode == 'X' && pageNumber < 3) && string.IsNullOrEmpty(entry.Url))
                         {
-                            PlaySeriesEpisodeAsync(entry.Id, entry.Id, entry.Title, pageNumber);
+                            LoadSeriesListAsync(entry.Id, entry.Id, entry.Title, pageNumber);
                             pageNumber += 1;
                         }
                         else
                         {
                             if (seriesMode != 'X' && (string.IsNullOrEmpty(entry.Url) || pageNumber < 4))
                             {
-                                PlaySeriesEpisodeAsync(entry.Id, entry.StreamType, entry.Title, pageNumber);
+                                LoadSeriesListAsync(entry.Id, entry.StreamType, entry.Title, pageNumber);
                                 pageNumber += 1;
                             }
                             else
@@ -513,7 +513,7 @@ namespace Playback
         }
         private void OnPageUnloaded(object sender, RoutedEventArgs e)
         {
-            SetSearchFilter(RepeatMode.Off);
+            SetRepeatMode(RepeatMode.Off);
             SetSelectedEntry(null);
 
             if (Player != null)
@@ -649,11 +649,11 @@ namespace Playback
                 return;
             }
 
-            var context = new CancelContext2();
+            var context = new OpenedFileContext();
             context.Page = this;
             context.FileName = dialog.FileName;
             context.Extension = libmpv.Extensions.StringExtensions.FastToUpper(libmpv.Extensions.StringExtensions.SafeExtension(context.FileName));
-            var handler = new CancelHandler();
+            var handler = new OpenedFileLoader();
             handler.Context = context;
             var extension = handler.Context.Extension;
 

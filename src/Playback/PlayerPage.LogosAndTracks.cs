@@ -98,7 +98,7 @@ namespace Playback
 			}
 		}
 
-		private sealed class AspectMenuState
+		private sealed class SubtitleTrackMenuState
 		{
 			public string TrackName;
 

@@ -234,12 +234,12 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
     liveLoadCts?.Cancel();
     liveLoadCts?.Dispose();
     liveLoadCts = null;
-    clockTimer2?.Stop();
+    digitalClockTimer?.Stop();
     holdTimer?.Stop();
     positionTimer?.Stop();
     hideControlsTimer?.Stop();
     mediaInfoTimer?.Stop();
-    SetSearchFilter(RepeatMode.Off);
+    SetRepeatMode(RepeatMode.Off);
     SetSelectedEntry(null);
     ConfigMng.SaveConfig();
     MainWindow.Log.WriteLog(StringResolver.Resolve(-370807527));
@@ -249,7 +249,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
       {
         IsBuffering = false;
         Player.Stop();
-        if (GetVodLoaded())
+        if (GetPlayerEventsHooked())
         {
           Player.MediaPaused -= new EventHandler(OnPositionTimerStopped);
           Player.MediaResumed -= new EventHandler(OnPositionTimerStarted);
@@ -390,21 +390,21 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
       switch (ConfigMng.Instance.RepeatMode)
       {
         case 0:
-          this.SetSearchFilter(RepeatMode.One);
+          this.SetRepeatMode(RepeatMode.One);
           ConfigMng.Instance.RepeatMode = 1;
           this.FullscreenIconPath.Data = this.GetResource<Geometry>(StringResolver.Resolve(-370830199));
           this.NotificationMessage = StringResolver.Resolve(-370807399);
           MainWindow.Log.WriteLog(StringResolver.Resolve(-370807382));
           break;
         case 1:
-          this.SetSearchFilter(RepeatMode.All);
+          this.SetRepeatMode(RepeatMode.All);
           ConfigMng.Instance.RepeatMode = 2;
           this.FullscreenIconPath.Data = this.GetResource<Geometry>(StringResolver.Resolve(-370830192));
           this.NotificationMessage = StringResolver.Resolve(-370807335);
           MainWindow.Log.WriteLog(StringResolver.Resolve(-370807318));
           break;
         default:
-          this.SetSearchFilter(RepeatMode.Off);
+          this.SetRepeatMode(RepeatMode.Off);
           ConfigMng.Instance.RepeatMode = 0;
           this.FullscreenIconPath.Data = this.GetResource<Geometry>(StringResolver.Resolve(-370830238));
           this.NotificationMessage = StringResolver.Resolve(-370807783);
@@ -639,13 +639,13 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
       this.DigitalClock.Hours = now.Hour;
       this.DigitalClock.Minutes = now.Minute;
       this.DigitalClock.Seconds = now.Second;
-      this.clockTimer2.Start();
+      this.digitalClockTimer.Start();
       Storyboard resource = this.GetResource<Storyboard>(StringResolver.Resolve(-370831076));
       resource.Clone().Begin((FrameworkElement) this.DigitalClock);
     }
     else
     {
-      this.clockTimer2.Stop();
+      this.digitalClockTimer.Stop();
       Storyboard resource = this.GetResource<Storyboard>(StringResolver.Resolve(-370828689));
       resource.Clone().Begin((FrameworkElement) this.DigitalClock);
       this.LoadingIndicator.Margin = new Thickness(0.0, 55.0, 30.0, 0.0);

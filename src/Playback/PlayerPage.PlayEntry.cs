@@ -27,14 +27,14 @@ namespace Playback
 	{
 		public async void PlayEntryAsync(M3UEntry entry)
 		{
-			if (this.GetSeriesBusy())
+			if (this.GetPlayEntryBusy())
 			{
 				return;
 			}
 			this.IsBuffering = false;
-			this.SetSeriesBusy(true);
+			this.SetPlayEntryBusy(true);
 			this.InfoMenuItem.IsEnabled = false;
-			if (!this.GetVodLoaded())
+			if (!this.GetPlayerEventsHooked())
 			{
 				this.Player.MediaPaused += new EventHandler(this.OnPositionTimerStopped);
 				this.Player.MediaResumed += new EventHandler(this.OnPositionTimerStarted);
@@ -43,7 +43,7 @@ namespace Playback
 				this.Player.MediaFinished += new EventHandler(this.OnPlaybackEndedAsync);
 				this.Player.MediaUnloaded += new EventHandler(this.OnSourceChangedAsync);
 				this.Player.MediaTracksChanged += new EventHandler(this.OnTracksChangedAsync);
-				this.SetVodLoaded(true);
+				this.SetPlayerEventsHooked(true);
 			}
 			this.LogoImage.Visibility = Visibility.Hidden;
 			this.GuideView.LogoImage.Visibility = Visibility.Hidden;
@@ -51,7 +51,7 @@ namespace Playback
 			this.GuideView.LogoImage.Source = null;
 			this.GuideChannelView.LogoChannelView.Source = null;
 			this.GuideChannelView.LogoChannelView.Visibility = Visibility.Hidden;
-			this.SetSearchFilter(RepeatMode.Off);
+			this.SetRepeatMode(RepeatMode.Off);
 			this.SetSelectedEntry(null);
 			this.StopRecording(null, new RoutedEventArgs());
 			if (this.positionTimer != null && this.positionTimer.IsEnabled)
@@ -237,15 +237,15 @@ namespace Playback
 							switch (repeatMode)
 							{
 							case 0:
-								this.SetSearchFilter(RepeatMode.Off);
+								this.SetRepeatMode(RepeatMode.Off);
 								this.FullscreenIconPath.Data = this.GetResource<Geometry>(StringResolver.Resolve(-370830238));
 								break;
 							case 1:
-								this.SetSearchFilter(RepeatMode.One);
+								this.SetRepeatMode(RepeatMode.One);
 								this.FullscreenIconPath.Data = this.GetResource<Geometry>(StringResolver.Resolve(-370830199));
 								break;
 							default:
-								this.SetSearchFilter(RepeatMode.All);
+								this.SetRepeatMode(RepeatMode.All);
 								this.FullscreenIconPath.Data = this.GetResource<Geometry>(StringResolver.Resolve(-370830192));
 								break;
 							}
@@ -260,7 +260,7 @@ namespace Playback
 						this.MediaLoadedVisibility = Visibility.Visible;
 						this.ToggleIsPlaying = true;
 						this.IsBuffering = true;
-						if (this.GetLiveLoaded())
+						if (this.GetShowLogos())
 						{
 							this.LogoImage.Visibility = Visibility.Visible;
 							this.LogoImage.Source = await ImageExtensions.LoadImageAsync(entry.LogoUrl, this.userAgent, this.epgLoadCts.Token);
@@ -332,7 +332,7 @@ namespace Playback
 			}
 			finally
 			{
-				this.SetSeriesBusy(false);
+				this.SetPlayEntryBusy(false);
 			}
 		}
 	}

@@ -54,13 +54,13 @@ namespace Playback
             ErrorRecoveryContext context = new ErrorRecoveryContext();
             context.owner = this;
             context.errorArgs = args;
-            if (!GetSeriesBusy())
+            if (!GetPlayEntryBusy())
             {
                 positionTimer?.Stop();
                 await DispatcherHelper.RunAsyncOnUI(context.OnPlayerError);
             }
 
-            RepeatMode mode = GetSearchFilter();
+            RepeatMode mode = GetRepeatMode();
             switch (mode)
             {
                 case RepeatMode.One:
@@ -78,7 +78,7 @@ namespace Playback
             }
         }
 
-        private async void RunAsyncAction(object sender, RoutedEventArgs args)
+        private async void OnRenewTokenClick(object sender, RoutedEventArgs args)
         {
             PleaseWait waitPage = new PleaseWait
             {
@@ -167,7 +167,7 @@ namespace Playback
                 await Task.Delay(5);
                 if (Source?.GetItems() != null && Source.GetItems().Count > 0)
                 {
-                    Owner.owner.LiveColumn.Visibility = Owner.owner.GetLiveLoaded() ? Visibility.Visible : Visibility.Collapsed;
+                    Owner.owner.LiveColumn.Visibility = Owner.owner.GetShowLogos() ? Visibility.Visible : Visibility.Collapsed;
                     Owner.owner.liveItems.ReplaceRange((List<M3UEntry>)Source.GetItems(), Owner.owner.loadCancellation.Token);
                 }
 
@@ -199,7 +199,7 @@ namespace Playback
                         menuItem.IsChecked = true;
                     }
 
-                    menuItem.Click += Owner.OnSubtitleMenuClick;
+                    menuItem.Click += Owner.OnAudioTrackMenuClick;
                     Owner.ScheduleMenuItem.Items.Add(menuItem);
                 }
             }
@@ -221,26 +221,26 @@ namespace Playback
 
         private async void OnPlaybackEndedAsync(object sender, EventArgs args)
         {
-            if (!GetSeriesBusy())
+            if (!GetPlayEntryBusy())
             {
                 positionTimer?.Stop();
                 await DispatcherHelper.RunAsyncOnUI(StopPlaybackWithLog);
             }
 
-            RepeatMode mode = GetSearchFilter();
+            RepeatMode mode = GetRepeatMode();
             switch (mode)
             {
                 case RepeatMode.One:
                     if (GetSelectedEntry() != null)
                     {
                         await Task.Delay(500);
-                        await DispatcherHelper.RunAsyncOnUI(ApplyPlaylistFilter);
+                        await DispatcherHelper.RunAsyncOnUI(ReplaySelectedEntry);
                     }
 
                     break;
                 case RepeatMode.All:
                     await Task.Delay(500);
-                    await DispatcherHelper.RunAsyncOnUI(SetMuteAndNotify);
+                    await DispatcherHelper.RunAsyncOnUI(PlayNextEntry);
                     break;
             }
         }
@@ -252,14 +252,14 @@ namespace Playback
 
         private async void OnSourceChangedAsync(object sender, EventArgs args)
         {
-            if (!GetSeriesBusy())
+            if (!GetPlayEntryBusy())
             {
                 positionTimer?.Stop();
                 await DispatcherHelper.RunAsyncOnUI(StopPlayback);
             }
         }
 
-        private async void PlaySeriesEpisodeAsync(string seriesId, string category, string title, int mode)
+        private async void LoadSeriesListAsync(string seriesId, string category, string title, int mode)
         {
             SeriesLoadContext context = new SeriesLoadContext();
             context.Page = this;
@@ -354,7 +354,7 @@ namespace Playback
                     Page.loadCancellation = null;
                 }
 
-                if (Page.GetLiveLoaded() && Page.liveLoadCts != null && !Page.liveLoadCts.IsCancellationRequested)
+                if (Page.GetShowLogos() && Page.liveLoadCts != null && !Page.liveLoadCts.IsCancellationRequested)
                 {
                     await Page.LoadLogosAsync(UrlTypeEnum.Series, Page.liveLoadCts.Token);
                 }
@@ -476,7 +476,7 @@ namespace Playback
                     Page.loadCancellation = null;
                 }
 
-                if (Page.GetLiveLoaded() && Page.liveLoadCts != null && !Page.liveLoadCts.IsCancellationRequested)
+                if (Page.GetShowLogos() && Page.liveLoadCts != null && !Page.liveLoadCts.IsCancellationRequested)
                 {
                     await Page.LoadLogosAsync(UrlTypeEnum.Vod, Page.liveLoadCts.Token);
                 }

@@ -337,7 +337,7 @@ namespace Playback
 					owner.loadCancellation.Cancel();
 					owner.loadCancellation = null;
 				}
-				if (owner.GetLiveLoaded() && owner.liveLoadCts != null && !owner.liveLoadCts.IsCancellationRequested)
+				if (owner.GetShowLogos() && owner.liveLoadCts != null && !owner.liveLoadCts.IsCancellationRequested)
 				{
 					await owner.LoadLogosAsync(UrlTypeEnum.Live, owner.liveLoadCts.Token);
 				}
@@ -352,7 +352,7 @@ namespace Playback
 			}
 		}
 
-		private sealed class AudioTrackContext
+		private sealed class VideoTrackMenuContext
 		{
 			public string currentValue;
 
@@ -370,7 +370,7 @@ namespace Playback
 					{
 						menuItem.IsChecked = true;
 					}
-					menuItem.Click += owner.OnSpeedMenuClick;
+					menuItem.Click += owner.OnVideoTrackMenuClick;
 					owner.RemoveMenuItem.Items.Add(menuItem);
 				}
 			}
@@ -394,7 +394,7 @@ namespace Playback
 					{
 						menuItem.IsChecked = true;
 					}
-					menuItem.Click += owner.OnAspectMenuClick;
+					menuItem.Click += owner.OnSubtitleTrackMenuClick;
 					owner.MoveUpMenuItem.Items.Add(menuItem);
 				}
 			}

@@ -42,7 +42,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
 
 	private DispatcherTimer mediaInfoTimer;
 
-	private DispatcherTimer clockTimer2;
+	private DispatcherTimer digitalClockTimer;
 
 	private DateTime lastActivity;
 
@@ -666,7 +666,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
 		KeyboardControl.CloseClick += HideKeyboardPanel;
 		PlayerFont = ConfigMng.Instance.PlayerFontSize;
 		DigitalClockFontSize = ConfigMng.Instance.DigitalClockFontSize;
-		SetLiveLoaded(ConfigMng.Instance.IsLogo);
+		SetShowLogos(ConfigMng.Instance.IsLogo);
 		if (account != null)
 		{
 			string address = account.Address.SafeTrim();
@@ -720,7 +720,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
 				SeriesEmptyButton.Visibility = Visibility.Collapsed;
 				BackButton.Visibility = Visibility.Collapsed;
 				RefreshButton.Visibility = Visibility.Hidden;
-				SetLiveLoaded(false);
+				SetShowLogos(false);
 			}
 			else if (source.GetSeparator() == 'X')
 			{
@@ -794,7 +794,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
 			SeriesEmptyButton.Visibility = Visibility.Collapsed;
 			BackButton.Visibility = Visibility.Collapsed;
 			VodEmptyButton.Visibility = Visibility.Collapsed;
-			SetLiveLoaded(false);
+			SetShowLogos(false);
 			forceUserAgent = false;
 		}
 		switchState = 2;
@@ -922,12 +922,12 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
 		streamPort = value;
 	}
 
-	private RepeatMode GetSearchFilter()
+	private RepeatMode GetRepeatMode()
 	{
 		return repeatMode;
 	}
 
-	private void SetSearchFilter(RepeatMode value)
+	private void SetRepeatMode(RepeatMode value)
 	{
 		repeatMode = value;
 	}
@@ -952,22 +952,22 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
 		selectedEntry = value;
 	}
 
-	private bool GetLiveLoaded()
+	private bool GetShowLogos()
 	{
 		return showLogos;
 	}
 
-	private void SetLiveLoaded(bool value)
+	private void SetShowLogos(bool value)
 	{
 		showLogos = value;
 	}
 
-	private bool GetVodLoaded()
+	private bool GetPlayerEventsHooked()
 	{
 		return playerEventsHooked;
 	}
 
-	private void SetVodLoaded(bool value)
+	private void SetPlayerEventsHooked(bool value)
 	{
 		playerEventsHooked = value;
 	}
@@ -1004,7 +1004,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
 		}
 	}
 
-	private bool GetSeriesBusy()
+	private bool GetPlayEntryBusy()
 	{
 		lock (playEntryLock)
 		{
@@ -1012,7 +1012,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
 		}
 	}
 
-	private void SetSeriesBusy(bool value)
+	private void SetPlayEntryBusy(bool value)
 	{
 		lock (playEntryLock)
 		{
@@ -1076,11 +1076,11 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
 		return (T)FindResource(key);
 	}
 
-	[AsyncStateMachine(typeof(ClickStateMachine))]
+	[AsyncStateMachine(typeof(VideoViewLoadedStateMachine))]
 	[DebuggerStepThrough]
-	private void OnRefreshClickAsync(object sender, RoutedEventArgs e)
+	private void OnVideoViewLoaded(object sender, RoutedEventArgs e)
 	{
-		ClickStateMachine stateMachine = new ClickStateMachine();
+		VideoViewLoadedStateMachine stateMachine = new VideoViewLoadedStateMachine();
 		stateMachine.Builder = AsyncVoidMethodBuilder.Create();
 		stateMachine.Page = this;
 		stateMachine.Context = sender;

@@ -27,7 +27,7 @@ namespace Playback
 {
     public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponentConnector
     {
-        private sealed partial class ClickStateMachine : IAsyncStateMachine
+        private sealed partial class VideoViewLoadedStateMachine : IAsyncStateMachine
         {
             public int State;
             public AsyncVoidMethodBuilder Builder;
@@ -73,8 +73,8 @@ namespace Playback
                             {
                                 this.State = (num = 0);
                                 this.PendingAwaiter = awaiter;
-                                ClickStateMachine stateMachine = this;
-                                this.Builder.AwaitUnsafeOnCompleted<TaskAwaiter, ClickStateMachine>(ref awaiter, ref stateMachine);
+                                VideoViewLoadedStateMachine stateMachine = this;
+                                this.Builder.AwaitUnsafeOnCompleted<TaskAwaiter, VideoViewLoadedStateMachine>(ref awaiter, ref stateMachine);
                                 return;
                             }
                             awaiter.GetResult();
@@ -142,19 +142,19 @@ namespace Playback
                                 {
                                     case 0:
                                     {
-                                        this.Page.SetSearchFilter(RepeatMode.Off);
+                                        this.Page.SetRepeatMode(RepeatMode.Off);
                                         this.Page.FullscreenIconPath.Data = this.Page.GetResource<Geometry>(StringResolver.Resolve(-370830238));
                                         break;
                                     }
                                     case 1:
                                     {
-                                        this.Page.SetSearchFilter(RepeatMode.One);
+                                        this.Page.SetRepeatMode(RepeatMode.One);
                                         this.Page.FullscreenIconPath.Data = this.Page.GetResource<Geometry>(StringResolver.Resolve(-370830199));
                                         break;
                                     }
                                     default:
                                     {
-                                        this.Page.SetSearchFilter(RepeatMode.All);
+                                        this.Page.SetRepeatMode(RepeatMode.All);
                                         this.Page.FullscreenIconPath.Data = this.Page.GetResource<Geometry>(StringResolver.Resolve(-370830192));
                                         break;
                                     }
@@ -176,12 +176,12 @@ namespace Playback
                             };
                             this.Page.hideControlsTimer.Tick += this.SetupContext.OnIdleCheck;
                             this.Page.hideControlsTimer.Start();
-                            this.Page.clockTimer2 = new DispatcherTimer(DispatcherPriority.Background)
+                            this.Page.digitalClockTimer = new DispatcherTimer(DispatcherPriority.Background)
                             {
                                 Interval = TimeSpan.FromSeconds(1.0),
                                 IsEnabled = false
                             };
-                            this.Page.clockTimer2.Tick += this.SetupContext.UpdateClock;
+                            this.Page.digitalClockTimer.Tick += this.SetupContext.UpdateClock;
                             if (ConfigMng.Instance.IsDigitalClock)
                             {
                                 this.StartedAt = DateTime.Now;
@@ -191,7 +191,7 @@ namespace Playback
                                 this.ClockStoryboard = this.Page.GetResource<Storyboard>("ClockStoryboard");
                                 this.ClockStoryboardCopy = this.ClockStoryboard.Clone();
                                 this.ClockStoryboardCopy.Begin(this.Page.DigitalClock);
-                                this.Page.clockTimer2.Start();
+                                this.Page.digitalClockTimer.Start();
                                 this.ClockStoryboard = null;
                                 this.ClockStoryboardCopy = null;
                             }
