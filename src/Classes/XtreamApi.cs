@@ -230,22 +230,22 @@ public sealed partial class XtreamApi
 
     public static async Task<List<XtreamCategory>> LoadLiveCategoriesAsync(string url, string username, string password, CancellationToken cancellation)
     {
-        return await GetContentApiAsync<List<XtreamCategory>>(url, username, password, null, ContentKind.LiveCategories, cancellation);
+        return await GetContentApiAsync<List<XtreamCategory>>(url, username, password, null, ContentKind.VodCategories, cancellation);
     }
 
     public static async Task<List<XtreamChannels>> LoadLiveStreamsAsync(string url, string username, string password, CancellationToken cancellation)
     {
-        return await GetContentApiAsync<List<XtreamChannels>>(url, username, password, null, ContentKind.LiveStreams, cancellation);
+        return await GetContentApiAsync<List<XtreamChannels>>(url, username, password, null, ContentKind.VodStreams, cancellation);
     }
 
     public static async Task<List<XtreamChannels>> LoadLiveStreamsByCategoryAsync(string url, string username, string password, string categoryId, CancellationToken cancellation)
     {
-        return await GetContentApiAsync<List<XtreamChannels>>(url, username, password, categoryId, ContentKind.LiveStreamsByCategory, cancellation);
+        return await GetContentApiAsync<List<XtreamChannels>>(url, username, password, categoryId, ContentKind.VodStreamsByCategory, cancellation);
     }
 
     public static async Task<List<XtreamCategory>> LoadVodCategoriesAsync(string url, string username, string password, CancellationToken cancellation)
     {
-        return await GetContentApiAsync<List<XtreamCategory>>(url, username, password, null, ContentKind.VodCategories, cancellation);
+        return await GetContentApiAsync<List<XtreamCategory>>(url, username, password, null, ContentKind.SeriesCategories, cancellation);
     }
 
     public static async Task<List<XtreamSeries>> LoadSeriesListAsync(string url, string username, string password, CancellationToken cancellation)
@@ -265,17 +265,17 @@ public sealed partial class XtreamApi
 
     public static async Task<List<XtreamChannels>> LoadVodStreamsAsync(string url, string username, string password, CancellationToken cancellation)
     {
-        return await GetContentApiAsync<List<XtreamChannels>>(url, username, password, null, ContentKind.VodStreams, cancellation);
+        return await GetContentApiAsync<List<XtreamChannels>>(url, username, password, null, ContentKind.LiveStreams, cancellation);
     }
 
     public static async Task<List<XtreamChannels>> LoadVodStreamsByCategoryAsync(string url, string username, string password, string categoryId, CancellationToken cancellation)
     {
-        return await GetContentApiAsync<List<XtreamChannels>>(url, username, password, categoryId, ContentKind.VodStreamsByCategory, cancellation);
+        return await GetContentApiAsync<List<XtreamChannels>>(url, username, password, categoryId, ContentKind.LiveStreamsByCategory, cancellation);
     }
 
     public static async Task<List<XtreamCategory>> LoadSeriesCategoriesAsync(string url, string username, string password, CancellationToken cancellation)
     {
-        return await GetContentApiAsync<List<XtreamCategory>>(url, username, password, null, ContentKind.SeriesCategories, cancellation);
+        return await GetContentApiAsync<List<XtreamCategory>>(url, username, password, null, ContentKind.LiveCategories, cancellation);
     }
 
     public static async Task<List<XtreamEpgListings>> LoadEpgListingsAsync(string url, string username, string password, CancellationToken cancellation)
@@ -304,14 +304,14 @@ public sealed partial class XtreamApi
         return kind switch
         {
             ContentKind.PlayerApi => url + StringResolver.Resolve(-370833913) + username + StringResolver.Resolve(-370832868) + password,
-            ContentKind.SeriesCategories => url + StringResolver.Resolve(-370833913) + username + StringResolver.Resolve(-370832868) + password + StringResolver.Resolve(-370833881),
-            ContentKind.VodStreams => url + StringResolver.Resolve(-370833913) + username + StringResolver.Resolve(-370832868) + password + StringResolver.Resolve(-370833831),
-            ContentKind.VodStreamsByCategory => url + StringResolver.Resolve(-370833913) + username + StringResolver.Resolve(-370832868) + password + StringResolver.Resolve(-370833800) + parameter,
+            ContentKind.LiveCategories => url + StringResolver.Resolve(-370833913) + username + StringResolver.Resolve(-370832868) + password + StringResolver.Resolve(-370833881),
+            ContentKind.LiveStreams => url + StringResolver.Resolve(-370833913) + username + StringResolver.Resolve(-370832868) + password + StringResolver.Resolve(-370833831),
+            ContentKind.LiveStreamsByCategory => url + StringResolver.Resolve(-370833913) + username + StringResolver.Resolve(-370832868) + password + StringResolver.Resolve(-370833800) + parameter,
             ContentKind.PanelApi => url + StringResolver.Resolve(-370833772) + username + StringResolver.Resolve(-370832868) + password,
-            ContentKind.LiveCategories => url + StringResolver.Resolve(-370833913) + username + StringResolver.Resolve(-370832868) + password + StringResolver.Resolve(-370833741),
-            ContentKind.LiveStreams => url + StringResolver.Resolve(-370833913) + username + StringResolver.Resolve(-370832868) + password + StringResolver.Resolve(-370833708),
-            ContentKind.LiveStreamsByCategory => url + StringResolver.Resolve(-370833913) + username + StringResolver.Resolve(-370832868) + password + StringResolver.Resolve(-370833678) + parameter,
-            ContentKind.VodCategories => url + StringResolver.Resolve(-370833913) + username + StringResolver.Resolve(-370832868) + password + StringResolver.Resolve(-370835155),
+            ContentKind.VodCategories => url + StringResolver.Resolve(-370833913) + username + StringResolver.Resolve(-370832868) + password + StringResolver.Resolve(-370833741),
+            ContentKind.VodStreams => url + StringResolver.Resolve(-370833913) + username + StringResolver.Resolve(-370832868) + password + StringResolver.Resolve(-370833708),
+            ContentKind.VodStreamsByCategory => url + StringResolver.Resolve(-370833913) + username + StringResolver.Resolve(-370832868) + password + StringResolver.Resolve(-370833678) + parameter,
+            ContentKind.SeriesCategories => url + StringResolver.Resolve(-370833913) + username + StringResolver.Resolve(-370832868) + password + StringResolver.Resolve(-370835155),
             ContentKind.Series => url + StringResolver.Resolve(-370833913) + username + StringResolver.Resolve(-370832868) + password + StringResolver.Resolve(-370835135),
             ContentKind.SeriesByCategory => url + StringResolver.Resolve(-370833913) + username + StringResolver.Resolve(-370832868) + password + StringResolver.Resolve(-370835094) + parameter,
             ContentKind.SeriesInfo => url + StringResolver.Resolve(-370833913) + username + StringResolver.Resolve(-370832868) + password + StringResolver.Resolve(-370835072) + parameter,
