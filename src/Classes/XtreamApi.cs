@@ -39,10 +39,10 @@ public sealed partial class XtreamApi
                     password = playerApi.user_info.password
                 };
 
-                List<XtreamCategory> seriesCategories = await LoadSeriesCategoriesAsync(url, username, password, cancellation);
                 List<XtreamCategory> liveCategories = await LoadLiveCategoriesAsync(url, username, password, cancellation);
                 List<XtreamCategory> vodCategories = await LoadVodCategoriesAsync(url, username, password, cancellation);
-                result = playerApi.server_info is not null ? new PlaylistSnapshot(null, seriesCategories, liveCategories, vodCategories, 'X', null, playerApi.server_info.url, playerApi.server_info.port, label, magUserInfo) : new PlaylistSnapshot(null, seriesCategories, liveCategories, vodCategories, 'X', null, null, null, null, magUserInfo);
+                List<XtreamCategory> seriesCategories = await LoadSeriesCategoriesAsync(url, username, password, cancellation);
+                result = playerApi.server_info is not null ? new PlaylistSnapshot(null, liveCategories, vodCategories, seriesCategories, 'X', null, playerApi.server_info.url, playerApi.server_info.port, label, magUserInfo) : new PlaylistSnapshot(null, liveCategories, vodCategories, seriesCategories, 'X', null, null, null, null, magUserInfo);
             }
         }
         catch
@@ -65,11 +65,11 @@ public sealed partial class XtreamApi
 
             if (categoryId.Any())
             {
-                channels = await LoadVodStreamsByCategoryAsync(url, username, password, categoryId, cancellation);
+                channels = await LoadLiveStreamsByCategoryAsync(url, username, password, categoryId, cancellation);
             }
             else
             {
-                channels = await LoadVodStreamsAsync(url, username, password, cancellation);
+                channels = await LoadLiveStreamsAsync(url, username, password, cancellation);
             }
 
             if (channels is not null && channels.Count > 0)
@@ -97,11 +97,11 @@ public sealed partial class XtreamApi
             List<XtreamChannels> channelsList;
             if (categoryId.Any())
             {
-                channelsList = await LoadLiveStreamsByCategoryAsync(url, username, password, categoryId, cancellation);
+                channelsList = await LoadVodStreamsByCategoryAsync(url, username, password, categoryId, cancellation);
             }
             else
             {
-                channelsList = await LoadLiveStreamsAsync(url, username, password, cancellation);
+                channelsList = await LoadVodStreamsAsync(url, username, password, cancellation);
             }
 
             if (channelsList is not null && channelsList.Count > 0)
@@ -228,22 +228,22 @@ public sealed partial class XtreamApi
         return await GetContentApiAsync<XtreamPanel>(url, username, password, null, ContentKind.PanelApi, cancellation);
     }
 
-    public static async Task<List<XtreamCategory>> LoadLiveCategoriesAsync(string url, string username, string password, CancellationToken cancellation)
+    public static async Task<List<XtreamCategory>> LoadVodCategoriesAsync(string url, string username, string password, CancellationToken cancellation)
     {
         return await GetContentApiAsync<List<XtreamCategory>>(url, username, password, null, ContentKind.VodCategories, cancellation);
     }
 
-    public static async Task<List<XtreamChannels>> LoadLiveStreamsAsync(string url, string username, string password, CancellationToken cancellation)
+    public static async Task<List<XtreamChannels>> LoadVodStreamsAsync(string url, string username, string password, CancellationToken cancellation)
     {
         return await GetContentApiAsync<List<XtreamChannels>>(url, username, password, null, ContentKind.VodStreams, cancellation);
     }
 
-    public static async Task<List<XtreamChannels>> LoadLiveStreamsByCategoryAsync(string url, string username, string password, string categoryId, CancellationToken cancellation)
+    public static async Task<List<XtreamChannels>> LoadVodStreamsByCategoryAsync(string url, string username, string password, string categoryId, CancellationToken cancellation)
     {
         return await GetContentApiAsync<List<XtreamChannels>>(url, username, password, categoryId, ContentKind.VodStreamsByCategory, cancellation);
     }
 
-    public static async Task<List<XtreamCategory>> LoadVodCategoriesAsync(string url, string username, string password, CancellationToken cancellation)
+    public static async Task<List<XtreamCategory>> LoadSeriesCategoriesAsync(string url, string username, string password, CancellationToken cancellation)
     {
         return await GetContentApiAsync<List<XtreamCategory>>(url, username, password, null, ContentKind.SeriesCategories, cancellation);
     }
@@ -263,17 +263,17 @@ public sealed partial class XtreamApi
         return await GetContentApiAsync<XtreamSeriesInfo>(url, username, password, series_id, ContentKind.SeriesInfo, cancellation);
     }
 
-    public static async Task<List<XtreamChannels>> LoadVodStreamsAsync(string url, string username, string password, CancellationToken cancellation)
+    public static async Task<List<XtreamChannels>> LoadLiveStreamsAsync(string url, string username, string password, CancellationToken cancellation)
     {
         return await GetContentApiAsync<List<XtreamChannels>>(url, username, password, null, ContentKind.LiveStreams, cancellation);
     }
 
-    public static async Task<List<XtreamChannels>> LoadVodStreamsByCategoryAsync(string url, string username, string password, string categoryId, CancellationToken cancellation)
+    public static async Task<List<XtreamChannels>> LoadLiveStreamsByCategoryAsync(string url, string username, string password, string categoryId, CancellationToken cancellation)
     {
         return await GetContentApiAsync<List<XtreamChannels>>(url, username, password, categoryId, ContentKind.LiveStreamsByCategory, cancellation);
     }
 
-    public static async Task<List<XtreamCategory>> LoadSeriesCategoriesAsync(string url, string username, string password, CancellationToken cancellation)
+    public static async Task<List<XtreamCategory>> LoadLiveCategoriesAsync(string url, string username, string password, CancellationToken cancellation)
     {
         return await GetContentApiAsync<List<XtreamCategory>>(url, username, password, null, ContentKind.LiveCategories, cancellation);
     }
