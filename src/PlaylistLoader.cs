@@ -30,13 +30,13 @@ public sealed partial class PlaylistLoader
         return null;
     }
 
-    public static async Task<IList> DownloadAsync(string url, string option, CancellationToken cancel)
+    public static async Task<IList> DownloadAsync(string url, string userAgent, CancellationToken cancel)
     {
         try
         {
             using (HttpWebClient client = new HttpWebClient())
             {
-                client.UserAgent = option;
+                client.UserAgent = userAgent;
                 client.KeepAlive = true;
                 client.AllowAutoRedirect = true;
                 client.AutomaticDecompression = true;

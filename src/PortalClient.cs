@@ -432,7 +432,7 @@ public sealed partial class PortalClient
     /// <summary>
     /// 获取播放条目 / Gets the play entry
     /// </summary>
-    public static async Task<PlayEntry> ResolvePlayEntryAsync(UrlTypeEnum urlType, string mac, string command, string extra, string channelId, string token, CancellationToken cancellationToken)
+    public static async Task<PlayEntry> ResolvePlayEntryAsync(UrlTypeEnum urlType, string mac, string command, string series, string channelId, string token, CancellationToken cancellationToken)
     {
         if (mac.IsNullOrEmpty() || command.IsNullOrEmpty())
         {
@@ -463,7 +463,7 @@ public sealed partial class PortalClient
             {
                 bool needsEpg = urlType == UrlTypeEnum.Live;
                 string encodedCommand = needsEpg ? EncodeCommand(command, command.Length) : command.Replace(StringResolver.Resolve(-370820465), "+");
-                streamUrl = await ResolveStreamCommandAsync(urlType, mac, encodedCommand, extra, tokenValue, cancellationToken);
+                streamUrl = await ResolveStreamCommandAsync(urlType, mac, encodedCommand, series, tokenValue, cancellationToken);
                 if (needsEpg)
                 {
                     epg = await GetEpgAsync(mac, tokenValue, channelId, cancellationToken);
@@ -1004,7 +1004,7 @@ public sealed partial class PortalClient
     }
 
     // 获取剧集列表 / Gets the series list page by page
-    private static async Task<List<M3UEntry>> LoadSeriesPagesAsync(string category, string query, string mac, string token, CancellationToken cancellationToken)
+    private static async Task<List<M3UEntry>> LoadSeriesPagesAsync(string seriesId, string category, string mac, string token, CancellationToken cancellationToken)
     {
         SeriesListState listState = new SeriesListState();
         listState.seriesEntries = new List<M3UEntry>(1024);
@@ -1018,7 +1018,7 @@ public sealed partial class PortalClient
             string format = StringResolver.Resolve(-370833322);
             while (!cancellationToken.IsCancellationRequested)
             {
-                string path = string.Format(format, category, query, pageNumber);
+                string path = string.Format(format, seriesId, category, pageNumber);
                 try
                 {
                     MagResponse<MagSeriesList> response = await RequestAsync<MagResponse<MagSeriesList>>(PortalAddress(), path, mac, token, cancellationToken);
@@ -1109,7 +1109,7 @@ public sealed partial class PortalClient
     #region 播放地址 / Stream links
 
     // 从URL类型获取播放命令 / Resolves the stream command by URL type
-    private static async Task<string> ResolveStreamCommandAsync(UrlTypeEnum urlType, string mac, string command, string extra, string token, CancellationToken cancellationToken)
+    private static async Task<string> ResolveStreamCommandAsync(UrlTypeEnum urlType, string mac, string command, string series, string token, CancellationToken cancellationToken)
     {
         string streamType;
         if (urlType == UrlTypeEnum.Vod || urlType == UrlTypeEnum.Series)
@@ -1124,7 +1124,7 @@ public sealed partial class PortalClient
         string result = null;
         try
         {
-            string path = StringResolver.Resolve(-370822311) + streamType + StringResolver.Resolve(-370822315) + command + StringResolver.Resolve(-370822284) + extra + StringResolver.Resolve(-370822269);
+            string path = StringResolver.Resolve(-370822311) + streamType + StringResolver.Resolve(-370822315) + command + StringResolver.Resolve(-370822284) + series + StringResolver.Resolve(-370822269);
             MagResponse<MagStream> response = await RequestAsync<MagResponse<MagStream>>(PortalAddress(), path, mac, token, cancellationToken);
             if (response?.js != null && response.js.cmd.Any())
             {
