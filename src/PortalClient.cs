@@ -52,7 +52,7 @@ public sealed partial class PortalClient
 
     private static string cookieDomain = StringResolver.Resolve(-370834019);
 
-    private static string playlistPath = string.Empty;
+    private static string adId = string.Empty;
 
     private static string referrer = string.Empty;
 
@@ -107,9 +107,9 @@ public sealed partial class PortalClient
 
     public static void CookieDomain(string e) => cookieDomain = e.Any() ? e.Replace(@"\", @"/").Replace(@"/", StringResolver.Resolve(-370825910)) : StringResolver.Resolve(-370834019);
 
-    public static string PlaylistPath() => playlistPath;
+    public static string AdId() => adId;
 
-    public static void PlaylistPath(string e) => playlistPath = e;
+    public static void AdId(string e) => adId = e;
 
     public static string Referrer() => referrer;
 
@@ -169,7 +169,7 @@ public sealed partial class PortalClient
 
         string result = null;
         int prefixIndex = portalUrl.IndexOfAnyArray(macPrefixes);
-        PlaylistPath(HashTokens.Sha1Prefix(mac));
+        AdId(HashTokens.Sha1Prefix(mac));
         try
         {
             Uri uri = new Uri(portalUrl);
@@ -752,7 +752,7 @@ public sealed partial class PortalClient
         try
         {
             SessionId(HashTokens.GenerateRandom(40, StringResolver.Resolve(-370832543)));
-            PlaylistPath(HashTokens.Sha1Prefix(mac));
+            AdId(HashTokens.Sha1Prefix(mac));
             string random = HashTokens.GenerateRandom(32, StringResolver.Resolve(-370832504));
             string encodedMac = mac.Replace(StringResolver.Resolve(-370821240), "%3A");
             string path = StringResolver.Resolve(-370832481) + random + StringResolver.Resolve(-370832458) + SessionId() + StringResolver.Resolve(-370832442) + encodedMac + StringResolver.Resolve(-370832430);
@@ -1411,7 +1411,7 @@ public sealed partial class PortalClient
                         client.AddCookie("mac", mac.Replace(StringResolver.Resolve(-370821240), "%3A"), host);
                         client.AddCookie("stb_lang", "en", host);
                         client.AddCookie("timezone", CookieDomain(), host);
-                        client.AddCookie("adid", PlaylistPath(), host);
+                        client.AddCookie("adid", AdId(), host);
                     }
 
                     // 发送HTTP GET请求并获取响应 / Send HTTP GET request and get response
