@@ -1146,27 +1146,27 @@ public sealed partial class PortalClient
     /// <summary>
     /// URL编码辅助方法 / URL encoding helper method
     /// </summary>
-    /// <param name="siu">要编码的字符串 / String to encode</param>
-    /// <param name="e">字符串长度 / String length</param>
+    /// <param name="command">要编码的字符串 / String to encode</param>
+    /// <param name="length">字符串长度 / String length</param>
     /// <returns>编码后的字符串 / Encoded string</returns>
-    private static string EncodeCommand(string siu, int e)
+    private static string EncodeCommand(string command, int length)
     {
         // 如果字符串为空，返回空字符串 / Return empty string if input is null or empty
-        if (siu.IsNullOrEmpty())
+        if (command.IsNullOrEmpty())
         {
             return string.Empty;
         }
 
         // 创建StringBuilder对象，预分配容量为字符串长度的两倍
-        var sb = new StringBuilder(e * 2);
+        var sb = new StringBuilder(length * 2);
 
         try
         {
             // 遍历字符串中的每个字符
-            for (int index = 0; index < e; index++)
+            for (int index = 0; index < length; index++)
             {
                 // 获取当前字符 / Get current character
-                char c = siu[index];
+                char c = command[index];
 
                 // 根据字符类型进行编码处理 / Encode based on character type
                 switch (c)
@@ -1199,7 +1199,7 @@ public sealed partial class PortalClient
         {
             // 异常处理：清空StringBuilder并添加原始字符串 / Error handling: clear StringBuilder and append original string
             sb.Length = 0;
-            sb.Append(siu);
+            sb.Append(command);
         }
 
         // 返回编码后的字符串 / Return encoded string
@@ -1250,12 +1250,12 @@ public sealed partial class PortalClient
         public SeriesListState context;
         public Action<MagSeries> seriesAction;
 
-        internal void AddSeriesEntry(MagSeries e)
+        internal void AddSeriesEntry(MagSeries series)
         {
             List<M3UEntry> entries = context.seriesEntries;
             int index = nextIndex;
             nextIndex = index + 1;
-            entries.Add(new M3UEntry(index, e.name, e.cmd, e.screenshot_uri, logoSize, e.id, e.category_id, e.description, e.accessed, UrlTypeEnum.Series));
+            entries.Add(new M3UEntry(index, series.name, series.cmd, series.screenshot_uri, logoSize, series.id, series.category_id, series.description, series.accessed, UrlTypeEnum.Series));
         }
     }
 
@@ -1264,9 +1264,9 @@ public sealed partial class PortalClient
         public double logoSizeValue;
         public EntryListHolder entryHolder;
 
-        internal void AddIndexedChannel(MagChannel e, int index)
+        internal void AddIndexedChannel(MagChannel channel, int index)
         {
-            entryHolder.channelEntries.Add(new M3UEntry(index, e.name, e.cmd, e.logo, logoSizeValue, e.id, null, null, e.use_http_tmp_link, UrlTypeEnum.Live));
+            entryHolder.channelEntries.Add(new M3UEntry(index, channel.name, channel.cmd, channel.logo, logoSizeValue, channel.id, null, null, channel.use_http_tmp_link, UrlTypeEnum.Live));
         }
     }
 
@@ -1299,12 +1299,12 @@ public sealed partial class PortalClient
         public MagSeries series;
         public SeriesPageState owner;
 
-        internal void AddEpisodeEntry(int e)
+        internal void AddEpisodeEntry(int episode)
         {
             List<M3UEntry> entries = owner.context.searchState.matchedEntries;
             int index = owner.context.pageIndex;
             owner.context.pageIndex = index + 1;
-            entries.Add(new M3UEntry(index, StringResolver.Resolve(-370821889) + e.ToString(), series.cmd, series.screenshot_uri, owner.context.pageLogoSize, e.ToString(), null, series.description, series.accessed, UrlTypeEnum.Series));
+            entries.Add(new M3UEntry(index, StringResolver.Resolve(-370821889) + episode.ToString(), series.cmd, series.screenshot_uri, owner.context.pageLogoSize, episode.ToString(), null, series.description, series.accessed, UrlTypeEnum.Series));
         }
     }
 
@@ -1315,12 +1315,12 @@ public sealed partial class PortalClient
         public ChannelListState listState;
         public Action<MagChannel> channelAction;
 
-        internal void AddChannelEntry(MagChannel e)
+        internal void AddChannelEntry(MagChannel channel)
         {
             List<M3UEntry> entries = listState.channelList;
             int index = nextIndex;
             nextIndex = index + 1;
-            entries.Add(new M3UEntry(index, e.name, e.cmd, e.logo, logoSize, e.id, null, null, e.use_http_tmp_link, UrlTypeEnum.Live));
+            entries.Add(new M3UEntry(index, channel.name, channel.cmd, channel.logo, logoSize, channel.id, null, null, channel.use_http_tmp_link, UrlTypeEnum.Live));
         }
     }
 
@@ -1329,11 +1329,11 @@ public sealed partial class PortalClient
         public bool found;
         public PageContext context;
 
-        internal void ProcessSeries(MagSeries e)
+        internal void ProcessSeries(MagSeries series)
         {
             SeriesEpisodeHandler handler = new SeriesEpisodeHandler();
             handler.owner = this;
-            handler.series = e;
+            handler.series = series;
             if (handler.series.name.EqualsFast(context.searchState.searchName))
             {
                 AsyncEnumerableExtensions.ForEachEnumerable<int>(handler.series.series, new Action<int>(handler.AddEpisodeEntry), context.searchState.cancellation);
@@ -1351,12 +1351,12 @@ public sealed partial class PortalClient
         public VodListState listState;
         public Action<MagVod> vodAction;
 
-        internal void AddVodEntry(MagVod e)
+        internal void AddVodEntry(MagVod vod)
         {
             List<M3UEntry> entries = listState.vodEntries;
             int index = nextIndex;
             nextIndex = index + 1;
-            entries.Add(new M3UEntry(index, e.name, e.cmd, e.screenshot_uri, logoSize, e.id, e.category_id, e.description, e.accessed, UrlTypeEnum.Vod));
+            entries.Add(new M3UEntry(index, vod.name, vod.cmd, vod.screenshot_uri, logoSize, vod.id, vod.category_id, vod.description, vod.accessed, UrlTypeEnum.Vod));
         }
     }
 
