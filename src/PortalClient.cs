@@ -73,59 +73,59 @@ public sealed partial class PortalClient
 
     public static string DeviceId() => deviceId;
 
-    public static void DeviceId(string e) => deviceId = e;
+    public static void DeviceId(string value) => deviceId = value;
 
     public static string BaseUrl() => baseUrl;
 
-    public static void BaseUrl(string e) => baseUrl = e.Any() ? e : string.Empty;
+    public static void BaseUrl(string value) => baseUrl = value.Any() ? value : string.Empty;
 
     public static string AccountLogin() => accountLogin;
 
-    public static void AccountLogin(string e) => accountLogin = e;
+    public static void AccountLogin(string value) => accountLogin = value;
 
     public static string AccountPassword() => accountPassword;
 
-    public static void AccountPassword(string e) => accountPassword = e;
+    public static void AccountPassword(string value) => accountPassword = value;
 
     public static string LocaleCode() => localeCode;
 
-    public static void LocaleCode(string e) => localeCode = e;
+    public static void LocaleCode(string value) => localeCode = value;
 
     public static string LanguageCode() => languageCode;
 
-    public static void LanguageCode(string e) => languageCode = e;
+    public static void LanguageCode(string value) => languageCode = value;
 
     public static string SerialRandom() => serialRandom;
 
-    public static void SerialRandom(string e) => serialRandom = e;
+    public static void SerialRandom(string value) => serialRandom = value;
 
     public static string SessionId() => sessionId;
 
-    public static void SessionId(string e) => sessionId = e;
+    public static void SessionId(string value) => sessionId = value;
 
     public static string CookieDomain() => cookieDomain;
 
-    public static void CookieDomain(string e) => cookieDomain = e.Any() ? e.Replace(@"\", @"/").Replace(@"/", StringResolver.Resolve(-370825910)) : StringResolver.Resolve(-370834019);
+    public static void CookieDomain(string value) => cookieDomain = value.Any() ? value.Replace(@"\", @"/").Replace(@"/", StringResolver.Resolve(-370825910)) : StringResolver.Resolve(-370834019);
 
     public static string AdId() => adId;
 
-    public static void AdId(string e) => adId = e;
+    public static void AdId(string value) => adId = value;
 
     public static string Referrer() => referrer;
 
-    public static void Referrer(string e) => referrer = e;
+    public static void Referrer(string value) => referrer = value;
 
     public static string PortalAddress() => portalAddress;
 
-    public static void PortalAddress(string e) => portalAddress = e;
+    public static void PortalAddress(string value) => portalAddress = value;
 
     public static string UserAgent() => userAgent;
 
-    public static void UserAgent(string e)
+    public static void UserAgent(string value)
     {
-        if (e.Any())
+        if (value.Any())
         {
-            userAgent = e.Replace(@"\", @"/").Replace(StringResolver.Resolve(-370825910), @"/");
+            userAgent = value.Replace(@"\", @"/").Replace(StringResolver.Resolve(-370825910), @"/");
         }
         else
         {
@@ -135,11 +135,11 @@ public sealed partial class PortalClient
 
     public static string HttpProxy() => httpProxy;
 
-    public static void HttpProxy(string e) => httpProxy = e.GetSafeProxy();
+    public static void HttpProxy(string value) => httpProxy = value.GetSafeProxy();
 
     public static string EncodedHandle() => encodedHandle;
 
-    public static void EncodedHandle(string e) => encodedHandle = !e.IsNullOrEmpty() ? Uri.EscapeUriString(e) : StringResolver.Resolve(-370834014);
+    public static void EncodedHandle(string value) => encodedHandle = !value.IsNullOrEmpty() ? Uri.EscapeUriString(value) : StringResolver.Resolve(-370834014);
 
     #endregion
 
