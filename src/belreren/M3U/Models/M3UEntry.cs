@@ -55,7 +55,7 @@ namespace belreren.M3U.Models
 
         public override string ToString()
         {
-            return string.Join(StringExtensions.NewLine, LookupStrings.ThirdName + Title, Url);
+            return string.Join(StringExtensions.NewLine, LookupStrings.ExtInfPrefix + Title, Url);
         }
     }
 }
