@@ -7,10 +7,10 @@ namespace belreren.M3U.Models
     public class M3UEntry : NotifyPropertyBase
     {
         private ImageSource _logo;
-        public M3UEntry(int num, string title, string url, string logoUrl, double logoSize, string id,
+        public M3UEntry(int index, string title, string url, string logoUrl, double logoSize, string id,
             string streamType, string descr, int useHttpTmpLink, UrlTypeEnum urlType)
         {
-            Index = num;
+            Index = index;
             Title = title;
             Url = url;
             LogoUrl = logoUrl;
@@ -22,9 +22,9 @@ namespace belreren.M3U.Models
             UrlType = urlType;
         }
 
-        public M3UEntry(int num, string title, string url, string logoUrl, double logoSize, string id,
+        public M3UEntry(int index, string title, string url, string logoUrl, double logoSize, string id,
             string streamType, string descr, int useHttpTmpLink, UrlTypeEnum urlType, string epgChannelId)
-            : this(num, title, url, logoUrl, logoSize, id, streamType, descr, useHttpTmpLink, urlType)
+            : this(index, title, url, logoUrl, logoSize, id, streamType, descr, useHttpTmpLink, urlType)
         {
             EpgChannelId = epgChannelId;
         }

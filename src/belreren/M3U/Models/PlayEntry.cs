@@ -22,9 +22,9 @@ namespace belreren.M3U.Models
             if (Epg == null || predicate == null) return null;
 
             for (var i = 0; i < Epg.Count; i++) {
-                var t = Epg[i];
-                if (predicate(t)) {
-                    return t;
+                var item = Epg[i];
+                if (predicate(item)) {
+                    return item;
                 }
             }
 
