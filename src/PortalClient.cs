@@ -417,11 +417,11 @@ public sealed partial class PortalClient
                 List<MagChannel> channels = await GetAllChannelsAsync(mac, tokenValue, cancellationToken);
                 if (channels != null && channels.Count > 0)
                 {
-                    LogoSizeState logoState = new LogoSizeState();
-                    logoState.entryHolder = holder;
-                    logoState.logoSizeValue = belreren.MainWindow.ConfigMng.Instance.LogoSize;
-                    logoState.entryHolder.channelEntries = new List<M3UEntry>(channels.Count);
-                    AsyncEnumerableExtensions.ForEachEnumerable<MagChannel>(channels, new Action<MagChannel, int>(logoState.AddIndexedChannel), 1, cancellationToken);
+                    AllChannelsState channelsState = new AllChannelsState();
+                    channelsState.entryHolder = holder;
+                    channelsState.logoSize = belreren.MainWindow.ConfigMng.Instance.LogoSize;
+                    channelsState.entryHolder.channelEntries = new List<M3UEntry>(channels.Count);
+                    AsyncEnumerableExtensions.ForEachEnumerable<MagChannel>(channels, new Action<MagChannel, int>(channelsState.AddIndexedChannel), 1, cancellationToken);
                 }
             }
         }
@@ -1011,7 +1011,7 @@ public sealed partial class PortalClient
         try
         {
             SeriesBuildContext buildContext = new SeriesBuildContext();
-            buildContext.context = listState;
+            buildContext.listState = listState;
             int pageNumber = 1;
             buildContext.nextIndex = 1;
             buildContext.logoSize = belreren.MainWindow.ConfigMng.Instance.LogoSize;
@@ -1247,26 +1247,26 @@ public sealed partial class PortalClient
     {
         public int nextIndex;
         public double logoSize;
-        public SeriesListState context;
+        public SeriesListState listState;
         public Action<MagSeries> seriesAction;
 
         internal void AddSeriesEntry(MagSeries series)
         {
-            List<M3UEntry> entries = context.seriesEntries;
+            List<M3UEntry> entries = listState.seriesEntries;
             int index = nextIndex;
             nextIndex = index + 1;
             entries.Add(new M3UEntry(index, series.name, series.cmd, series.screenshot_uri, logoSize, series.id, series.category_id, series.description, series.accessed, UrlTypeEnum.Series));
         }
     }
 
-    private sealed partial class LogoSizeState
+    private sealed partial class AllChannelsState
     {
-        public double logoSizeValue;
+        public double logoSize;
         public EntryListHolder entryHolder;
 
         internal void AddIndexedChannel(MagChannel channel, int index)
         {
-            entryHolder.channelEntries.Add(new M3UEntry(index, channel.name, channel.cmd, channel.logo, logoSizeValue, channel.id, null, null, channel.use_http_tmp_link, UrlTypeEnum.Live));
+            entryHolder.channelEntries.Add(new M3UEntry(index, channel.name, channel.cmd, channel.logo, logoSize, channel.id, null, null, channel.use_http_tmp_link, UrlTypeEnum.Live));
         }
     }
 
