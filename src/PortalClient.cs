@@ -613,17 +613,17 @@ public sealed partial class PortalClient
                     string path = StringResolver.Resolve(-370832387) + user + StringResolver.Resolve(-370832868) + password;
                     string host = string.Format(StringResolver.Resolve(-370822817), uri.Host, uri.Port);
 
-                    MagPlayerApi first = await RequestAsync<MagPlayerApi>(host, path, null, null, cancellationToken);
-                    if (first?.user_info != null && first.user_info.status.Any())
+                    MagPlayerApi playerInfo = await RequestAsync<MagPlayerApi>(host, path, null, null, cancellationToken);
+                    if (playerInfo?.user_info != null && playerInfo.user_info.status.Any())
                     {
-                        result = first.user_info;
+                        result = playerInfo.user_info;
                     }
 
                     path = StringResolver.Resolve(-370832851) + user + StringResolver.Resolve(-370832868) + password;
-                    MagPlayerApi second = await RequestAsync<MagPlayerApi>(host, path, null, null, cancellationToken);
-                    if (second?.user_info != null)
+                    MagPlayerApi panelInfo = await RequestAsync<MagPlayerApi>(host, path, null, null, cancellationToken);
+                    if (panelInfo?.user_info != null)
                     {
-                        result = second.user_info;
+                        result = panelInfo.user_info;
                     }
                 }
             }
