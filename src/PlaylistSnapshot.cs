@@ -17,7 +17,7 @@ public sealed class PlaylistSnapshot
     private IList tags;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    private char separator;
+    private char kind;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string description;
@@ -34,13 +34,13 @@ public sealed class PlaylistSnapshot
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string epgUrl;
 
-    public PlaylistSnapshot(string name, IList items, IList groups, IList tags, char separator, string description, string url, string logo, string epgUrl, MagUserInfo userInfo)
+    public PlaylistSnapshot(string name, IList items, IList groups, IList tags, char kind, string description, string url, string logo, string epgUrl, MagUserInfo userInfo)
     {
         SetName(name);
         SetItems(items);
         SetGroups(groups);
         SetTags(tags);
-        SetSeparator(separator);
+        SetKind(kind);
         SetDescription(description);
         SetUserInfo(userInfo);
         SetUrl(url);
@@ -88,14 +88,14 @@ public sealed class PlaylistSnapshot
         tags = value;
     }
 
-    public char GetSeparator()
+    public char GetKind()
     {
-        return separator;
+        return kind;
     }
 
-    public void SetSeparator(char value)
+    public void SetKind(char value)
     {
-        separator = value;
+        kind = value;
     }
 
     public string GetDescription()

@@ -36,7 +36,7 @@ public sealed partial class PortalClient
 
     private static string deviceId = string.Empty;
 
-    private static string baseUrl = string.Empty;
+    private static string serialNumber = string.Empty;
 
     private static string accountLogin = string.Empty;
 
@@ -50,7 +50,7 @@ public sealed partial class PortalClient
 
     private static string sessionId = string.Empty;
 
-    private static string cookieDomain = StringResolver.Resolve(-370834019);
+    private static string timeZone = StringResolver.Resolve(-370834019);
 
     private static string adId = string.Empty;
 
@@ -61,7 +61,7 @@ public sealed partial class PortalClient
     // 连接类型 / Connection mode
     private static ConnectionMode connectionMode = ConnectionMode.Default;
 
-    private static string encodedHandle = StringResolver.Resolve(-370834014);
+    private static string firmware = StringResolver.Resolve(-370834014);
 
     private static string userAgent = StringResolver.Resolve(-370834286);
 
@@ -75,9 +75,9 @@ public sealed partial class PortalClient
 
     public static void DeviceId(string value) => deviceId = value;
 
-    public static string BaseUrl() => baseUrl;
+    public static string SerialNumber() => serialNumber;
 
-    public static void BaseUrl(string value) => baseUrl = value.Any() ? value : string.Empty;
+    public static void SerialNumber(string value) => serialNumber = value.Any() ? value : string.Empty;
 
     public static string AccountLogin() => accountLogin;
 
@@ -103,9 +103,9 @@ public sealed partial class PortalClient
 
     public static void SessionId(string value) => sessionId = value;
 
-    public static string CookieDomain() => cookieDomain;
+    public static string TimeZone() => timeZone;
 
-    public static void CookieDomain(string value) => cookieDomain = value.Any() ? value.Replace(@"\", @"/").Replace(@"/", StringResolver.Resolve(-370825910)) : StringResolver.Resolve(-370834019);
+    public static void TimeZone(string value) => timeZone = value.Any() ? value.Replace(@"\", @"/").Replace(@"/", StringResolver.Resolve(-370825910)) : StringResolver.Resolve(-370834019);
 
     public static string AdId() => adId;
 
@@ -137,9 +137,9 @@ public sealed partial class PortalClient
 
     public static void HttpProxy(string value) => httpProxy = value.GetSafeProxy();
 
-    public static string EncodedHandle() => encodedHandle;
+    public static string Firmware() => firmware;
 
-    public static void EncodedHandle(string value) => encodedHandle = !value.IsNullOrEmpty() ? Uri.EscapeUriString(value) : StringResolver.Resolve(-370834014);
+    public static void Firmware(string value) => firmware = !value.IsNullOrEmpty() ? Uri.EscapeUriString(value) : StringResolver.Resolve(-370834014);
 
     #endregion
 
@@ -148,7 +148,7 @@ public sealed partial class PortalClient
     /// <summary>
     /// 解析门户地址 / Resolves the portal address
     /// </summary>
-    public static async Task<string> GetStringAsync(string portalUrl, string mac, CancellationToken cancellationToken)
+    public static async Task<string> ResolvePortalAddressAsync(string portalUrl, string mac, CancellationToken cancellationToken)
     {
         connectionMode = ConnectionMode.Default;
         if (!portalUrl.IsHttp())
@@ -162,7 +162,7 @@ public sealed partial class PortalClient
             {
                 connectionMode = ConnectionMode.Fallback;
                 Referrer(portalUrl);
-                return portalUrl + "/player_api.php?username=" + DeviceId() + "&password=" + mac + "&ip=" + BaseUrl() + "&symd=" + EncodedHandle() + "&action=get_available_playlists&na_type=0";
+                return portalUrl + "/player_api.php?username=" + DeviceId() + "&password=" + mac + "&ip=" + SerialNumber() + "&symd=" + Firmware() + "&action=get_available_playlists&na_type=0";
             }
             return portalUrl + StringResolver.Resolve(-370821545);
         }
@@ -254,7 +254,7 @@ public sealed partial class PortalClient
                         break;
                     case 4:
                         string encodedMac = mac.Replace(StringResolver.Resolve(-370821240), "%3A");
-                        result = string.Format(StringResolver.Resolve(-370823066), new object[] { uri.Host, uri.Port, DeviceId(), encodedMac, BaseUrl(), EncodedHandle() });
+                        result = string.Format(StringResolver.Resolve(-370823066), new object[] { uri.Host, uri.Port, DeviceId(), encodedMac, SerialNumber(), Firmware() });
                         Referrer(string.Format(StringResolver.Resolve(-370822777), uri.Host, uri.Port));
                         break;
                     default:
@@ -291,7 +291,7 @@ public sealed partial class PortalClient
                         {
                             string encodedMac = mac.Replace(StringResolver.Resolve(-370821240), "%3A");
                             connectionMode = ConnectionMode.Fallback;
-                            result = host + found + "/player_api.php?username=" + DeviceId() + "&password=" + encodedMac + "&ip=" + BaseUrl() + "&symd=" + EncodedHandle() + "&action=get_available_playlists&na_type=0";
+                            result = host + found + "/player_api.php?username=" + DeviceId() + "&password=" + encodedMac + "&ip=" + SerialNumber() + "&symd=" + Firmware() + "&action=get_available_playlists&na_type=0";
                         }
                         else if (host.FastIndexOfString(StringResolver.Resolve(-370821593)) == -1 && match.Groups[0].Value.FastIndexOfString(StringResolver.Resolve(-370821556)) != -1)
                         {
@@ -674,8 +674,8 @@ public sealed partial class PortalClient
         if (connectionMode == ConnectionMode.Alternate)
         {
             path = DeviceId().IsNullOrEmpty()
-                ? string.Format(StringResolver.Resolve(-370832378), new object[] { encodedMac, BaseUrl(), AccountPassword(), SerialRandom(), LanguageCode(), timestamp, SessionId() })
-                : string.Format(StringResolver.Resolve(-370822444), new object[] { DeviceId(), encodedMac, DeviceId(), BaseUrl(), AccountPassword(), SerialRandom(), LanguageCode(), timestamp, SessionId() });
+                ? string.Format(StringResolver.Resolve(-370832378), new object[] { encodedMac, SerialNumber(), AccountPassword(), SerialRandom(), LanguageCode(), timestamp, SessionId() })
+                : string.Format(StringResolver.Resolve(-370822444), new object[] { DeviceId(), encodedMac, DeviceId(), SerialNumber(), AccountPassword(), SerialRandom(), LanguageCode(), timestamp, SessionId() });
             try
             {
                 response = await RequestAsync<MagResponse<MagProfile>>(PortalAddress(), path, mac, token, cancellationToken);
@@ -698,7 +698,7 @@ public sealed partial class PortalClient
         string message = StringResolver.Resolve(-370822472);
         if (connectionMode == ConnectionMode.Fallback)
         {
-            path = string.Format(StringResolver.Resolve(-370831516), new object[] { EncodedHandle(), DeviceId(), AccountLogin(), AccountPassword(), LocaleCode(), encodedMac, DeviceId(), BaseUrl(), SerialRandom(), LanguageCode(), timestamp, SessionId() });
+            path = string.Format(StringResolver.Resolve(-370831516), new object[] { Firmware(), DeviceId(), AccountLogin(), AccountPassword(), LocaleCode(), encodedMac, DeviceId(), SerialNumber(), SerialRandom(), LanguageCode(), timestamp, SessionId() });
             try
             {
                 response = await RequestAsync<MagResponse<MagProfile>>(PortalAddress(), path, mac, token, cancellationToken);
@@ -1381,7 +1381,7 @@ public sealed partial class PortalClient
                     // 配置HTTP请求参数 / Configure HTTP request parameters
                     client.UserAgent = UserAgent();
                     client.Referer = Referrer();
-                    client.Accept = LookupStrings.SecondName;
+                    client.Accept = LookupStrings.JsonAccept;
                     client.KeepAlive = true;
                     client.AllowAutoRedirect = true;
                     client.IgnoreCertificate = false;
@@ -1395,8 +1395,8 @@ public sealed partial class PortalClient
                     }
 
                     // 添加授权头 / Add authorization header
-                    else if (BaseUrl().Any())
-                        client.AddHeader("authorization", "Basic " + BaseUrl() + StringResolver.Resolve(-370821311));
+                    else if (SerialNumber().Any())
+                        client.AddHeader("authorization", "Basic " + SerialNumber() + StringResolver.Resolve(-370821311));
 
                     if (mac.Any())
                     {
@@ -1410,7 +1410,7 @@ public sealed partial class PortalClient
                         // 添加完整的Cookie集合 / Add complete cookie collection
                         client.AddCookie("mac", mac.Replace(StringResolver.Resolve(-370821240), "%3A"), host);
                         client.AddCookie("stb_lang", "en", host);
-                        client.AddCookie("timezone", CookieDomain(), host);
+                        client.AddCookie("timezone", TimeZone(), host);
                         client.AddCookie("adid", AdId(), host);
                     }
 

@@ -72,7 +72,7 @@ public sealed class UpdateChecker
             string jsonData;
             using (HttpWebClient wc = new HttpWebClient())
             {
-                wc.Accept = LookupStrings.SecondName;
+                wc.Accept = LookupStrings.JsonAccept;
                 wc.KeepAlive = true;
                 wc.AllowAutoRedirect = true;
                 wc.IgnoreCertificate = false;

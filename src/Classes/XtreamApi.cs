@@ -53,7 +53,7 @@ public sealed partial class XtreamApi
         return result;
     }
 
-    public static async Task<PlaylistSnapshot> LoadChannelsAsync(string url, string username, string password, string categoryId, CancellationToken cancellation)
+    public static async Task<PlaylistSnapshot> LoadLivePlaylistAsync(string url, string username, string password, string categoryId, CancellationToken cancellation)
     {
         if (url.IsNullOrEmpty())
             return new PlaylistSnapshot(null, null, null, null, '0', null, null, null, null, null);
@@ -86,7 +86,7 @@ public sealed partial class XtreamApi
         return new PlaylistSnapshot(null, m3UEntries, null, null, 'L', null, null, null, null, null);
     }
 
-    public static async Task<PlaylistSnapshot> LoadFilteredChannelsAsync(string url, string username, string password, string categoryId, CancellationToken cancellation)
+    public static async Task<PlaylistSnapshot> LoadVodPlaylistAsync(string url, string username, string password, string categoryId, CancellationToken cancellation)
     {
         if (url.IsNullOrEmpty())
             return new PlaylistSnapshot(null, null, null, null, '0', null, null, null, null, null);
@@ -333,7 +333,7 @@ public sealed partial class XtreamApi
                 {
                     httpWebClient.UserAgent = GetUserAgent();
                     httpWebClient.Referer = string.Format(StringResolver.Resolve(-370822817), requestUri.Host, requestUri.Port);
-                    httpWebClient.Accept = LookupStrings.SecondName;
+                    httpWebClient.Accept = LookupStrings.JsonAccept;
                     httpWebClient.KeepAlive = true;
                     httpWebClient.AllowAutoRedirect = true;
                     httpWebClient.IgnoreCertificate = false;

@@ -150,7 +150,7 @@ namespace Playback
 				CategoryContext context = new CategoryContext();
 				context.Loader = this;
 				context.LogoSize = ConfigMng.Instance.LogoSize;
-				if (Page.seriesMode == 'X')
+				if (Page.sourceKind == 'X')
 				{
 					await Items.ForEachAsync<XtreamCategory>(context.AddCategoryAsync);
 				}

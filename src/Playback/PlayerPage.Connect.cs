@@ -518,7 +518,7 @@ namespace Playback {
                 }
                 return;
             }
-            bool isKnownMedia = libmpv.Extensions.AsyncEnumerableExtensions.AnyEnumerable<string>(LookupStrings.AllNames, new System.Func<string, bool>(context.Request.Matches));
+            bool isKnownMedia = libmpv.Extensions.AsyncEnumerableExtensions.AnyEnumerable<string>(LookupStrings.MediaExtensions, new System.Func<string, bool>(context.Request.Matches));
             if (isKnownMedia) {
                 PlayerPage.LiveEntryBuilder builder = new PlayerPage.LiveEntryBuilder();
                 builder.Context = context;

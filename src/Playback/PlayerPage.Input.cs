@@ -172,7 +172,7 @@ namespace Playback
                 {
                     if (SeriesSourceCollectionView.CurrentItem is M3UEntry entry)
                     {
-                        if (seriesMode == 'X')
+                        if (sourceKind == 'X')
                         {
                             if (string.IsNullOrEmpty(entry.Url) && pageNumber < 3)
                             {
@@ -358,14 +358,14 @@ namespace Playback
                 {
                     if (!(GetSelectedEntry() != null && entry.Index == GetSelectedEntry().Index) || entry.Index == GetSelectedEntry().Index && !Player.IsPlaying)
                     {
-                        if ((seriesMode == 'X' && pageNumber < 3) && string.IsNullOrEmpty(entry.Url))
+                        if ((sourceKind == 'X' && pageNumber < 3) && string.IsNullOrEmpty(entry.Url))
                         {
                             LoadSeriesListAsync(entry.Id, entry.Id, entry.Title, pageNumber);
                             pageNumber += 1;
                         }
                         else
                         {
-                            if (seriesMode != 'X' && (string.IsNullOrEmpty(entry.Url) || pageNumber < 4))
+                            if (sourceKind != 'X' && (string.IsNullOrEmpty(entry.Url) || pageNumber < 4))
                             {
                                 LoadSeriesListAsync(entry.Id, entry.StreamType, entry.Title, pageNumber);
                                 pageNumber += 1;
@@ -641,7 +641,7 @@ namespace Playback
                 Multiselect = false,
                 Title = StringResolver.Resolve(-370827264),
                 RestoreDirectory = true,
-                Filter = LookupStrings.FourthName
+                Filter = LookupStrings.OpenFileFilter
             };
 
             if (dialog.ShowDialog(belreren.MainWindow.Instance).Value == false)
@@ -676,7 +676,7 @@ namespace Playback
                     NotificationMessage = StringResolver.Resolve(-370829971) + libmpv.Extensions.StringExtensions.SafeFileName(handler.Context.FileName);
                 }
             }
-            else if (AsyncEnumerableExtensions.AnyEnumerable<string>(LookupStrings.AllNames, handler.Context.HasExtension))
+            else if (AsyncEnumerableExtensions.AnyEnumerable<string>(LookupStrings.MediaExtensions, handler.Context.HasExtension))
             {
                 var logoSize = belreren.MainWindow.ConfigMng.Instance.LogoSize;
                 var title = libmpv.Extensions.StringExtensions.SafeFileName(handler.Context.FileName);

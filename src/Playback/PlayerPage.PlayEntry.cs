@@ -91,7 +91,7 @@ namespace Playback
 					string streamUrl = null;
 					if (this.GetMacAddress().IsNullOrEmpty())
 					{
-						if (this.seriesMode == 'X')
+						if (this.sourceKind == 'X')
 						{
 							string apiUrl = this.GetStreamScheme() + StringResolver.Resolve(-370828545) + this.GetStreamHost() + StringResolver.Resolve(-370821240) + this.GetStreamPort();
 							streamUrl = XtreamApi.BuildStreamUrl(apiUrl, this.GetUsername(), this.GetPassword(), entry.Url, entry.UrlType, entry.StreamType, (entry.UrlType == UrlTypeEnum.Live) ? "ts" : entry.Id);
@@ -281,7 +281,7 @@ namespace Playback
 								}
 								this.EpgListItems = new ObservableCollection<MagEpgItem>(playEntry.Epg);
 							}
-							else if (this.seriesMode == 'X')
+							else if (this.sourceKind == 'X')
 							{
 								string epgUrl = this.GetStreamScheme() + StringResolver.Resolve(-370828545) + this.GetStreamHost() + StringResolver.Resolve(-370821240) + this.GetStreamPort();
 								List<XtreamEpgListings> results = await XtreamApi.LoadEpgAsync(epgUrl, this.GetUsername(), this.GetPassword(), entry.Id, this.epgLoadCts.Token);

@@ -337,7 +337,7 @@ namespace Playback
             {
                 SeriesListRefresher refresher = new SeriesListRefresher();
                 refresher.Context = this;
-                if (Page.seriesMode == 'X')
+                if (Page.sourceKind == 'X')
                 {
                     string serverUrl = string.Concat(Page.GetStreamScheme(), StringResolver.Resolve(-370828545), Page.GetStreamHost(), StringResolver.Resolve(-370821240), Page.GetStreamPort());
                     refresher.Source = await XtreamApi.LoadPlaylistByKindAsync(serverUrl, Page.GetUsername(), Page.GetPassword(), Category, Mode, Page.loadCancellation.Token);
@@ -381,7 +381,7 @@ namespace Playback
                 CategoryLoadScope scope = new CategoryLoadScope();
                 scope.Context = this;
                 scope.LogoSize = MainWindow.ConfigMng.Instance.LogoSize;
-                if (Page.seriesMode == 'X')
+                if (Page.sourceKind == 'X')
                 {
                     await Categories.ForEachAsync<XtreamCategory>(scope.AddEntryAsync, 1);
                 }
@@ -459,10 +459,10 @@ namespace Playback
             {
                 VodListRefresher refresher = new VodListRefresher();
                 refresher.Context = this;
-                if (Page.seriesMode == 'X')
+                if (Page.sourceKind == 'X')
                 {
                     string serverUrl = string.Concat(Page.GetStreamScheme(), StringResolver.Resolve(-370828545), Page.GetStreamHost(), StringResolver.Resolve(-370821240), Page.GetStreamPort());
-                    refresher.Source = await XtreamApi.LoadFilteredChannelsAsync(serverUrl, Page.GetUsername(), Page.GetPassword(), (CategoryId == StringResolver.Resolve(-370830071)) ? null : CategoryId, Page.loadCancellation.Token);
+                    refresher.Source = await XtreamApi.LoadVodPlaylistAsync(serverUrl, Page.GetUsername(), Page.GetPassword(), (CategoryId == StringResolver.Resolve(-370830071)) ? null : CategoryId, Page.loadCancellation.Token);
                 }
                 else
                 {

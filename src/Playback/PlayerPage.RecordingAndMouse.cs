@@ -136,7 +136,7 @@ namespace Playback
 				CategoryListOwner owner = new CategoryListOwner();
 				owner.Loader = this;
 				owner.LogoSize = MainWindow.ConfigMng.Instance.LogoSize;
-				if (Page.seriesMode == 'X')
+				if (Page.sourceKind == 'X')
 				{
 					await Categories.ForEachAsync<XtreamCategory>(owner.LoadXtreamCategoryAsync);
 				}
@@ -314,18 +314,18 @@ namespace Playback
 				});
 				if (categoryId == StringResolver.Resolve(-370830071))
 				{
-					if (owner.seriesMode == 'X')
+					if (owner.sourceKind == 'X')
 					{
-						context.Source = await XtreamApi.LoadChannelsAsync(serverUrl, owner.GetUsername(), owner.GetPassword(), null, owner.loadCancellation.Token);
+						context.Source = await XtreamApi.LoadLivePlaylistAsync(serverUrl, owner.GetUsername(), owner.GetPassword(), null, owner.loadCancellation.Token);
 					}
 					else
 					{
 						context.Source = await PortalClient.BuildPlaylistAsync(categoryId, owner.GetMacAddress(), owner.GetServerAddress(), owner.loadCancellation.Token);
 					}
 				}
-				else if (owner.seriesMode == 'X')
+				else if (owner.sourceKind == 'X')
 				{
-					context.Source = await XtreamApi.LoadChannelsAsync(serverUrl, owner.GetUsername(), owner.GetPassword(), categoryId, owner.loadCancellation.Token);
+					context.Source = await XtreamApi.LoadLivePlaylistAsync(serverUrl, owner.GetUsername(), owner.GetPassword(), categoryId, owner.loadCancellation.Token);
 				}
 				else
 				{

@@ -62,7 +62,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
 
 	private readonly string userAgent = StringResolver.Resolve(-370833510);
 
-	private readonly char seriesMode;
+	private readonly char sourceKind;
 
 	private readonly bool forceUserAgent;
 
@@ -700,7 +700,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
 				forceUserAgent = false;
 			}
 			SetUserInfo(source.GetUserInfo());
-			seriesMode = source.GetSeparator();
+			sourceKind = source.GetKind();
 			if (GetUserInfo() != null && GetUserInfo().exp_date.IsDigit())
 			{
 				long num = GetUserInfo().exp_date.ParseLong();
@@ -709,7 +709,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
 					GetUserInfo().exp_date = num.UnixTimeStampToString();
 				}
 			}
-			if (source.GetSeparator() == 'P')
+			if (source.GetKind() == 'P')
 			{
 				liveItems = new ManualObservableCollection<M3UEntry>((List<M3UEntry>)source.GetItems());
 				LiveSourceCollectionView = new ListCollectionView(liveItems);
@@ -722,7 +722,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
 				RefreshButton.Visibility = Visibility.Hidden;
 				SetShowLogos(false);
 			}
-			else if (source.GetSeparator() == 'X')
+			else if (source.GetKind() == 'X')
 			{
 				if (source.GetItems() != null && source.GetItems().Count > 0)
 				{

@@ -122,9 +122,9 @@ public class PortalClientTests
         PortalClient.HttpProxy("");
         PortalClient.UserAgent("MAG254 stbapp ver: 2 rev: 250 Safari%2F533.3");
         PortalClient.DeviceId("D5E6F7A8B9C0");
-        PortalClient.BaseUrl("062014N012345");
-        PortalClient.CookieDomain("Europe/Berlin");
-        PortalClient.EncodedHandle("0.2.18-r23-254");
+        PortalClient.SerialNumber("062014N012345");
+        PortalClient.TimeZone("Europe/Berlin");
+        PortalClient.Firmware("0.2.18-r23-254");
     }
 
     [Fact]
@@ -132,7 +132,7 @@ public class PortalClientTests
     {
         using var portal = new StalkerPortal("/stalker_portal/");
 
-        string address = await PortalClient.GetStringAsync(portal.Server.Root + "/c/", Mac, default);
+        string address = await PortalClient.ResolvePortalAddressAsync(portal.Server.Root + "/c/", Mac, default);
         PlaylistSnapshot login = await PortalClient.LoadPlaylistAsync(address, Mac, default);
 
         Assert.Equal(portal.Loader + "?", address);
@@ -150,17 +150,17 @@ public class PortalClientTests
         using var portal = new StalkerPortal("/nowhere/");
         string root = portal.Server.Root;
 
-        Assert.Equal(root + "/stalker_portal/server/load.php?", await PortalClient.GetStringAsync(root + "/stalker_portal/server/load.php", Mac, default));
+        Assert.Equal(root + "/stalker_portal/server/load.php?", await PortalClient.ResolvePortalAddressAsync(root + "/stalker_portal/server/load.php", Mac, default));
         Assert.Empty(portal.Server.Requests);
-        Assert.Null(await PortalClient.GetStringAsync("ftp://127.0.0.1/c/", Mac, default));
+        Assert.Null(await PortalClient.ResolvePortalAddressAsync("ftp://127.0.0.1/c/", Mac, default));
 
         // No xpcom.common.js in any of the usual folders: the portal.php default.
-        Assert.Equal(root + "/portal.php?", await PortalClient.GetStringAsync(root + "/c/", Mac, default));
+        Assert.Equal(root + "/portal.php?", await PortalClient.ResolvePortalAddressAsync(root + "/c/", Mac, default));
         Assert.Equal(new[] { "/c/xpcom.common.js", "/client/xpcom.common.js", "/c_/xpcom.common.js", "/stalker_portal/c/xpcom.common.js", "/stalker_portal/c_/xpcom.common.js" }, portal.Server.Requests);
 
         // A portal at the root, whose loader is built from portal_path.
         using var atRoot = new StalkerPortal("/");
-        Assert.Equal(atRoot.Loader + "?", await PortalClient.GetStringAsync(atRoot.Server.Root + "/c/", Mac, default));
+        Assert.Equal(atRoot.Loader + "?", await PortalClient.ResolvePortalAddressAsync(atRoot.Server.Root + "/c/", Mac, default));
     }
 
     // The profile forms in turn: the short one, the full one, the full one with login and firmware, whose refusal
@@ -172,7 +172,7 @@ public class PortalClientTests
         async Task<PlaylistSnapshot> Open()
         {
             portal.ProfileForms.Clear();
-            return await PortalClient.LoadPlaylistAsync(await PortalClient.GetStringAsync(portal.Loader, Mac, default), Mac, default);
+            return await PortalClient.LoadPlaylistAsync(await PortalClient.ResolvePortalAddressAsync(portal.Loader, Mac, default), Mac, default);
         }
 
         PlaylistSnapshot login = await Open();
@@ -202,7 +202,7 @@ public class PortalClientTests
     public async Task PlayRenewsAnExpiredTokenAndGetsLinkAndShortEpg()
     {
         using var portal = new StalkerPortal("/stalker_portal/");
-        string address = await PortalClient.GetStringAsync(portal.Loader, Mac, default);
+        string address = await PortalClient.ResolvePortalAddressAsync(portal.Loader, Mac, default);
         string token = (await PortalClient.LoadPlaylistAsync(address, Mac, default)).GetDescription();
         const string cmd = "ffmpeg http://127.0.0.1/ch/1001_";
 

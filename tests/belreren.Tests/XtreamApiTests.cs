@@ -59,7 +59,7 @@ public class XtreamApiTests
 
         PlaylistSnapshot account = await XtreamApi.LoadAccountAsync(server.Root, "My TV", User, Password, default);
 
-        Assert.Equal('X', account.GetSeparator());
+        Assert.Equal('X', account.GetKind());
         Assert.Equal("Live of anna", Assert.Single(account.GetItems().Cast<XtreamCategory>()).category_name);
         Assert.Equal("Films of anna", Assert.Single(account.GetGroups().Cast<XtreamCategory>()).category_name);
         Assert.Equal("Series of anna", Assert.Single(account.GetTags().Cast<XtreamCategory>()).category_name);

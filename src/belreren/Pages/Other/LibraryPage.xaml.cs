@@ -231,7 +231,7 @@ namespace belreren.Pages.Other
                     case 1:
                         XtreamApi.SetUserAgent(account.UserAgent);
                         snapshot = await Task.Run(() => XtreamApi.LoadAccountAsync(account.Address, account.Name, account.Username, account.Password, cancel.Token));
-                        if (snapshot == null || snapshot.GetSeparator() != 'X' || snapshot.GetUserInfo()?.status == null)
+                        if (snapshot == null || snapshot.GetKind() != 'X' || snapshot.GetUserInfo()?.status == null)
                         {
                             error = "The server refused this username and password, or it does not answer.";
                         }
@@ -239,10 +239,10 @@ namespace belreren.Pages.Other
                     default:
                         PortalClient.UserAgent(account.UserAgent);
                         PortalClient.DeviceId(account.DeviceID);
-                        PortalClient.BaseUrl(account.SerialNumber);
-                        PortalClient.CookieDomain(account.TimeZone);
-                        PortalClient.EncodedHandle(account.Firmware);
-                        string portal = await Task.Run(() => PortalClient.GetStringAsync(account.Address, account.Mac, cancel.Token));
+                        PortalClient.SerialNumber(account.SerialNumber);
+                        PortalClient.TimeZone(account.TimeZone);
+                        PortalClient.Firmware(account.Firmware);
+                        string portal = await Task.Run(() => PortalClient.ResolvePortalAddressAsync(account.Address, account.Mac, cancel.Token));
                         if (portal.IsNullOrEmpty())
                         {
                             error = "No portal was found at this address.";
