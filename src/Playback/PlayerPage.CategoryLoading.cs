@@ -195,9 +195,9 @@ namespace Playback
 
 		private sealed class LoadRequest
 		{
-			public string Label;
+			public string FilePath;
 
-			public string Expected;
+			public string Extension;
 
 			public int Index;
 
@@ -205,7 +205,7 @@ namespace Playback
 
 			internal bool Matches(string extension)
 			{
-				return extension == Expected;
+				return extension == Extension;
 			}
 		}
 
@@ -400,11 +400,11 @@ namespace Playback
 
 		private async void OnTracksChangedAsync(object sender, EventArgs e)
 		{
-			LoadStateAsync();
+			ClearTrackMenusOnUI();
 			await DispatcherHelper.RunAsyncOnUI(LoadTrackLists);
 		}
 
-		private void LoadStateAsync()
+		private void ClearTrackMenusOnUI()
 		{
 			DispatcherHelper.CheckInvokeOnUI(ClearTrackMenus);
 		}
@@ -505,7 +505,7 @@ namespace Playback
 			{
 				ReplaceEntriesAction action = new ReplaceEntriesAction();
 				action.Context = this;
-				action.Entries = await PlaylistLoader.LoadFileAsync(Request.Label, Request.Page.loadCancellation.Token);
+				action.Entries = await PlaylistLoader.LoadFileAsync(Request.FilePath, Request.Page.loadCancellation.Token);
 				if (action.Entries != null && action.Entries.Count > 0)
 				{
 					await DispatcherHelper.RunAsyncOnUI(action.ReplaceEntries);

@@ -489,12 +489,12 @@ namespace Playback {
         private void LoadMedia(string path, int index) {
             PlayerPage.LoadRequest request = new PlayerPage.LoadRequest();
             request.Page = this;
-            request.Label = path;
+            request.FilePath = path;
             request.Index = index;
-            request.Expected = libmpv.Extensions.StringExtensions.FastToUpper(libmpv.Extensions.StringExtensions.SafeExtension(request.Label));
+            request.Extension = libmpv.Extensions.StringExtensions.FastToUpper(libmpv.Extensions.StringExtensions.SafeExtension(request.FilePath));
             PlayerPage.LiveContext context = new PlayerPage.LiveContext();
             context.Request = request;
-            string extension = context.Request.Expected;
+            string extension = context.Request.Extension;
             if (extension == StringResolver.Resolve(-370830758)
                 || extension == StringResolver.Resolve(-370830763)) {
                 loadCancellation = new System.Threading.CancellationTokenSource();
@@ -513,8 +513,8 @@ namespace Playback {
                 || extension == StringResolver.Resolve(-370806980)) {
                 if (Player.IsMediaLoaded) {
                     Player.RemoveSubtitle();
-                    Player.AddSubtitle(context.Request.Label);
-                    NotificationMessage = StringResolver.Resolve(-370829971) + libmpv.Extensions.StringExtensions.SafeFileName(context.Request.Label);
+                    Player.AddSubtitle(context.Request.FilePath);
+                    NotificationMessage = StringResolver.Resolve(-370829971) + libmpv.Extensions.StringExtensions.SafeFileName(context.Request.FilePath);
                 }
                 return;
             }
@@ -522,8 +522,8 @@ namespace Playback {
             if (isKnownMedia) {
                 PlayerPage.LiveEntryBuilder builder = new PlayerPage.LiveEntryBuilder();
                 builder.Context = context;
-                builder.Title = libmpv.Extensions.StringExtensions.SafeFileName(builder.Context.Request.Label);
-                builder.Position = belreren.MainWindow.ConfigMng.Instance.LogoSize;
+                builder.Title = libmpv.Extensions.StringExtensions.SafeFileName(builder.Context.Request.FilePath);
+                builder.LogoSize = belreren.MainWindow.ConfigMng.Instance.LogoSize;
                 belreren.Helpers.DispatcherHelper.CheckBeginInvokeOnUI(new System.Action(builder.AddLiveEntry));
             }
         }

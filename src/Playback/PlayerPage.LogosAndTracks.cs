@@ -36,13 +36,13 @@ namespace Playback
 		{
 			public string Title;
 
-			public double Position;
+			public double LogoSize;
 
 			public LiveContext Context;
 
 			internal void AddLiveEntry()
 			{
-				this.Context.Request.Page.liveItems.Add(new M3UEntry(this.Context.Request.Index, this.Title, this.Context.Request.Label, null, this.Position, null, null, null, 0, UrlTypeEnum.Live));
+				this.Context.Request.Page.liveItems.Add(new M3UEntry(this.Context.Request.Index, this.Title, this.Context.Request.FilePath, null, this.LogoSize, null, null, null, 0, UrlTypeEnum.Live));
 			}
 		}
 
@@ -121,12 +121,12 @@ namespace Playback
 
 		private sealed class TrackSelectionContext
 		{
-			public string TrackName;
+			public string Extension;
 
-			public ActionState Context;
+			public ClipboardState Context;
 		}
 
-		private sealed class ActionState
+		private sealed class ClipboardState
 		{
 			public PlayerPage Page;
 

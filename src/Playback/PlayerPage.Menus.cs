@@ -32,7 +32,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
   {
     if (Clipboard.ContainsText(TextDataFormat.Text))
     {
-      ActionState clipboardState = new ActionState();
+      ClipboardState clipboardState = new ClipboardState();
       clipboardState.Page = this;
       clipboardState.Label = Clipboard.GetText(TextDataFormat.Text);
       clipboardState.Number = clipboardState.Label.IndexOfAnyArray(new string[2]
@@ -44,10 +44,10 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
       {
         TrackSelectionContext selection = new TrackSelectionContext();
         selection.Context = clipboardState;
-        selection.TrackName = selection.Context.Label.FastIndexOfStringInsensitive(StringResolver.Resolve(-370830698)) == -1 ? selection.Context.Label.SafeExtension() : StringResolver.Resolve(-370829509);
+        selection.Extension = selection.Context.Label.FastIndexOfStringInsensitive(StringResolver.Resolve(-370830698)) == -1 ? selection.Context.Label.SafeExtension() : StringResolver.Resolve(-370829509);
         EntryAdder adder = new EntryAdder();
         adder.owner = selection;
-        string extension = adder.owner.TrackName.FastToUpper();
+        string extension = adder.owner.Extension.FastToUpper();
         if (extension == StringResolver.Resolve(-370830758))
         {
           liveItems.Clear();
@@ -76,9 +76,9 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
         else
         {
           adder.name = adder.owner.Context.Label.SafeFileName();
-          adder.duration = ConfigMng.Instance.LogoSize;
+          adder.logoSize = ConfigMng.Instance.LogoSize;
           DispatcherHelper.CheckBeginInvokeOnUI(new Action(adder.AddEntry));
-          PlayEntryAsync(new M3UEntry(0, adder.name, adder.owner.Context.Label, (string) null, adder.duration, (string) null, (string) null, (string) null, 0, UrlTypeEnum.Live));
+          PlayEntryAsync(new M3UEntry(0, adder.name, adder.owner.Context.Label, (string) null, adder.logoSize, (string) null, (string) null, (string) null, 0, UrlTypeEnum.Live));
         }
       }
     }
@@ -204,7 +204,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
       MainWindow.Log.WriteLog(StringResolver.Resolve(-370830376));
     }
     this.NotificationText.Visibility = Visibility.Collapsed;
-    LoadStateAsync();
+    ClearTrackMenusOnUI();
     ToggleIsPlaying = false;
     this.PositionSlider.Value = 0.0;
     this.PositionSlider.Maximum = 100.0;

@@ -420,7 +420,7 @@ namespace Playback
 
             public PlayerPage Page;
 
-            internal void ShowElement(object sender, EventArgs e)
+            internal void RemoveTarget(object sender, EventArgs e)
             {
                 Page.RemoveOverlay(Target);
             }

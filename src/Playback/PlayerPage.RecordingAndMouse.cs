@@ -436,7 +436,7 @@ namespace Playback
 
 			public string name;
 
-			public double duration;
+			public double logoSize;
 
 			public TrackSelectionContext owner;
 
@@ -463,7 +463,7 @@ namespace Playback
 
 			internal void AddEntry()
 			{
-				owner.Context.Page.liveItems.Add(new M3UEntry(owner.Context.Page.liveItems.Count + 1, name, owner.Context.Label, null, duration, null, null, null, 0, UrlTypeEnum.Live));
+				owner.Context.Page.liveItems.Add(new M3UEntry(owner.Context.Page.liveItems.Count + 1, name, owner.Context.Label, null, logoSize, null, null, null, 0, UrlTypeEnum.Live));
 			}
 		}
 	}

@@ -1122,7 +1122,7 @@ public sealed partial class PlayerPage : Page, INotifyPropertyChanged, IComponen
 				{
 					Storyboard storyboard = GetResource<Storyboard>(StringResolver.Resolve(-370835231));
 					Storyboard storyboard2 = storyboard.Clone();
-					storyboard2.Completed += dismisser.ShowElement;
+					storyboard2.Completed += dismisser.RemoveTarget;
 					storyboard2.Begin(dismisser.Target);
 				}
 			}
