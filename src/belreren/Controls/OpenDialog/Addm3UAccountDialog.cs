@@ -6,7 +6,6 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using libmpv.Extensions;
 using libmpv.VistaDialog;
-using Playback;
 using belreren.Classes;
 using belreren.Helpers;
 
